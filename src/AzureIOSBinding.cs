@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Declared with no members.
+/// </summary>
+public class AzureIOSBinding
+{
+}
