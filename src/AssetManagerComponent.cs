@@ -115,7 +115,7 @@ public class AssetManagerComponent : MonoBehaviour
     /// </summary>
     public bool IsCached( AssetBundleAsset aba )
     {
-        string url = "https://assets.example/asset-bundles-android/";
+        string url = AssetManager.Instance.bundleURL;
         string path = url + aba.bundle + ".unity3d";
         return UnityEngine.Caching.IsVersionCached( path, aba.version );
     }
@@ -126,7 +126,7 @@ public class AssetManagerComponent : MonoBehaviour
     /// </summary>
     public IEnumerator DownloadAssetBundle<T>( AssetBundleAsset aba, AssetManager.AssetDownloadedCallback cb, string identifier )
     {
-        string url = "https://assets.example/asset-bundles-android/";
+        string url = AssetManager.Instance.bundleURL;
         // Added before any yield so IsLoading blocks a second request for the same name from
         // starting a parallel download.
         loadingAssets.Add( aba );
@@ -256,7 +256,7 @@ public class AssetManagerComponent : MonoBehaviour
     /// </summary>
     private IEnumerator GetAssetFile()
     {
-        string url = "https://assets.example/asset-bundles-android/";
+        string url = AssetManager.Instance.bundleURL;
         using ( WWW www = new WWW( url + "assetbundles.unity3d" ) )
         {
             yield return www;

@@ -21,7 +21,8 @@ public class BJFacebookManager
 		LoggedOut,
 		LoggedInWithReadPermissions,
 		LoggedInWithReadAndWritePermissions,
-		Unavailable
+		Unavailable,
+		Failed
 	}
 
 	/// <summary>

@@ -44,6 +44,8 @@ public class BattleUIButton
     public BattleUIButton( GameObject buttonBaseModel, string nTex, string pTex, System.Action<BattleUIButton> callback, int index = -1, bool flipped = false, string tutorialTex = "")
     {
             button = UnityEngine.Object.Instantiate(buttonBaseModel) as GameObject;
+            // Named after its image (e.g. "Button_Hit"), so each button can be told apart by name.
+            button.name = nTex.Substring(nTex.LastIndexOf('/') + 1);
 
             // Both images load through callbacks that may arrive later. Until one arrives,
             // SetTexture applies a null texture for that state.

@@ -174,7 +174,7 @@ public class BlackJackFSM : MonoBehaviour
     private BlackJackPlayer jacksSPPlayer;
     private List<BlackJackPlayer> myTeam;
     private List<BlackJackPlayer> oppoTeam;
-    private List<BattleWave> enemyWaves;
+    private List<BattleWave> enemyWaves = new List<BattleWave>();
     private BlackJackPlayer joker;
     private BlackJackPlayer jokerStandAside;
     private BlackJackPlayer lastAllyToDie;
@@ -184,7 +184,7 @@ public class BlackJackFSM : MonoBehaviour
     private Card undoneCard;
     private Card topCard;
     private CombatResultInfo[] combatResultInfo;
-    private List<Dialog> combatDialog;
+    private List<Dialog> combatDialog = new List<Dialog>();
     private List<Card> cardsDrawn = new List<Card>();
     private List<Spell> usedSpells = new List<Spell>();
     private List<MultiplayerTurn> turnsToPlay = new List<MultiplayerTurn>();
@@ -2109,7 +2109,7 @@ public class BlackJackFSM : MonoBehaviour
                     
                     MetricsManager.Instance.PlayerCompleteBattle(won, jp, oppoTeam);
 
-                    if (SaveSystem.Instance.mapTutorialStatus == SaveSystem.MapTutorialStatus.Ready && TutorialManager.Instance.IsFirstTutorial())
+                    if (SaveSystem.Instance.mapTutorialStatus == SaveSystem.MapTutorialStatus.Battle && TutorialManager.Instance.IsFirstTutorial())
                     {
                         SaveSystem.Instance.mapTutorialStatus = SaveSystem.MapTutorialStatus.GoToNode1;
                     }
@@ -4594,7 +4594,7 @@ public class BlackJackFSM : MonoBehaviour
             BJFacebookManager.somethingHappenedCallback = null;
             CombatResultsPopupManager.Instance.Hide(ShowFacebookPopup);
         }
-        else if (fbLoginStatus == BJFacebookManager.FacebookLoginStatus.Failed ||
+        else if (fbLoginStatus == BJFacebookManager.FacebookLoginStatus.LoggedOut ||
                  fbLoginStatus == BJFacebookManager.FacebookLoginStatus.Unavailable)
         {
             BJFacebookManager.somethingHappenedCallback = null;

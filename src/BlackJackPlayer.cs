@@ -156,6 +156,20 @@ public class BlackJackPlayer
             anim.Play(animNames[(int)Animations.Idle]);
         }
 
+        // The clips tell the battle when a blow lands, a projectile flies or a jumper leaves: each
+        // trigger delay becomes an animation event that the model's CharacterTriggers passes on.
+        string[] attackClips = { _attackAnim, _splitAnim, _split2Anim, _doubleDownAnim };
+        float[] attackDelays = { _attackTriggerDelay, _splitAttackTriggerDelay, _split2AttackTriggerDelay, _doubleDownAttackTriggerDelay };
+        for (int i = 0; i < attackClips.Length; ++i)
+        {
+            AddTrigger(anim, attackClips[i], attackDelays[i], "ProcessAttack");
+            if (!string.IsNullOrEmpty(_projectileFX))
+            {
+                AddTrigger(anim, attackClips[i], _projectileTriggerDelay, "FireProjectile");
+            }
+        }
+        AddTrigger(anim, _jumpOutAnim, _jumpOutTriggerDelay, "JumpOut");
+
         // Order must match the Location enum, since positions are read by (int)Location; enemies
         // mirror the x coordinate, e.g. an on-screen x of 5 becomes -5.
         locationPositions = new Vector3[] {
@@ -234,6 +248,28 @@ public class BlackJackPlayer
                 handPos.y += TuneMenu.Instance.splitHandYOffset;
             }
         }
+    }
+
+    // Once per clip and function: models of one prefab share its clips, and an NPC plays one
+    // attack clip for its plain, split and double-down attacks (the first delay holds).
+    private static void AddTrigger(Animation anim, string clipName, float time, string function)
+    {
+        if (anim == null || string.IsNullOrEmpty(clipName) || anim[clipName] == null)
+        {
+            return;
+        }
+        AnimationClip clip = anim[clipName].clip;
+        foreach (AnimationEvent e in clip.events)
+        {
+            if (e.functionName == function)
+            {
+                return;
+            }
+        }
+        AnimationEvent trigger = new AnimationEvent();
+        trigger.time = time;
+        trigger.functionName = function;
+        clip.AddEvent(trigger);
     }
 
     public bool IsLoaded()

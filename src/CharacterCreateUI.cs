@@ -2031,7 +2031,7 @@ public class CharacterCreateUI : MonoBehaviour
 			Item.StoreStatus status = item.GetStoreStatus();
 			bool owned = ownedNames.Contains(item.name);
 			// Hidden items still appear once owned, so a bought item never vanishes from the list.
-			if (status != Item.StoreStatus.Hidden || owned)
+			if (status != Item.StoreStatus.Invisible || owned)
 			{
 				bool equipped = equippedNames.Contains(item.name);
 				bool canEquip = true;

@@ -296,12 +296,9 @@ public class CutSceneManager
         UIManager.Instance.UnloadScene("CutScene");
 		SkipButtonPopupManager.Instance.Hide( null );
 		Cleanup();
-		// Credits are reached by setting OptionsPopupManager.goToCredits and loading the map
-		// scene.
 		if( skipToCredits )
 		{
-			OptionsPopupManager.goToCredits = true;
-			SceneManager.Instance.LoadScene("unityMap");
+			SceneManager.Instance.LoadScene("creditsScene");
 		}
 		else if( goToOptions )
 		{
@@ -325,10 +322,10 @@ public class CutSceneManager
         UIManager.Instance.UnloadScene("CutScene");
 		SkipButtonPopupManager.Instance.Hide( null );
 		Cleanup();
+		MapManager.Instance.ShowStoreOnLoad = goToStore;
 		if( skipToCredits )
 		{
-			OptionsPopupManager.goToCredits = true;
-			SceneManager.Instance.LoadScene("unityMap");
+			SceneManager.Instance.LoadScene("creditsScene");
 		}
 		else if( goToOptions )
 		{
@@ -352,8 +349,7 @@ public class CutSceneManager
         Cleanup();
         if (skipToCredits)
         {
-            OptionsPopupManager.goToCredits = true;
-            SceneManager.Instance.LoadScene("unityMap");
+            SceneManager.Instance.LoadScene("creditsScene");
         }
         else if (goToOptions)
         {

@@ -83,7 +83,7 @@ public class Deck
 		}
 		Shuffle();
 		// Recurses once at most: after refill Cards is non-empty, so the first branch returns.
-		return GetCard();
+		return GetCard(draw);
 	}
 
 	public void ReturnCardsToDeck( List<Card> c, bool delMesh = true )

@@ -13,8 +13,8 @@ public class DeckContainer
 	private static readonly string DECK_FILE =  "XML/Deck";
 
 	/// <summary>
-	/// Parses the deck XML and hands the result to the callback stored by Load. The missing-asset
-	/// case is logged but parsing still goes on.
+	/// Parses the deck XML and hands the result to the callback stored by Load. A missing asset is
+	/// logged and nothing is handed on.
 	/// </summary>
 	public static void AssetLoadedCb(UnityEngine.Object o, string identifier)
 	{
@@ -23,6 +23,7 @@ public class DeckContainer
 		if (xml == null)
 		{
 			UnityEngine.Debug.LogError("Could not load text asset " + DECK_FILE);
+			return;
 		}
 		
 		XmlSerializer serializer = new XmlSerializer(typeof(DeckContainer));

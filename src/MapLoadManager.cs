@@ -704,7 +704,7 @@ public class MapLoadManager : MonoBehaviour
                     // still closing.
                     mlCurtain.DrawCurtain(CurtainDrawTimePercentToLoad);
 
-                    MapUIManager.Instance.Hide();
+                    MapUIManager.Instance.Hide(null);
                 }
             }
         }
@@ -954,7 +954,7 @@ public class MapLoadManager : MonoBehaviour
         // in case it was reached that way.
         JackAvatar.PathOverCallback -= LoadLevel;
         isOkayToNotify = false;
-        MapUIManager.Instance.Hide();
+        MapUIManager.Instance.Hide(null);
 
         if (cutscene)
         {

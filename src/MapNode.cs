@@ -426,7 +426,7 @@ public class MapNode : MonoBehaviour
 				|| status == MapSaveData.NodeStatus.Unlocked
 				|| status == MapSaveData.NodeStatus.Locked )
 			{
-				if( MapStateManager.CurrentState == MapControls.State.IdleState )
+				if( MapStateManager.CurrentState == MapControls.MapState.Idle )
 				{
 					if( Input.touchCount == 1 )
 					{

@@ -9,7 +9,7 @@ public class MapSaveData
 {
 	public enum NodeStatus { Invisible, Locked, Unlocked, Complete };
 
-	[XmlEnum("id")]
+	[XmlAttribute("id")]
 	public MapManager.MAPS id = 0;
 	[XmlIgnore]
 	private ulong progress = 0;		// What's available.

@@ -19,7 +19,7 @@ public class MultiplayerAction
     /// Enum values are written by their member names, so renaming a member breaks saved data that
     /// uses the old name.
     /// </summary>
-    [XmlEnum("button")]
+    [XmlAttribute("button")]
     public Buttons button;
 
     /// <summary>

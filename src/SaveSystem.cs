@@ -2190,7 +2190,7 @@ public sealed class SaveSystem
 	[XmlAttribute("curMapNode")]
 	public string curMapNode;
 	
-	[XmlEnum("curMap")]
+	[XmlAttribute("curMap")]
 	public MapManager.MAPS curMap;
 
 	public enum MapTutorialStatus
@@ -2203,7 +2203,7 @@ public sealed class SaveSystem
 		Complete
 	}
 	
-	[XmlEnum("mapTutorialStatus")]
+	[XmlAttribute("mapTutorialStatus")]
 	public MapTutorialStatus mapTutorialStatus;
 	
 	[XmlAttribute("spellSlots")]
@@ -2265,29 +2265,29 @@ public sealed class SaveSystem
 	[XmlArrayItem ("map")]
 	public List<MapSaveData> mapProgress = new List<MapSaveData>();
 
-    [XmlEnum("heartSG")]
+    [XmlAttribute("heartSG")]
     public SpyglassLockStatus heartSGUnlockStatus;
-	[XmlEnum("clubSG")]
+	[XmlAttribute("clubSG")]
 	public SpyglassLockStatus clubSGUnlockStatus;
-	[XmlEnum("diamondSG")]
+	[XmlAttribute("diamondSG")]
 	public SpyglassLockStatus diamondSGUnlockStatus;
-	[XmlEnum("spadeSG")]
+	[XmlAttribute("spadeSG")]
 	public SpyglassLockStatus spadeSGUnlockStatus;
-	[XmlEnum("jokerSG")]
+	[XmlAttribute("jokerSG")]
 	public SpyglassLockStatus jokerSGUnlockStatus;
 
-    [XmlEnum("heartOW")]
+    [XmlAttribute("heartOW")]
     public OverworldLockStatus heartOWUnlockStatus;
-    [XmlEnum("clubOW")]
+    [XmlAttribute("clubOW")]
     public OverworldLockStatus clubOWUnlockStatus;
-    [XmlEnum("diamondOW")]
+    [XmlAttribute("diamondOW")]
     public OverworldLockStatus diamondOWUnlockStatus;
-    [XmlEnum("spadeOW")]
+    [XmlAttribute("spadeOW")]
     public OverworldLockStatus spadeOWUnlockStatus;
-    [XmlEnum("jokerOW")]
+    [XmlAttribute("jokerOW")]
     public OverworldLockStatus jokerOWUnlockStatus;
 
-    [XmlArrayItem ("character")]
+    [XmlElement("character")]
 	public CharacterSaveData characterSaveData = new CharacterSaveData();
 
 	[XmlArrayItem ("ally")]

@@ -268,8 +268,31 @@ public class UIManager
         _scene.hidden = true;
     }
 
+    // Draws the shown scenes, deepest first (the first scene in UI.xml lowest), each element through
+    // IMGUI after GUI.SetNextControlName(element name). Only the topmost button under the pointer
+    // can be pressed; its events go through ProcessEvent once everything is drawn.
     public void DisplayScenes()
     {
+        List<UIScene> shown = scenes.FindAll(s => !s.hidden);
+        shown.Sort((a, b) => b.sceneDepth.CompareTo(a.sceneDepth));
+        Vector2 pointer = Event.current.mousePosition;
+        UIButton top = null, pressed = null;
+        foreach (UIScene uis in shown)
+        {
+            top = uis.Prepare(pointer) ?? top;
+        }
+        foreach (UIScene uis in shown)
+        {
+            pressed = uis.Display(top, pointer) ?? pressed;
+        }
+
+        if (pressed != null)
+        {
+            foreach (UIEvent evt in pressed.pressEvents.ToArray())
+            {
+                ProcessEvent(evt.name, evt.value);
+            }
+        }
     }
 
     // Gets a UIButton with the given _name if it exists

@@ -17,6 +17,9 @@ public class UIManagerComponent : MonoBehaviour
         // Twitter starts uninitialised; visibility updates are skipped until
         // TwitterInitializedCallback sets the flag.
         BJTwitterManager.Instance.Init(TwitterInitializedCallback);
+
+        // The back key (Android) closes the open popup from here on.
+        BackButtonManager.Instance.Init();
     }
 	
 	// Update is called once per frame
@@ -444,10 +447,8 @@ public class UIManagerComponent : MonoBehaviour
 
             case "SpellCastPopupClosePressed":
                 GameObject getFSM4 = GameObject.Find("BlackJackFSM");
-                // && binds tighter than ||, so this reads as (found and magic tutorial and hidden)
-                // or (not magic tutorial). In the second case getFSM4 is not checked for null
-                // before GetComponent is called on it.
-                if(getFSM4 != null && TutorialManager.Instance.IsMagicTutorial() && TutorialManager.Instance.IsHidden || !TutorialManager.Instance.IsMagicTutorial())
+                // The popup closes outside the magic tutorial, or in it once the tutorial is hidden.
+                if(getFSM4 != null && (TutorialManager.Instance.IsMagicTutorial() && TutorialManager.Instance.IsHidden || !TutorialManager.Instance.IsMagicTutorial()))
                 {
                     BlackJackFSM BJFSM = getFSM4.GetComponent<BlackJackFSM>();
                     if(BJFSM != null)

@@ -1,0 +1,7 @@
+public class Chest : Item
+{
+	public Chest()
+	{
+		slot = CharacterInventory.SLOTS.Chest;
+	}
+}

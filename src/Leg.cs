@@ -1,0 +1,7 @@
+public class Leg : Item
+{
+	public Leg()
+	{
+		slot = CharacterInventory.SLOTS.Leg;
+	}
+}

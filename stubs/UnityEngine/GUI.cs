@@ -1,0 +1,309 @@
+// Stand-in for Unity's engine (UnityEngine): immediate-mode GUI (GUI, GUIUtility, GUIStyle, GUIContent,
+// GUISkin, Event, GL). Each control drawn in the frame's OnGUI pass is recorded for the host; a Button
+// answers the tap that ended this frame (pressed and released inside its rect).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // What one IMGUI call drew in the last OnGUI pass (not part of Unity's API; read by the host).
+    public class GuiRecord
+    {
+        public string Kind, Text, Name;
+        public Rect Rect;
+        public float Value;
+        public override string ToString() { return Kind + " " + (Name ?? "-") + " " + Rect + " \"" + Text + "\"" + (Kind == "Slider" || Kind == "Toggle" ? " = " + Value : ""); }
+    }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
+    public enum TextClipping { Overflow, Clip }
+    public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, DragUpdated, DragPerform, Ignore = 11, Used = 12 }
+
+    public static class GUI
+    {
+        internal static List<GuiRecord> s_Records = new List<GuiRecord>(), s_Last = new List<GuiRecord>();
+        internal static Vector2[] s_Click;
+        static bool s_ClickUsed;
+        internal static readonly Dictionary<string, string> s_Typed = new Dictionary<string, string>();
+        internal static readonly Dictionary<string, float> s_Sliders = new Dictionary<string, float>();
+        static readonly Dictionary<MonoBehaviour, int> s_Depths = new Dictionary<MonoBehaviour, int>(ReferenceEqualityComparer.Instance);
+        internal static MonoBehaviour s_Current;
+        static string s_NextName;
+        static readonly Stack<Vector2> s_Groups = new Stack<Vector2>();
+        static GUISkin s_Skin;
+
+        public static Matrix4x4 matrix = Matrix4x4.identity;
+        public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+        public static bool enabled = true, changed;
+        public static string tooltip = "";
+        public static GUISkin skin { get { return s_Skin ?? (s_Skin = ScriptableObject.CreateInstance<GUISkin>()); } set { s_Skin = value; } }
+        public static int depth
+        {
+            get { int d; return s_Current != null && s_Depths.TryGetValue(s_Current, out d) ? d : 0; }
+            set { if (s_Current != null) s_Depths[s_Current] = value; }
+        }
+
+        internal static void Reset() { s_Records = new List<GuiRecord>(); s_Last = new List<GuiRecord>(); s_Click = null; s_Typed.Clear(); s_Sliders.Clear(); s_Depths.Clear(); s_Current = null; s_Skin = null; }
+        internal static int DepthOf(MonoBehaviour b) { int d; return s_Depths.TryGetValue(b, out d) ? d : 0; }
+        internal static void BeginPass() { s_Records = new List<GuiRecord>(); s_ClickUsed = false; Event.s_Current = new Event { type = EventType.Repaint }; }
+        internal static void EndPass() { s_Last = s_Records; s_Current = null; Event.s_Current = null; }
+        internal static void ResetState()
+        {
+            matrix = Matrix4x4.identity; color = backgroundColor = contentColor = Color.white; enabled = true; changed = false; s_Groups.Clear(); s_NextName = null;
+            Event.s_Current.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+        }
+
+        // The rect in screen GUI coordinates: group offsets, then GUI.matrix.
+        static Rect ToScreen(Rect r)
+        {
+            Vector2 o = s_Groups.Count > 0 ? s_Groups.Peek() : Vector2.zero;
+            Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x + o.x, r.y + o.y, 0)), b = matrix.MultiplyPoint3x4(new Vector3(r.xMax + o.x, r.yMax + o.y, 0));
+            return Rect.MinMaxRect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.x, b.x), Math.Max(a.y, b.y));
+        }
+        static GuiRecord Record(string kind, Rect r, string text, float value = 0)
+        {
+            GuiRecord g = new GuiRecord { Kind = kind, Rect = ToScreen(r), Text = text, Name = s_NextName, Value = value };
+            s_NextName = null;
+            s_Records.Add(g);
+            return g;
+        }
+        static bool Clicked(GuiRecord g)
+        {
+            if (!enabled || s_Click == null || s_ClickUsed || !g.Rect.Contains(s_Click[0]) || !g.Rect.Contains(s_Click[1])) return false;
+            s_ClickUsed = true; changed = true;
+            return true;
+        }
+        static string Text(GUIContent c) { return c == null ? "" : c.text; }
+        static string Text(Texture t) { return t != null ? "[" + t.name + "]" : ""; }
+
+        public static void SetNextControlName(string name) { s_NextName = name; }
+        public static string GetNameOfFocusedControl() { return ""; }
+        public static void FocusControl(string name) { }
+
+        public static void Label(Rect r, string text) { Record("Label", r, text); }
+        public static void Label(Rect r, string text, GUIStyle style) { Record("Label", r, text); }
+        public static void Label(Rect r, GUIContent c) { Record("Label", r, Text(c)); }
+        public static void Label(Rect r, GUIContent c, GUIStyle style) { Record("Label", r, Text(c)); }
+        public static void Label(Rect r, Texture t) { Record("Label", r, Text(t)); }
+        public static void Label(Rect r, Texture t, GUIStyle style) { Record("Label", r, Text(t)); }
+        public static void Box(Rect r, string text) { Record("Box", r, text); }
+        public static void Box(Rect r, string text, GUIStyle style) { Record("Box", r, text); }
+        public static void Box(Rect r, GUIContent c) { Record("Box", r, Text(c)); }
+        public static void Box(Rect r, GUIContent c, GUIStyle style) { Record("Box", r, Text(c)); }
+        public static void Box(Rect r, Texture t) { Record("Box", r, Text(t)); }
+        public static void DrawTexture(Rect r, Texture t) { Record("Texture", r, Text(t)); }
+        public static void DrawTexture(Rect r, Texture t, ScaleMode m) { Record("Texture", r, Text(t)); }
+        public static void DrawTexture(Rect r, Texture t, ScaleMode m, bool alphaBlend) { Record("Texture", r, Text(t)); }
+        public static void DrawTexture(Rect r, Texture t, ScaleMode m, bool alphaBlend, float aspect) { Record("Texture", r, Text(t)); }
+        public static void DrawTextureWithTexCoords(Rect r, Texture t, Rect texCoords) { Record("Texture", r, Text(t)); }
+        public static void DrawTextureWithTexCoords(Rect r, Texture t, Rect texCoords, bool alphaBlend) { Record("Texture", r, Text(t)); }
+
+        public static bool Button(Rect r, string text) { return Clicked(Record("Button", r, text)); }
+        public static bool Button(Rect r, string text, GUIStyle style) { return Clicked(Record("Button", r, text)); }
+        public static bool Button(Rect r, GUIContent c) { return Clicked(Record("Button", r, Text(c))); }
+        public static bool Button(Rect r, GUIContent c, GUIStyle style) { return Clicked(Record("Button", r, Text(c))); }
+        public static bool Button(Rect r, Texture t) { return Clicked(Record("Button", r, Text(t))); }
+        public static bool Button(Rect r, Texture t, GUIStyle style) { return Clicked(Record("Button", r, Text(t))); }
+        static bool Held(GuiRecord g)
+        {
+            if (!enabled) return false;
+            foreach (Touch t in Input.touches)
+                if (t.fingerId == 0 && t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled && g.Rect.Contains(new Vector2(t.position.x, Screen.height - t.position.y))) return true;
+            return false;
+        }
+        public static bool RepeatButton(Rect r, string text) { return Held(Record("RepeatButton", r, text)); }
+        public static bool RepeatButton(Rect r, string text, GUIStyle style) { return Held(Record("RepeatButton", r, text)); }
+        public static bool RepeatButton(Rect r, GUIContent c) { return Held(Record("RepeatButton", r, Text(c))); }
+        public static bool RepeatButton(Rect r, GUIContent c, GUIStyle style) { return Held(Record("RepeatButton", r, Text(c))); }
+        public static bool RepeatButton(Rect r, Texture t, GUIStyle style) { return Held(Record("RepeatButton", r, Text(t))); }
+        public static bool Toggle(Rect r, bool value, string text) { return Toggle(r, value, new GUIContent(text), null); }
+        public static bool Toggle(Rect r, bool value, string text, GUIStyle style) { return Toggle(r, value, new GUIContent(text), style); }
+        public static bool Toggle(Rect r, bool value, GUIContent c) { return Toggle(r, value, c, null); }
+        public static bool Toggle(Rect r, bool value, GUIContent c, GUIStyle style) { return Clicked(Record("Toggle", r, Text(c), value ? 1 : 0)) ? !value : value; }
+
+        static string Field(string kind, Rect r, string text, int maxLength)
+        {
+            GuiRecord g = Record(kind, r, text);
+            string typed;
+            if (g.Name != null && s_Typed.TryGetValue(g.Name, out typed))
+            {
+                s_Typed.Remove(g.Name);
+                if (maxLength >= 0 && typed.Length > maxLength) typed = typed.Substring(0, maxLength);
+                g.Text = text = typed; changed = true;
+            }
+            return text;
+        }
+        public static string TextField(Rect r, string text) { return Field("TextField", r, text, -1); }
+        public static string TextField(Rect r, string text, int maxLength) { return Field("TextField", r, text, maxLength); }
+        public static string TextField(Rect r, string text, GUIStyle style) { return Field("TextField", r, text, -1); }
+        public static string TextField(Rect r, string text, int maxLength, GUIStyle style) { return Field("TextField", r, text, maxLength); }
+        public static string TextArea(Rect r, string text) { return Field("TextField", r, text, -1); }
+        public static string TextArea(Rect r, string text, GUIStyle style) { return Field("TextField", r, text, -1); }
+        public static string TextArea(Rect r, string text, int maxLength, GUIStyle style) { return Field("TextField", r, text, maxLength); }
+        public static string PasswordField(Rect r, string text, char mask) { return Field("TextField", r, text, -1); }
+        public static string PasswordField(Rect r, string text, char mask, int maxLength) { return Field("TextField", r, text, maxLength); }
+        public static string PasswordField(Rect r, string text, char mask, int maxLength, GUIStyle style) { return Field("TextField", r, text, maxLength); }
+
+        static float Slider(Rect r, float value, float a, float b)
+        {
+            GuiRecord g = Record("Slider", r, "", value);
+            float v;
+            if (g.Name != null && s_Sliders.TryGetValue(g.Name, out v)) { s_Sliders.Remove(g.Name); g.Value = value = Mathf.Clamp(v, Math.Min(a, b), Math.Max(a, b)); changed = true; }
+            return value;
+        }
+        public static float HorizontalSlider(Rect r, float value, float left, float right) { return Slider(r, value, left, right); }
+        public static float HorizontalSlider(Rect r, float value, float left, float right, GUIStyle slider, GUIStyle thumb) { return Slider(r, value, left, right); }
+        public static float VerticalSlider(Rect r, float value, float top, float bottom) { return Slider(r, value, top, bottom); }
+        public static float VerticalSlider(Rect r, float value, float top, float bottom, GUIStyle slider, GUIStyle thumb) { return Slider(r, value, top, bottom); }
+
+        public static void BeginGroup(Rect r) { Vector2 o = s_Groups.Count > 0 ? s_Groups.Peek() : Vector2.zero; s_Groups.Push(o + r.position); }
+        public static void BeginGroup(Rect r, GUIStyle style) { BeginGroup(r); }
+        public static void BeginGroup(Rect r, string text) { BeginGroup(r); }
+        public static void BeginGroup(Rect r, GUIContent c) { BeginGroup(r); }
+        public static void BeginGroup(Rect r, GUIContent c, GUIStyle style) { BeginGroup(r); }
+        public static void EndGroup() { if (s_Groups.Count > 0) s_Groups.Pop(); }
+        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view) { BeginGroup(new Rect(position.x - scroll.x, position.y - scroll.y, view.width, view.height)); return scroll; }
+        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, bool h, bool v) { return BeginScrollView(position, scroll, view); }
+        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, GUIStyle h, GUIStyle v) { return BeginScrollView(position, scroll, view); }
+        public static void EndScrollView() { EndGroup(); }
+        public static void EndScrollView(bool handleScrollWheel) { EndGroup(); }
+    }
+
+    public static class GUIUtility
+    {
+        public static int hotControl { get; set; }
+        public static int keyboardControl { get; set; }
+        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot)
+        {
+            GUI.matrix = Matrix4x4.TRS(pivot, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale.x, scale.y, 1)) * Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one) * GUI.matrix;
+        }
+        public static void RotateAroundPivot(float angle, Vector2 pivot)
+        {
+            GUI.matrix = Matrix4x4.TRS(pivot, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, 0, angle), Vector3.one) * Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one) * GUI.matrix;
+        }
+        public static Vector2 GUIToScreenPoint(Vector2 p) { return GUI.matrix.MultiplyPoint3x4(p); }
+        public static Vector2 ScreenToGUIPoint(Vector2 p) { return GUI.matrix.inverse.MultiplyPoint3x4(p); }
+    }
+
+    public sealed class Event
+    {
+        internal static Event s_Current;
+        public static Event current { get { return s_Current; } set { s_Current = value; } }
+        public EventType type;
+        public Vector2 mousePosition;
+        public int button, clickCount;
+        public KeyCode keyCode;
+        public char character;
+        public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag || type == EventType.MouseMove; } }
+        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
+        public void Use() { type = EventType.Used; }
+    }
+
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int horizontal { get { return left + right; } }
+        public int vertical { get { return top + bottom; } }
+        public Rect Add(Rect r) { return new Rect(r.x - left, r.y - top, r.width + horizontal, r.height + vertical); }
+        public Rect Remove(Rect r) { return new Rect(r.x + left, r.y + top, r.width - horizontal, r.height - vertical); }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor = Color.black;
+        public Texture2D background;
+    }
+
+    public class GUIStyle
+    {
+        public string name = "";
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState(),
+            onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
+        public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public TextAnchor alignment;
+        public bool wordWrap, richText = true, stretchWidth = true, stretchHeight;
+        public TextClipping clipping;
+        public ImagePosition imagePosition;
+        public Vector2 contentOffset;
+        public float fixedWidth, fixedHeight;
+        public GUIStyle() { }
+        public GUIStyle(GUIStyle other)
+        {
+            if (other == null) return;
+            name = other.name; font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; wordWrap = other.wordWrap;
+            richText = other.richText; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight; clipping = other.clipping; imagePosition = other.imagePosition;
+            contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
+            normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active); focused = Copy(other.focused);
+            onNormal = Copy(other.onNormal); onHover = Copy(other.onHover); onActive = Copy(other.onActive); onFocused = Copy(other.onFocused);
+            border = Copy(other.border); margin = Copy(other.margin); padding = Copy(other.padding); overflow = Copy(other.overflow);
+        }
+        static GUIStyleState Copy(GUIStyleState s) { return new GUIStyleState { textColor = s.textColor, background = s.background }; }
+        static RectOffset Copy(RectOffset o) { return new RectOffset(o.left, o.right, o.top, o.bottom); }
+        public static GUIStyle none { get { return new GUIStyle(); } }
+        public float lineHeight { get { return (fontSize > 0 ? fontSize : 13) * 1.2f; } }
+        // Text is measured at 0.6 em per character, one line per '\n' (no font files here).
+        public Vector2 CalcSize(GUIContent c)
+        {
+            string[] lines = (c != null && c.text != null ? c.text : "").Split('\n');
+            int longest = 0; foreach (string l in lines) longest = Math.Max(longest, l.Length);
+            float em = fontSize > 0 ? fontSize : 13;
+            return new Vector2(longest * em * 0.6f + padding.horizontal, lines.Length * lineHeight + padding.vertical);
+        }
+        public float CalcHeight(GUIContent c, float width)
+        {
+            Vector2 s = CalcSize(c);
+            if (!wordWrap || width <= padding.horizontal) return s.y;
+            int rows = Math.Max(1, (int)Math.Ceiling((s.x - padding.horizontal) / (width - padding.horizontal)));
+            return rows * lineHeight + padding.vertical;
+        }
+        public void CalcMinMaxWidth(GUIContent c, out float min, out float max) { min = max = CalcSize(c).x; }
+        public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
+    }
+
+    public class GUIContent
+    {
+        public string text = "", tooltip = "";
+        public Texture image;
+        public GUIContent() { }
+        public GUIContent(string text) { this.text = text; }
+        public GUIContent(Texture image) { this.image = image; }
+        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
+        public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
+        public GUIContent(GUIContent src) { text = src.text; tooltip = src.tooltip; image = src.image; }
+        public static GUIContent none { get { return new GUIContent(""); } }
+    }
+
+    public sealed class GUISkin : ScriptableObject
+    {
+        public Font font;
+        public GUIStyle box = new GUIStyle { name = "box" }, label = new GUIStyle { name = "label", wordWrap = true }, textField = new GUIStyle { name = "textfield" },
+            textArea = new GUIStyle { name = "textarea" }, button = new GUIStyle { name = "button", alignment = TextAnchor.MiddleCenter }, toggle = new GUIStyle { name = "toggle" },
+            window = new GUIStyle { name = "window" }, horizontalSlider = new GUIStyle { name = "horizontalslider" }, horizontalSliderThumb = new GUIStyle { name = "horizontalsliderthumb" },
+            verticalSlider = new GUIStyle { name = "verticalslider" }, verticalSliderThumb = new GUIStyle { name = "verticalsliderthumb" };
+        public GUIStyle[] customStyles = new GUIStyle[0];
+        public GUIStyle FindStyle(string name)
+        {
+            foreach (GUIStyle s in new[] { box, label, textField, textArea, button, toggle, window, horizontalSlider, horizontalSliderThumb, verticalSlider, verticalSliderThumb })
+                if (string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)) return s;
+            foreach (GUIStyle s in customStyles) if (s != null && string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase)) return s;
+            return null;
+        }
+        public GUIStyle GetStyle(string name) { return FindStyle(name) ?? new GUIStyle(); }
+    }
+
+    public static class GL
+    {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+    }
+}

@@ -1,0 +1,55 @@
+// Starts the game as the host does, in a fresh save folder, and drives it with the host's commands.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+    public static string SaveFolder;
+
+    // A fresh engine, fresh game singletons and an empty save folder, then the host's first scene,
+    // run until the map is up.
+    public static void Start(bool toMap = true)
+    {
+        SaveFolder = Path.Combine(Path.GetTempPath(), "bj-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(SaveFolder);
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
+        EngineHost.Reset();
+        ResetStatics(typeof(SaveSystem).Assembly);
+        ResetStatics(typeof(EngineHost).Assembly);
+        Console.SetError(new StreamWriter(Path.Combine(SaveFolder, "log.txt")) { AutoFlush = true });
+        Host.Program.Boot();
+        if (toMap) RunUntil(() => Application.loadedLevelName == "unityMap" && GameObject.Find("Node-h0") != null, 600);
+    }
+
+    // Game singletons and static events start empty, as in a new process.
+    static void ResetStatics(Assembly a)
+    {
+        foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters && t.Namespace != "UnityEngine"))
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType == t || typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                    f.SetValue(null, null);
+    }
+
+    public static void Run(params string[] commands)
+    {
+        foreach (string c in commands) Host.Program.Run(c);
+    }
+
+    public static void RunUntil(Func<bool> done, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++) EngineHost.Frame();
+        Assert.True(done(), "not reached within " + maxFrames + " frames; scene " + Application.loadedLevelName + "\n" + Screen());
+    }
+
+    public static string Screen() { return Host.Program.ScreenText(); }
+
+    public static bool Shows(string controlName) { return EngineHost.LastGui.Any(g => g.Name == controlName); }
+
+    public static string SaveText() { return File.ReadAllText(Path.Combine(SaveFolder, "Save.xml")); }
+}
