@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The scrolling credits: read once from Resources/XML/Credits.xml. scrollSpeed is pixels per
-/// frame and lineSpacing the pixels between lines.
+/// frame; lineSpacing is the distance between lines in UI units (fractions of the screen height).
 /// </summary>
 [XmlRoot("credits")]
 public class CreditsManager
@@ -34,7 +34,7 @@ public class CreditsManager
 	[XmlAttribute("scrollSpeed")]
 	public float scrollSpeed = 1f;
 	[XmlAttribute("lineSpacing")]
-	public float lineSpacing = 40f;
+	public float lineSpacing = 0.06f;
 	[XmlElement("line")]
 	public List<CreditsLine> lines = new List<CreditsLine>();
 

@@ -24,7 +24,8 @@ public static class TestGame
         ResetStatics(typeof(EngineHost).Assembly);
         Console.SetError(new StreamWriter(Path.Combine(SaveFolder, "log.txt")) { AutoFlush = true });
         Host.Program.Boot();
-        if (toMap) RunUntil(() => Application.loadedLevelName == "unityMap" && GameObject.Find("Node-h0") != null, 600);
+        if (toMap) RunUntil(() => Application.loadedLevelName == "unityMap" && Shows("MapOptionsButton"), 600);
+        if (toMap) EngineHost.Frames(120); // the HUD slides in and the map settles
     }
 
     // Game singletons and static events start empty, as in a new process.
