@@ -21,8 +21,7 @@ public class BJFacebookManager
 		LoggedOut,
 		LoggedInWithReadPermissions,
 		LoggedInWithReadAndWritePermissions,
-		Unavailable,
-		Failed
+		Unavailable
 	}
 
 	/// <summary>

@@ -422,12 +422,12 @@ public class MapLoadManager : MonoBehaviour
             }
         }
         
-        // Map unlocks wait while a notification or achievement popup is showing.
-        // showingOverworldForUnlocks keeps the overview from reopening every frame until it is
-        // closed through CloseOverworldMap.
+        // Map unlocks wait until the realm's map has loaded and while a notification or achievement
+        // popup is showing. showingOverworldForUnlocks keeps the overview from reopening every frame
+        // until it is closed through CloseOverworldMap.
         bool popupNotifications = NotificationPopupManager.Instance.HasNotifications || AchievementPopupManager.Instance.IsActive();
 
-        if (SaveSystem.Instance.AreAnyOverworldsPendingUnlock() && !popupNotifications && !showingOverworldForUnlocks)
+        if (SaveSystem.Instance.AreAnyOverworldsPendingUnlock() && !popupNotifications && !showingOverworldForUnlocks && maps[curMapIndex].mapControls != null)
         {
             showingOverworldForUnlocks = true;
             ShowOverworldMap(true);

@@ -447,8 +447,10 @@ public class UIManagerComponent : MonoBehaviour
 
             case "SpellCastPopupClosePressed":
                 GameObject getFSM4 = GameObject.Find("BlackJackFSM");
-                // The popup closes outside the magic tutorial, or in it once the tutorial is hidden.
-                if(getFSM4 != null && (TutorialManager.Instance.IsMagicTutorial() && TutorialManager.Instance.IsHidden || !TutorialManager.Instance.IsMagicTutorial()))
+                // && binds tighter than ||, so this reads as (found and magic tutorial and hidden)
+                // or (not magic tutorial). In the second case getFSM4 is not checked for null
+                // before GetComponent is called on it.
+                if(getFSM4 != null && TutorialManager.Instance.IsMagicTutorial() && TutorialManager.Instance.IsHidden || !TutorialManager.Instance.IsMagicTutorial())
                 {
                     BlackJackFSM BJFSM = getFSM4.GetComponent<BlackJackFSM>();
                     if(BJFSM != null)

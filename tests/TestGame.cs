@@ -11,6 +11,7 @@ using Xunit;
 public static class TestGame
 {
     public static string SaveFolder;
+    static StreamWriter log; // the game's Debug.Log, in log.txt of the save folder
 
     // A fresh engine, fresh game singletons and an empty save folder, then the host's first scene,
     // run until the map is up.
@@ -18,11 +19,18 @@ public static class TestGame
     {
         SaveFolder = Path.Combine(Path.GetTempPath(), "bj-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(SaveFolder);
+        Restart(toMap);
+    }
+
+    // The game started again, as a new process, on the save folder of the last Start.
+    public static void Restart(bool toMap = true)
+    {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
         EngineHost.Reset();
         ResetStatics(typeof(SaveSystem).Assembly);
         ResetStatics(typeof(EngineHost).Assembly);
-        Console.SetError(new StreamWriter(Path.Combine(SaveFolder, "log.txt")) { AutoFlush = true });
+        log?.Dispose();
+        Console.SetError(log = new StreamWriter(Path.Combine(SaveFolder, "log.txt"), true) { AutoFlush = true });
         Host.Program.Boot();
         if (toMap) RunUntil(() => Application.loadedLevelName == "unityMap" && Shows("MapOptionsButton"), 600);
         if (toMap) EngineHost.Frames(120); // the HUD slides in and the map settles

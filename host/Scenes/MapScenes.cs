@@ -60,8 +60,8 @@ namespace Host
 				vine.AddComponent<MeshRenderer>();
 				vine.AddComponent<MapVine>().disappearFX = "Particles/UIFX/VineDisappear";
 				Obj("DoomCloud", root, 8f, 6f, -0.5f, 3f).AddComponent<MeshRenderer>().gameObject.AddComponent<DoomCloudMovement>();
-				// The hidden credits: a small object in the lower left corner, ten taps open the credits.
-				Tappable("CreditsNode", root, -8.5f, -6.5f, 0.8f).AddComponent<MapCreditsNode>();
+				// The hidden credits: a small object at the left edge, ten taps open the credits.
+				Tappable("CreditsNode", root, -9f, -1f, 0.8f).AddComponent<MapCreditsNode>();
 			};
 		}
 
