@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Core services: assets through AssetManager (Resources and local asset bundles), sound, settings, strings.
+public class CoreTests
+{
+    // "<name>:<identifier>:<text>" of each answer that reached the callback.
+    static AssetManager.AssetDownloadedCallback Into(List<string> got)
+    {
+        return (o, id) => got.Add((o == null ? "null" : o.name) + ":" + id + ":" + (o as TextAsset)?.text);
+    }
+
+    // A bundle folder where the game looks by default (<persistentDataPath>/asset-bundles-android/):
+    // the asset list names its entries; each "<bundle>.unity3d" lists name=file lines.
+    static void MakeBundles(string list, params string[] files)
+    {
+        string dir = Path.Combine(TestGame.SaveFolder, "asset-bundles-android");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "assetbundles.unity3d"), "main=list.xml");
+        File.WriteAllText(Path.Combine(dir, "list.xml"), "<assetBundles version=\"1.0.3\">" + list + "</assetBundles>");
+        for (int i = 0; i < files.Length; i += 2) File.WriteAllText(Path.Combine(dir, files[i]), files[i + 1]);
+    }
+
+    static AudioSource Music() { return GameObject.Find("SoundManager").GetComponents<AudioSource>()[0]; }
+
+    [Fact]
+    public void AnAssetAskedForReachesItsCallbackOnALaterFrameFromResourcesAndFromABundle()
+    {
+        TestGame.Start();
+        var got = new List<string>();
+        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "strings");
+        Assert.Empty(got);
+        EngineHost.Frame();
+        Assert.Single(got);
+        Assert.StartsWith("Strings:strings:", got[0]);
+        Assert.Contains("<string key=\"HeartRealm\">Heart Realm</string>", got[0]);
+
+        MakeBundles("<asset name=\"Greeting\" bundle=\"texts\" version=\"1\" async=\"false\" />",
+            "texts.unity3d", "Greeting=greeting.txt", "greeting.txt", "hello from the bundle");
+        TuneMenu.Instance.useAssetBundles = true;
+        AssetManager.Instance.LoadAsset("Text/Greeting", Into(got), "greet");
+        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "not listed");
+        Assert.Single(got);
+        TestGame.RunUntil(() => got.Count == 3, 10);
+        Assert.Contains("greeting:greet:hello from the bundle", got);
+        Assert.Contains(got, g => g.StartsWith("Strings:not listed:<?xml"));
+        Assert.Equal("1.0.3", AssetManager.Instance.version);
+        // The Options panel shows the asset list's version.
+        TestGame.Run("press MapOptionsButton", "frames 40");
+        Assert.Equal("v. 1.0.3", EngineHost.LastGui.Last(g => g.Name == "VersionLabel").Text);
+    }
+
+    // A data file named in the asset list replaces its manager's data; a bundle asked for again is
+    // served from the one already loaded.
+    [Fact]
+    public void ADataFileInTheAssetListReplacesTheManagersData()
+    {
+        TestGame.Start();
+        MakeBundles("<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" />",
+            "strings.unity3d", "Strings=strings.xml", "strings.xml", "<strings><string key=\"HeartRealm\">Realm of Hearts</string></strings>");
+        TuneMenu.Instance.useAssetBundles = true;
+        var got = new List<string>();
+        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "a");
+        TestGame.RunUntil(() => got.Count == 1, 10);
+        Assert.Equal("Realm of Hearts", StringLibrary.Instance.GetLocalizedString("HeartRealm"));
+        Assert.Equal("MAP_Joker", StringLibrary.Instance.GetLocalizedString("MAP_Joker"));
+        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "b");
+        TestGame.RunUntil(() => got.Count == 2, 5);
+        Assert.Contains("Realm of Hearts", got[1]);
+    }
+
+    // Without the asset list (no bundle folder) requests are still answered, from Resources.
+    [Fact]
+    public void WithBundlesOnButNoAssetListAssetsComeFromResources()
+    {
+        TestGame.Start();
+        TuneMenu.Instance.useAssetBundles = true;
+        var got = new List<string>();
+        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "s");
+        TestGame.RunUntil(() => got.Count == 1, 10);
+        Assert.StartsWith("Strings:s:", got[0]);
+        Assert.Null(AssetManager.Instance.version);
+        TestGame.Run("press MapOptionsButton", "frames 40");
+        Assert.Equal("v. enable asset bundles to see proper version", EngineHost.LastGui.Last(g => g.Name == "VersionLabel").Text);
+    }
+
+    // A scene change waits for the music fade; the fade ends, and says so, with or without music.
+    [Fact]
+    public void FadeOutMusicStopsTheMusicAndRaisesItsCallbackEvenWithoutMusic()
+    {
+        TestGame.Start();
+        Assert.True(Music().isPlaying);
+        Assert.Equal("BJ_OWTheme_lp", Music().clip.name);
+        int faded = 0;
+        SoundManager.musicFadeOutCompleteCb += () => faded++;
+        SoundManager.Instance.FadeOutMusic();
+        EngineHost.Frames(8);
+        Assert.Equal(0, faded);
+        Assert.True(Music().isPlaying && Music().volume < SoundManager.Instance.GetMusicVolume());
+        EngineHost.Frames(12);
+        Assert.Equal(1, faded);
+        Assert.False(Music().isPlaying);
+        Assert.Equal(SoundManager.Instance.GetMusicVolume(), Music().volume);
+
+        SoundManager.Instance.FadeOutMusic();
+        Assert.Equal(1, faded);
+        EngineHost.Frames(3);
+        Assert.Equal(2, faded);
+
+        SceneManager.Instance.LoadScene("unityMap");
+        TestGame.RunUntil(() => Application.loadedLevelName == "sceneLoaderScene", 5);
+    }
+
+    // The Options sliders set the volumes, kept in the save and used after a reload.
+    [Fact]
+    public void TheOptionsVolumeSlidersAreSavedAndUsedAfterAReload()
+    {
+        TestGame.Start();
+        TestGame.Run("press MapOptionsButton", "frames 40", "slider SoundVolumeSlider 0.25", "slider MusicVolumeSlider 0.5", "frames 2");
+        Assert.Equal(0.5f, Music().volume);
+        TestGame.Run("press OptionsExitButton", "frames 40");
+        TestGame.Restart();
+        Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume());
+        Assert.Equal(0.5f, Music().volume);
+    }
+
+    [Fact]
+    public void TuneMenuAndStringLibraryReadTheirDataFiles()
+    {
+        TestGame.Start(false);
+        TuneMenu t = TuneMenu.Instance;
+        Assert.False(t.useAssetBundles);
+        Assert.Equal(new[] { 0, 100, 250, 500 }, t.spellSlotCost);
+        Assert.Equal(new Vector3(-3.5f, -1.5f, 0), t.characterOnScreenPos);
+        Assert.Equal(5, t.headBustPos.Length);
+        Assert.Equal("CutScenes/CS_Spyglass1", t.SpyglassCutscene1);
+        t.RestoreData("<tuneMenu><store>Amazon</store><noSuchSetting>1</noSuchSetting><CostOfBottledFairy>75</CostOfBottledFairy></tuneMenu>");
+        Assert.Equal(InAppPurchaseManager.AndroidStore.Amazon, t.store);
+        Assert.Equal(75, t.CostOfBottledFairy);
+
+        Assert.Equal("Heart Realm", StringLibrary.Instance.GetLocalizedString("HeartRealm"));
+        Assert.Equal("NO_SUCH_KEY", StringLibrary.Instance.GetLocalizedString("NO_SUCH_KEY"));
+    }
+}

@@ -1,0 +1,200 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// The popups over the map: they slide in and out, close from their buttons and the back key,
+// and lead on to one another.
+public class PopupTests
+{
+    static void Press(string name, int frames)
+    {
+        Assert.True(TestGame.Shows(name), name + " is not on screen\n" + TestGame.Screen());
+        TestGame.Run("press " + name, "frames " + frames);
+    }
+
+    static string Text(string name) { return EngineHost.LastGui.Last(g => g.Name == name).Text; }
+
+    [Fact]
+    public void APopupClosesFromItsButtonAndAHideCallbackRunsOnlyOnceThePanelIsGone()
+    {
+        TestGame.Start();
+        Press("MapOptionsButton", 40);
+        Press("OptionsExitButton", 5);
+        Assert.True(TestGame.Shows("OptionsTitle")); // still sliding out
+        TestGame.Run("frames 50");
+        Assert.False(TestGame.Shows("OptionsTitle"));
+        Assert.True(TestGame.Shows("MapOptionsButton")); // the close button's callback brings the map back
+
+        Press("MapOptionsButton", 40);
+        int first = 0, second = 0;
+        bool goneWhenRun = false;
+        OptionsPopupManager.Instance.Hide(() => { first++; goneWhenRun = UIManager.Instance.GetUIScene("Options").hidden; });
+        TestGame.Run("frames 10");
+        Assert.Equal(0, first);
+        Assert.True(TestGame.Shows("OptionsTitle"));
+        OptionsPopupManager.Instance.Hide(() => second++); // a second hide joins the slide under way
+        TestGame.Run("frames 7");
+        Assert.Equal(1, first);
+        Assert.Equal(1, second);
+        Assert.True(goneWhenRun);
+        Assert.False(TestGame.Shows("OptionsTitle"));
+        TestGame.Run("frames 30");
+        Assert.Equal(1, first);
+
+        OptionsPopupManager.Instance.Hide(() => second++); // nothing shown: at once
+        Assert.Equal(2, second);
+    }
+
+    [Fact]
+    public void EscapeClosesThePopupThatIsOpenAndOnTheBareMapOpensTheQuitPopup()
+    {
+        TestGame.Start();
+        Press("MapOptionsButton", 40);
+        TestGame.Run("key Escape", "frames 50");
+        Assert.False(TestGame.Shows("OptionsTitle"));
+        Assert.True(TestGame.Shows("MapOptionsButton"));
+
+        AchievementManager.Instance.IncrementAchievement("ACH_WNOD", 1);
+        TestGame.Run("frames 40");
+        Assert.Equal("Untouchable", Text("AchievementPopupText"));
+        TestGame.Run("key Escape", "frames 40");
+        Assert.False(TestGame.Shows("AchievementPopupText"));
+        Assert.False(TestGame.Shows("QuitText")); // one action a press
+
+        TestGame.Run("key Escape", "frames 40");
+        Assert.True(TestGame.Shows("QuitText"));
+        TestGame.Run("key Escape", "frames 40");
+        Assert.False(TestGame.Shows("QuitText"));
+        Assert.False(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void TheOptionsSlidersSetTheVolumesThatAReloadKeeps()
+    {
+        TestGame.Start();
+        Press("MapOptionsButton", 40);
+        TestGame.Run("slider SoundVolumeSlider 0.25", "slider MusicVolumeSlider 0.75", "frames 2");
+        Press("OptionsExitButton", 40);
+
+        TestGame.Restart();
+        Assert.Contains("soundVolume=\"0.25\" musicVolume=\"0.75\"", TestGame.SaveText());
+        Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume());
+        Press("MapOptionsButton", 40);
+        Assert.Equal(0.25f, EngineHost.LastGui.Last(g => g.Name == "SoundVolumeSlider").Value);
+        Assert.Equal(0.75f, EngineHost.LastGui.Last(g => g.Name == "MusicVolumeSlider").Value);
+    }
+
+    [Fact]
+    public void WhileAnAchievementPopupShowsTheMapRefusesOptionsAchievementsAndQuit()
+    {
+        TestGame.Start();
+        AchievementManager.Instance.IncrementAchievement("ACH_WDDN", 3);
+        AchievementManager.Instance.IncrementAchievement("ACH_WNOD", 1);
+        TestGame.Run("frames 40");
+        Press("MapOptionsButton", 40);
+        Press("MapAchievementsButton", 40);
+        Press("MapExitButton", 5);
+        Assert.False(TestGame.Shows("OptionsTitle"));
+        Assert.False(TestGame.Shows("AchievementListTitle"));
+        Assert.False(EngineHost.QuitRequested);
+
+        Press("AchievementPopupCloseButton", 40);
+        Assert.False(TestGame.Shows("AchievementPopupText"));
+        Press("MapAchievementsButton", 40);
+        Assert.Equal("Untouchable   1 / 1", Text("AchievementLine0"));
+        Assert.Equal("Double Trouble   3 / 10", Text("AchievementLine2"));
+    }
+
+    [Fact]
+    public void TheAchievementsScreenClosesFromItsButtonOrTheBackKeyAndOpensAgain()
+    {
+        TestGame.Start();
+        Press("MapAchievementsButton", 40);
+        Press("AchievementListExitButton", 40);
+        Assert.False(TestGame.Shows("AchievementListTitle"));
+        TestGame.Run("frames 30");
+        Press("MapAchievementsButton", 40);
+        Assert.True(TestGame.Shows("AchievementLine4"));
+
+        TestGame.Run("key Escape"); // the back key leaves the screen for a fresh map
+        TestGame.RunUntil(() => TestGame.Shows("MapOptionsButton") && !TestGame.Shows("AchievementListTitle"), 300);
+        TestGame.Run("frames 120");
+        Assert.False(TestGame.Shows("QuitText"));
+        Press("MapAchievementsButton", 40);
+        Assert.True(TestGame.Shows("AchievementLine4"));
+    }
+
+    [Fact]
+    public void TheCloudConfirmShowsOnlyTheChosenActionAndEveryAnswerLeadsBackToOptions()
+    {
+        TestGame.Start();
+        Press("MapOptionsButton", 40);
+        Assert.False(TestGame.Shows("MainMenuAzureBackup"));
+        Press("MainMenuAzureButton", 10);
+        Press("MainMenuAzureBackup", 60);
+        Assert.False(TestGame.Shows("OptionsTitle"));
+        Assert.True(TestGame.Shows("AzureConfirmBackupText") && TestGame.Shows("AzureConfirmBackupOKButton"));
+        Assert.False(TestGame.Shows("AzureConfirmRestoreText") || TestGame.Shows("AzureConfirmRestoreOKButton"));
+        Press("AzureConfirmCancelButton", 60);
+        Assert.False(TestGame.Shows("AzureConfirmBackupText"));
+        Assert.Equal("Cloud save ready.", Text("SaveBackupDescriptionLabel")); // nothing sent
+
+        Press("MainMenuAzureRestore", 60);
+        Assert.True(TestGame.Shows("AzureConfirmRestoreText") && TestGame.Shows("AzureConfirmRestoreOKButton"));
+        Assert.False(TestGame.Shows("AzureConfirmBackupText") || TestGame.Shows("AzureConfirmBackupOKButton"));
+        TestGame.Run("key Escape", "frames 60");
+        Assert.False(TestGame.Shows("AzureConfirmRestoreText"));
+        Assert.Equal("Cloud save ready.", Text("SaveBackupDescriptionLabel"));
+        Assert.Equal("unityMap", Application.loadedLevelName);
+
+        Press("MainMenuAzureBackup", 60);
+        Press("AzureConfirmBackupOKButton", 60);
+        Assert.Equal("Game backed up.", Text("SaveBackupDescriptionLabel"));
+    }
+
+    [Fact]
+    public void TheQuitPopupCancelsOrBlanksTheScreenAndThenQuits()
+    {
+        TestGame.Start();
+        TestGame.Run("key Escape", "frames 40");
+        Press("QuitCancelButton", 40);
+        Assert.False(TestGame.Shows("QuitText"));
+        Assert.True(TestGame.Shows("MapOptionsButton"));
+
+        TestGame.Run("key Escape", "frames 40");
+        try
+        {
+            Press("QuitOKButton", 5);
+            Assert.False(EngineHost.QuitRequested);
+            Assert.All(Object.FindObjectsOfType(typeof(Camera)), c => Assert.False(((Camera)c).enabled));
+            TestGame.Run("frames 40");
+            Assert.True(EngineHost.QuitRequested);
+            Assert.False(TestGame.Shows("MapOptionsButton") || TestGame.Shows("QuitText"));
+        }
+        finally { QuitPopupManager.quitting = false; } // a static the next test's fresh game would not reset
+    }
+
+    [Fact]
+    public void OptionsOffersOnlyTheUnlockedReplaysAndItsCreditsLeadBackToIt()
+    {
+        TestGame.Start();
+        string path = Path.Combine(TestGame.SaveFolder, "Save.xml");
+        File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "(<map id=\"Heart\"[^>]*completion=\")\\d+", "${1}2048"));
+        TestGame.Restart();
+
+        Press("MapOptionsButton", 40);
+        Assert.True(TestGame.Shows("RewatchHeartsTaleButton"));
+        Assert.False(TestGame.Shows("RewatchDiamondTaleButton") || TestGame.Shows("RewatchOutroButton"));
+        Press("CreditsButton", 60);
+        Assert.False(TestGame.Shows("OptionsTitle"));
+        Press("OptionCreditsExitButton", 60);
+        Assert.True(TestGame.Shows("OptionsTitle"));
+        Assert.True(TestGame.Shows("RewatchHeartsTaleButton"));
+        Assert.False(TestGame.Shows("RewatchDiamondTaleButton") || TestGame.Shows("RewatchOutroButton"));
+
+        Press("RewatchHeartsTaleButton", 5);
+        TestGame.RunUntil(() => Application.loadedLevelName == "cutScene", 120);
+    }
+}
