@@ -20,6 +20,9 @@ public class UIManagerComponent : MonoBehaviour
 
         // The back key (Android) closes the open popup from here on.
         BackButtonManager.Instance.Init();
+
+        // The ad plugin's receiver of native callbacks, once for the whole game.
+        BJAdManager.Init();
     }
 	
 	// Update is called once per frame

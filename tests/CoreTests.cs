@@ -38,13 +38,19 @@ public class CoreTests
         Assert.StartsWith("Strings:strings:", got[0]);
         Assert.Contains("<string key=\"HeartRealm\">Heart Realm</string>", got[0]);
 
-        MakeBundles("<asset name=\"Greeting\" bundle=\"texts\" version=\"1\" async=\"false\" />",
-            "texts.unity3d", "Greeting=greeting.txt", "greeting.txt", "hello from the bundle");
+        MakeBundles("<asset name=\"Greeting\" bundle=\"texts\" version=\"1\" async=\"false\" /><asset name=\"MapNodeOffset\" bundle=\"fx\" version=\"1\" async=\"true\" />",
+            "texts.unity3d", "Greeting=greeting.txt", "greeting.txt", "hello from the bundle", "fx.unity3d", "MapNodeOffset=Particles/UIFX/MapNodeOffset");
         TuneMenu.Instance.useAssetBundles = true;
         AssetManager.Instance.LoadAsset("Text/Greeting", Into(got), "greet");
         AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "not listed");
+        GameObject fx = null;
+        AssetManager.Instance.LoadAsset("Particles/UIFX/MapNodeOffset", (o, id) => got.Add((fx = o as GameObject).name), "fx");
         Assert.Single(got);
-        TestGame.RunUntil(() => got.Count == 3, 10);
+        TestGame.RunUntil(() => got.Count == 4, 10);
+        // An async asset comes as the caller's own live copy.
+        Assert.Contains("MapNodeOffset(Clone)", got);
+        Assert.True(fx.activeInHierarchy);
+        Assert.Equal(50f, fx.transform.position.y);
         Assert.Contains("greeting:greet:hello from the bundle", got);
         Assert.Contains(got, g => g.StartsWith("Strings:not listed:<?xml"));
         Assert.Equal("1.0.3", AssetManager.Instance.version);
@@ -64,12 +70,11 @@ public class CoreTests
         TuneMenu.Instance.useAssetBundles = true;
         var got = new List<string>();
         AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "a");
-        TestGame.RunUntil(() => got.Count == 1, 10);
-        Assert.Equal("Realm of Hearts", StringLibrary.Instance.GetLocalizedString("HeartRealm"));
-        Assert.Equal("MAP_Joker", StringLibrary.Instance.GetLocalizedString("MAP_Joker"));
+        TestGame.RunUntil(() => StringLibrary.Instance.GetLocalizedString("HeartRealm") == "Realm of Hearts", 10);
+        Assert.Equal("UNLOCK_HEART", StringLibrary.Instance.GetLocalizedString("UNLOCK_HEART"));
         AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "b");
         TestGame.RunUntil(() => got.Count == 2, 5);
-        Assert.Contains("Realm of Hearts", got[1]);
+        Assert.All(got, g => Assert.Contains("Realm of Hearts", g));
     }
 
     // Without the asset list (no bundle folder) requests are still answered, from Resources.

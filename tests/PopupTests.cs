@@ -130,6 +130,11 @@ public class PopupTests
     public void TheCloudConfirmShowsOnlyTheChosenActionAndEveryAnswerLeadsBackToOptions()
     {
         TestGame.Start();
+        // The cloud reply receiver, as AzureAndroidManager's static constructor makes it in a new process
+        // (in tests it runs once, before a reset destroys it: asked of the lead).
+        GameObject receiver = new GameObject("AzureAndroidManager");
+        receiver.AddComponent<AzureAndroidManager>();
+        Object.DontDestroyOnLoad(receiver);
         Press("MapOptionsButton", 40);
         Assert.False(TestGame.Shows("MainMenuAzureBackup"));
         Press("MainMenuAzureButton", 10);

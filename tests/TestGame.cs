@@ -32,17 +32,27 @@ public static class TestGame
         log?.Dispose();
         Console.SetError(log = new StreamWriter(Path.Combine(SaveFolder, "log.txt"), true) { AutoFlush = true });
         Host.Program.Boot();
+        typeof(AzureAndroidManager).TypeInitializer.Invoke(null, null); // its static constructor makes the receiver of the native replies
         if (toMap) RunUntil(() => Application.loadedLevelName == "unityMap" && Shows("MapOptionsButton"), 600);
         if (toMap) EngineHost.Frames(120); // the HUD slides in and the map settles
     }
 
-    // Game singletons and static events start empty, as in a new process.
+    // Game singletons and static events start empty, and static values as they were first, as in
+    // a new process.
+    static readonly System.Collections.Generic.Dictionary<FieldInfo, object> firstValues = new System.Collections.Generic.Dictionary<FieldInfo, object>();
     static void ResetStatics(Assembly a)
     {
         foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters && t.Namespace != "UnityEngine"))
             foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType == t || typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                    f.SetValue(null, null);
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (f.FieldType == t || typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+                else if (f.FieldType.IsValueType || f.FieldType == typeof(string))
+                {
+                    if (!firstValues.ContainsKey(f)) firstValues[f] = f.GetValue(null);
+                    f.SetValue(null, firstValues[f]);
+                }
+            }
     }
 
     public static void Run(params string[] commands)

@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// The blackjack battle, entered from the map's nodes and played through its buttons.
+public class BattleTests
+{
+    static BlackJackFSM Fsm { get { return GameObject.Find("BlackJackFSM").GetComponent<BlackJackFSM>(); } }
+    static BlackJackPlayer Team(string name)
+    {
+        FieldInfo f = typeof(BlackJackFSM).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        return ((List<BlackJackPlayer>)f.GetValue(Fsm))[0];
+    }
+    static BlackJackPlayer Jack { get { return Team("myTeam"); } }
+    static BlackJackPlayer Foe { get { return Team("oppoTeam"); } }
+
+    static void Until(BlackJackFSM.BJState s, int frames = 900)
+    {
+        TestGame.RunUntil(() => GameObject.Find("BlackJackFSM") != null && Fsm.CurrentState == s, frames);
+    }
+
+    static bool HeartLevelComplete(int level)
+    {
+        return SaveSystem.Instance.mapProgress.First(m => m.id == MapManager.MAPS.Heart).IsLevelComplete(level);
+    }
+
+    // A player past the tutorial who has won h0 and h1 (save edited with the given extra
+    // changes), in node h2's battle (Heart soldiers of 60 hearts and 15 damage, a shuffled deck;
+    // Jack's sword does 25). The deal starts with the given values: Jack, foe, Jack, foe, then the
+    // next draws in order.
+    static void StartH2Battle(int[] top, params string[] replacements)
+    {
+        TestGame.Start();
+        string path = Path.Combine(TestGame.SaveFolder, "Save.xml");
+        string save = File.ReadAllText(path);
+        save = Regex.Replace(save, "mapTutorialStatus=\"\\w+\"", "mapTutorialStatus=\"Complete\"");
+        save = Regex.Replace(save, "(<map id=\"Heart\"[^>]*)progress=\"\\d+\" completion=\"\\d+\"", "${1}progress=\"7\" completion=\"3\"");
+        for (int i = 0; i < replacements.Length; i += 2) save = Regex.Replace(save, replacements[i], replacements[i + 1]);
+        File.WriteAllText(path, save);
+        TestGame.Restart();
+        TestGame.Run("touch Node-h2");
+        Until(BlackJackFSM.BJState.BJS_InitialDeal);
+        DeckManager deck = GameObject.FindGameObjectWithTag("DeckManager").GetComponent<DeckManager>();
+        for (int i = top.Length - 1; i >= 0; --i)
+            deck.ReplaceCardAtTop(new Card { suit = "S", val = top[i], split = top[i], tex = "Cards/S_" + top[i] });
+        YourTurn();
+    }
+
+    // Back to the player's turn, once the button bar is up.
+    static void YourTurn(int frames = 900)
+    {
+        Until(BlackJackFSM.BJState.BJS_YourTurn, frames);
+        TestGame.Run("frames 10");
+    }
+
+    static void Tap(params string[] commands)
+    {
+        foreach (string c in commands) TestGame.Run(c.StartsWith("drag") ? c : "touch " + c, "frames 10");
+    }
+
+    [Fact]
+    public void TheH0TutorialBattlePlayedThroughTapsShowsVictoryAndSavesTheNodeComplete()
+    {
+        TestGame.Start();
+        TestGame.Run("touch Node-h0");
+        TestGame.RunUntil(() => TestGame.Shows("SkipButton"), 300);
+        TestGame.Run("press SkipButton");
+        TestGame.RunUntil(() => TestGame.Shows("AdvanceDialogButton"), 300);
+        TestGame.Run("press AdvanceDialogButton", "frames 10", "press AdvanceDialogButton", "frames 60",
+                     "press TutorialButtonYes", "frames 30", "press AdvanceDialogButton", "frames 30",
+                     "touch Button_Hit", "frames 60", "touch Button_Stay", "frames 400",
+                     "touch Button_Split", "frames 200", "touch Button_Stay", "frames 60",
+                     "touch Button_Hit", "frames 60", "touch Button_Stay", "frames 500",
+                     "touch Button_Double", "frames 60", "touch Button_Stay");
+        TestGame.RunUntil(() => TestGame.Shows("ResultsContinue"), 900);
+        Assert.True(TestGame.Shows("ResultsHeaderWin"), TestGame.Screen());
+        Assert.False(TestGame.Shows("ResultsHeaderLose"));
+        TestGame.Run("press ResultsContinue");
+        TestGame.RunUntil(() => Application.loadedLevelName == "unityMap", 600);
+
+        TestGame.Restart();
+        Assert.True(HeartLevelComplete(0));
+        Assert.False(HeartLevelComplete(1));
+        Assert.Equal(70, SaveSystem.Instance.Money);
+        Assert.Equal(SaveSystem.MapTutorialStatus.GoToNode1, SaveSystem.Instance.mapTutorialStatus);
+    }
+
+    // An ace counts 11 unless that busts the hand, each ace on its own; a spell's card adds its
+    // value but is no dealt card.
+    [Fact]
+    public void HandTotalsCountAcesAsOneOnlyWhileElevenWouldBust()
+    {
+        TestGame.Start(false);
+        int[][] hands = { new[] { 11, 6 }, new[] { 11, 6, 9 }, new[] { 11, 11 }, new[] { 11, 11, 9 }, new[] { 11, 11, 10, 10 }, new[] { 10, 5, 6 } };
+        int[] totals = { 17, 16, 12, 21, 22, 21 };
+        for (int i = 0; i < hands.Length; ++i)
+        {
+            Hand h = new Hand(Vector3.zero, false);
+            foreach (int v in hands[i]) h.AddCard(new Card { suit = "H", val = v, split = v });
+            Assert.Equal(totals[i], h.GetTotal(false));
+            Assert.False(h.IsBlackJack());
+        }
+        Hand bj = new Hand(Vector3.zero, false);
+        bj.AddCard(new Card { suit = "H", val = 11, split = 1 });
+        bj.AddCard(new Card { suit = "H", val = 10, split = 13 });
+        Assert.True(bj.IsBlackJack());
+        bj.AddCard(new Card { suit = "M", val = -3, addable = false });
+        Assert.Equal(18, bj.GetTotal(false));
+        Assert.Equal(21, bj.GetTotal(true));
+        Assert.Equal(2, bj.GetNumAddableCards());
+    }
+
+    // A natural 21 beats a 21 of three cards: the foe hits to a tie and still takes Jack's blow.
+    [Fact]
+    public void ABlackjackBeatsAThreeCardTwentyOneAndDealsTheWeaponDamage()
+    {
+        StartH2Battle(new[] { 11, 10, 10, 5, 6 });
+        Assert.True(Jack.IsBlackJack(BlackJackPlayer.PlayerHand.MainHand));
+        Tap("Button_Stay");
+        TestGame.RunUntil(() => Foe.Health < 60 || Jack.Health < 100, 900);
+        Assert.Equal(21, Foe.GetActiveHandTotal());
+        Assert.Equal(3, Foe.GetActiveHandCards().Count);
+        Assert.Equal(35, Foe.Health);
+        Assert.Equal(100, Jack.Health);
+    }
+
+    // Split 8s: each hand gets a second card and there is no second split; the main hand doubles
+    // down on 11 (one card, then play moves to the split hand); won, the doubled hand hits twice
+    // as hard.
+    [Fact]
+    public void SplitThenDoubleDownDealsOneCardPerHandAndTheDoubledWinDoesTwiceTheDamage()
+    {
+        StartH2Battle(new[] { 8, 10, 8, 7, 3, 10, 10, 10, 10 });
+        Tap("Button_Split");
+        YourTurn();
+        Assert.Equal(11, Jack.GetHandTotal(BlackJackPlayer.PlayerHand.MainHand));
+        Assert.Equal(18, Jack.GetHandTotal(BlackJackPlayer.PlayerHand.SplitHand));
+        Assert.False(Jack.CanSplit());
+        Tap("Button_Double");
+        YourTurn();
+        Assert.Equal(21, Jack.GetHandTotal(BlackJackPlayer.PlayerHand.MainHand));
+        Assert.True(Jack.IsDoubledDown(BlackJackPlayer.PlayerHand.MainHand));
+        Assert.Equal(2, Jack.GetActiveHandCards().Count);
+        Assert.Equal(18, Jack.GetActiveHandTotal());
+        Tap("Button_Stay");
+        TestGame.RunUntil(() => Foe.Health < 60 || Jack.Health < 100, 900);
+        Assert.Equal(10, Foe.Health);
+        Assert.Equal(100, Jack.Health);
+    }
+
+    // The Undo spell, cast through the magic menu, takes the last hit back onto the deck, so the
+    // next hit draws it again; the cast uses one spell of the inventory.
+    [Fact]
+    public void UndoingAHitPutsTheCardBackOnTopOfTheDeck()
+    {
+        StartH2Battle(new[] { 11, 10, 6, 10, 9, 2 },
+                      "<spellInventory />", "<spellInventory><item name=\"UndoHit\" amount=\"2\" /></spellInventory>",
+                      "<equippedSpells />", "<equippedSpells><spell ID=\"UndoHit\" /></equippedSpells>");
+        Assert.Equal(17, Jack.GetActiveHandTotal());
+        Assert.False(Jack.CanUndoLastHit());
+        Tap("Button_Hit");
+        YourTurn();
+        Assert.Equal(16, Jack.GetActiveHandTotal());
+        Tap("Button_Magic", "Button_UndoHit", "drag 512 500 512 200");
+        YourTurn();
+        Assert.Equal(17, Jack.GetActiveHandTotal());
+        Assert.Equal(1, SaveSystem.Instance.GetSpellAmount("UndoHit"));
+        Tap("Button_Hit");
+        YourTurn();
+        Assert.Equal(new[] { 11, 6, 9 }, Jack.GetActiveHandCards().Select(c => c.val));
+    }
+
+    // The deck file's standard deck deals 52 different cards; a peek leaves the card on top; the
+    // dealt cards go to the discard pile, which is shuffled back in when the deck runs out (a
+    // spell's card is not kept).
+    [Fact]
+    public void TheDeckDealsEveryCardOnceAndReshufflesTheReturnedCardsWhenEmpty()
+    {
+        StartH2Battle(new int[0]);
+        DeckManager dm = new GameObject("TestDeckManager").AddComponent<DeckManager>();
+        TestGame.RunUntil(() => dm.Loaded(), 10);
+        dm.SetActiveDeck(DeckManager.DeckType.DT_Standard52);
+        Card peeked = dm.GetCardFromDeck(false);
+        Assert.Same(peeked, dm.GetCardFromDeck(true));
+        List<Card> dealt = new List<Card> { peeked };
+        for (Card c; (c = dm.GetCardFromDeck(true)) != null; ) dealt.Add(c);
+        Assert.Equal(52, dealt.Select(c => c.tex).Distinct().Count());
+        Assert.Equal(52, dealt.Count);
+
+        dm.ReturnCardsToDeck(dealt.Concat(new[] { new Card { val = 1, addable = false } }).ToList());
+        peeked = dm.GetCardFromDeck(false);
+        Assert.Same(peeked, dm.GetCardFromDeck(true));
+        List<Card> again = new List<Card> { peeked };
+        for (Card c; (c = dm.GetCardFromDeck(true)) != null; ) again.Add(c);
+        Assert.Equal(dealt.OrderBy(c => c.tex), again.OrderBy(c => c.tex));
+        Assert.NotEqual(dealt, again);
+    }
+
+    // Jack on his last hearts loses a hand: the bottled fairy is offered; bought, it costs 50
+    // coins (saved), revives Jack and the battle goes on.
+    [Fact]
+    public void LosingTheBattleOffersTheBottledFairyWhichRevivesJackForItsPrice()
+    {
+        StartH2Battle(new[] { 10, 10, 7, 10 }, "money=\"\\d+\"", "money=\"120\"", "<Money>\\d+</Money>", "<Money>120</Money>");
+        Jack.Health = 10;
+        Tap("Button_Stay");
+        TestGame.RunUntil(() => TestGame.Shows("BottledFairyPurchaseButton"), 900);
+        Assert.Equal(0, Jack.Health);
+        TestGame.Run("press BottledFairyPurchaseButton");
+        YourTurn(1500);
+        Assert.True(Jack.Health > 0);
+        Assert.Equal(70, SaveSystem.Instance.Money);
+        Assert.Contains("<Money>70</Money>", TestGame.SaveText());
+        Assert.False(TestGame.Shows("ResultsHeaderLose"));
+    }
+
+    // The exit popup blocks the battle's buttons; leaving goes back to the map with the node not
+    // won and no coins given.
+    [Fact]
+    public void LeavingThroughTheExitPopupReturnsToTheMapWithoutWinningTheNode()
+    {
+        StartH2Battle(new[] { 10, 10, 2, 10 });
+        Tap("Button_Exit");
+        Assert.True(TestGame.Shows("ExitCombatOKButton"), TestGame.Screen());
+        Tap("Button_Hit");
+        Assert.Equal(2, Jack.GetActiveHandCards().Count);
+        int money = SaveSystem.Instance.Money;
+        TestGame.Run("press ExitCombatOKButton");
+        TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
+        Assert.False(HeartLevelComplete(2));
+        Assert.Equal(money, SaveSystem.Instance.Money);
+    }
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The map: its nodes, the realm picker, the camera and the hidden credits, as a player uses them.
+public class MapTests
+{
+    // A new save changed through the game's own SaveSystem, saved, and the game started again on it.
+    static void StartWith(Action<SaveSystem> change)
+    {
+        TestGame.Start();
+        change(SaveSystem.Instance);
+        SaveSystem.Instance.Save();
+        TestGame.Restart();
+    }
+
+    static void Unlock(SaveSystem s, MapManager.MAPS realm, int level)
+    {
+        SaveSystem.OverworldLockStatus shown = SaveSystem.OverworldLockStatus.Standard;
+        s.mapProgress.First(m => m.id == realm).UpdateProgress(level, ref shown);
+    }
+
+    static GameObject Find(string name) { return GameObject.Find(name); }
+
+    static string Texture(string node)
+    {
+        Texture t = Find(node).renderer.material.mainTexture;
+        return t == null ? null : t.name;
+    }
+
+    [Fact]
+    public void ANewSaveShowsNodeH0AndTappingItPlaysTheIntroThenStartsTheBattle()
+    {
+        TestGame.Start();
+        Assert.Equal("HeartMap", GameObject.FindGameObjectWithTag("Map").name);
+        Assert.True(Find("Node-h0").renderer.enabled);
+        Assert.Equal("pathNode", Texture("Node-h0"));
+        Assert.Equal("pathNode_Locked", Texture("Node-h1"));
+
+        TestGame.Run("touch Node-h0");
+        TestGame.RunUntil(() => TestGame.Shows("AdvanceCutSceneDialogButton"), 300);
+        Assert.Equal("cutScene", Application.loadedLevelName);
+        Assert.Equal("h0", SaveSystem.Instance.curMapNode);
+        TestGame.Run("press SkipButton");
+        TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
+    }
+
+    // A locked node neither saves a level choice nor leaves the map; during the first tutorial step
+    // h0 is closed and h1 starts its level and moves the tutorial on.
+    [Fact]
+    public void ALockedNodeStartsNoLevelAndTheTutorialStepDecidesWhichNodeIsOpen()
+    {
+        TestGame.Start();
+        TestGame.Run("touch Node-h1", "frames 60");
+        Assert.Equal("unityMap", Application.loadedLevelName);
+        Assert.Null(SaveSystem.Instance.curMapNode);
+
+        StartWith(s => { Unlock(s, MapManager.MAPS.Heart, 1); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.GoToNode1; });
+        TestGame.Run("touch Node-h0", "frames 60");
+        Assert.Equal("unityMap", Application.loadedLevelName);
+        TestGame.Run("touch Node-h1");
+        TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
+        Assert.Equal("h1", SaveSystem.Instance.curMapNode);
+        Assert.Equal(SaveSystem.MapTutorialStatus.Magic, SaveSystem.Instance.mapTutorialStatus);
+    }
+
+    // A node won since the last visit plays its unlock and Jack walks to it; both are saved.
+    [Fact]
+    public void ANewlyUnlockedNodeIsShownUnlockedAndJackWalksToIt()
+    {
+        StartWith(s => { s.mapProgress.First(m => m.id == MapManager.MAPS.Heart).UpdateCompletion(0); Unlock(s, MapManager.MAPS.Heart, 1); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
+        Vector3 h1 = Find("Node-h1").transform.position;
+        TestGame.RunUntil(() => Vector3.Distance(Find("JackIcon").transform.position, h1) < 0.5f, 200);
+        Assert.True(Vector3.Distance(Find("JackIcon").transform.position, h1) < 0.5f, "Jack at " + Find("JackIcon").transform.position);
+        Assert.Equal("pathNode", Texture("Node-h1"));
+        Assert.Equal("pathNode_Completed", Texture("Node-h0"));
+        Assert.Equal("h1", SaveSystem.Instance.GetAvatarNode(MapManager.MAPS.Heart));
+        Assert.False(SaveSystem.Instance.IsNodeVisuallyLocked(MapManager.MAPS.Heart, 1));
+    }
+
+    // The realm picker changes to an unlocked realm behind the curtain and puts Jack on its first
+    // node; a locked realm can't be picked.
+    [Fact]
+    public void TheOverworldChangesToAnUnlockedRealmAndRefusesALockedOne()
+    {
+        StartWith(s => { Unlock(s, MapManager.MAPS.Club, 0); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
+        TestGame.Run("press MapButton", "frames 30");
+        TestGame.Run("touch Overworld-Diamond", "frames 90");
+        Assert.NotNull(Find("HeartMap"));
+        Assert.Null(Find("DiamondMap"));
+        Assert.Equal(MapManager.MAPS.Heart, SaveSystem.Instance.curMap);
+
+        TestGame.Run("touch Overworld-Club", "frames 150");
+        Assert.Null(Find("HeartMap"));
+        Assert.Equal("ClubMap", GameObject.FindGameObjectWithTag("Map").name);
+        Assert.Equal(MapManager.MAPS.Club, SaveSystem.Instance.curMap);
+        Assert.True(Vector3.Distance(Find("JackIcon").transform.position, Find("Node-c0").transform.position) < 0.5f, "Jack at " + Find("JackIcon").transform.position + " c0 " + Find("Node-c0").transform.position + SaveSystem.Instance.GetAvatarNode(MapManager.MAPS.Club));
+        Assert.True(TestGame.Shows("MapShopButton"), TestGame.Screen());
+        Assert.Equal("Club Realm", EngineHost.LastGui.Last(g => g.Name == "RealmBox").Text);
+
+        TestGame.Restart();
+        Assert.Equal("ClubMap", GameObject.FindGameObjectWithTag("Map").name);
+    }
+
+    // Dragging and pinching move the main camera only once the map tutorial is complete, and never
+    // past the map's edges (x +-10, y +-8) nor beyond the zoom limits.
+    [Fact]
+    public void DraggingAndPinchingKeepTheCameraInsideTheMapEdges()
+    {
+        TestGame.Start();
+        Vector3 before = Camera.main.transform.position;
+        TestGame.Run("drag 800 400 100 300", "frames 5");
+        Assert.Equal(before, Camera.main.transform.position);
+
+        StartWith(s => s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete);
+        Camera cam = Camera.main;
+        Func<bool> inside = () =>
+        {
+            float h = cam.orthographicSize, w = h * Screen.width / Screen.height;
+            Vector3 p = cam.transform.position;
+            return p.x - w >= -10.001f && p.x + w <= 10.001f && p.y - h >= -8.001f && p.y + h <= 8.001f;
+        };
+        before = cam.transform.position;
+        TestGame.Run("drag 900 100 100 700", "frames 5");
+        Assert.NotEqual(before, cam.transform.position);
+        Assert.True(inside(), "camera at " + cam.transform.position);
+        Assert.Equal(10f, cam.transform.position.x + cam.orthographicSize * Screen.width / Screen.height, 2);
+        TestGame.Run("drag 100 700 1000 50", "frames 5");
+        Assert.True(inside(), "camera at " + cam.transform.position);
+        Assert.Equal(-10f, cam.transform.position.x - cam.orthographicSize * Screen.width / Screen.height, 2);
+
+        TestGame.Run("pinch 512 384 600 50", "frames 5");
+        Assert.Equal(MapControls.ScaleMax, cam.orthographicSize, 3);
+        Assert.True(inside(), "camera at " + cam.transform.position);
+        TestGame.Run("pinch 512 384 50 900", "frames 5");
+        Assert.Equal(MapControls.ScaleMin, cam.orthographicSize, 3);
+        Assert.True(inside(), "camera at " + cam.transform.position);
+    }
+
+    // Ten taps on the hidden credits node open the credits popup; nine don't.
+    [Fact]
+    public void TenTapsOnTheHiddenCreditsNodeOpenTheCredits()
+    {
+        StartWith(s => s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete);
+        for (int i = 0; i < 9; i++) TestGame.Run("touch CreditsNode", "frames 2");
+        TestGame.Run("frames 30");
+        Assert.False(TestGame.Shows("OptionCreditsExitButton"));
+        TestGame.Run("touch CreditsNode", "frames 40");
+        Assert.True(TestGame.Shows("OptionCreditsExitButton"), TestGame.Screen());
+    }
+}
