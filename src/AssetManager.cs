@@ -101,15 +101,24 @@ public sealed class AssetManager
         AssetFileDone();
         foreach ( SerializableSingletonManager manager in SerializableSingletonManager.managers )
         {
-            if ( assets.Exists( a => a.name == manager.GetFileName() ) )
-            {
-                AssetXMLRestorer restorer = new AssetXMLRestorer( manager );
-                LoadAsset( restorer.originalPath, delegate( UnityEngine.Object o, string identifier ) {
-                    TextAsset text = o as TextAsset;
-                    if ( text != null )
-                        restorer.RestoreData( text.text );
-                }, restorer.identifier );
-            }
+            RestoreFromBundle( manager );
+        }
+    }
+
+    /// <summary>
+    /// A manager whose data file the asset list names gets it from its bundle; a manager created
+    /// after the list arrived asks for it from SerializableSingletonManager.LoadData.
+    /// </summary>
+    public static void RestoreFromBundle( SerializableSingletonManager manager )
+    {
+        if ( m_Instance != null && m_Instance.assets.Exists( a => a.name == manager.GetFileName() ) )
+        {
+            AssetXMLRestorer restorer = new AssetXMLRestorer( manager );
+            m_Instance.LoadAsset( restorer.originalPath, delegate( UnityEngine.Object o, string identifier ) {
+                TextAsset text = o as TextAsset;
+                if ( text != null )
+                    restorer.RestoreData( text.text );
+            }, restorer.identifier );
         }
     }
 

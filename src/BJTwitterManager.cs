@@ -74,6 +74,8 @@ public class BJTwitterManager
 	{
 		initSuccessCallback = callback;
 		TwitterAndroid.init("YOUR_TWITTER_CONSUMER_KEY", "YOUR_TWITTER_CONSUMER_SECRET");
+		// Init comes after OnEnable (UIManagerComponent.Start), so the callback is answered here.
+		twitterInitializedEvent();
 	}
 
 	///

@@ -192,6 +192,7 @@ public class BlackJackFSM : MonoBehaviour
     private List<MultiplayerAction> actionsToPerform = new List<MultiplayerAction>();
     private List<MultiplayerAction> mpActions;
     private List<Card> cardsToReplace = new List<Card>();
+    private float mpRefreshTimer;
 
     private List<JokerAttacks> jokerAttackQueue = new List<JokerAttacks>();
     private enum JokerAttacks
@@ -2703,6 +2704,9 @@ public class BlackJackFSM : MonoBehaviour
             autoStayTimer = Mathf.Max(0, autoStayTimer - Time.deltaTime);
             if (autoStayTimer == 0)
             {
+                // Recorded like a pressed stay, so the opponent's replay of this turn ends too.
+                if (currentMPTurn != null)
+                    currentMPTurn.actions.Add(new MultiplayerAction(MultiplayerAction.Buttons.Stay, 0));
                 SetState(BJState.BJS_Stay);
             }
             break;
@@ -3656,6 +3660,19 @@ public class BlackJackFSM : MonoBehaviour
         case BJState.BJS_MPSendResponse:
             break;
 
+        // Our turn has gone: the match is loaded again every MP_REFRESH_TIME seconds until the
+        // opponent has answered, then the battle starts again from the new data.
+        case BJState.BJS_MPWaitForResponse:
+            mpRefreshTimer = Mathf.Max(0, mpRefreshTimer - Time.deltaTime);
+            if (mpRefreshTimer == 0)
+            {
+                mpRefreshTimer = MP_REFRESH_TIME;
+                MultiplayerIntegration.matchDataLoadFinishedEvent += MPMatchReloaded;
+                MultiplayerIntegration.matchDataLoadFailedEvent += MPMatchReloadFailed;
+                MultiplayerIntegration.Instance.setCurrentMatch(currentMatch.match);
+            }
+            break;
+
 
         // ===========================================================================
         // COMBAT RESULTS
@@ -4415,9 +4432,72 @@ public class BlackJackFSM : MonoBehaviour
         return Vector3.zero;
     }
 
+    /// <summary>
+    /// Sends the turns played here (newest first) and the deck as it stood before them, so the
+    /// opponent replays the same cards, with the typed message or none.
+    /// </summary>
     public void SubmitTurn(bool sendMessage)
     {
-    }    
+        if (state != BJState.BJS_MPSubmitPopupWait)
+        {
+            return;
+        }
+
+        MultiplayerData data = currentMatch.data;
+        data.turns.Clear();
+        data.turns.AddRange(turnsToSave);
+        turnsToSave.Clear();
+        data.deck.ResetDeck();
+        data.deck.AddDeck(mpDeck);
+        data.deck.AddPlayerHand(cardsToReplace);
+        data.currentMessage = sendMessage ? UIManager.Instance.GetUITextField("MPSubmitTextField").text : string.Empty;
+        data.currentMessageSender = currentMatch.GetPlayerId();
+
+        UIManager.Instance.UnloadScene("MPSubmitTurnScene");
+        SetState(BJState.BJS_MPTurnEndResponseWait);
+        currentMatch.TransmitMatchUpdate(true);
+    }
+
+    // The answer to a sent turn or the match's end: a sent turn waits for the opponent, an ended
+    // match shows its results.
+    void MPTurnSent()
+    {
+        MultiplayerIntegration.endTurnFinishedEvent -= MPTurnSent;
+        MultiplayerIntegration.endTurnFailedEvent -= MPTurnFailed;
+        if (state == BJState.BJS_MPWinResponseWait)
+        {
+            SetState(won ? BJState.BJS_ShowResultsSetup : BJState.BJS_JackCombatEndSlideOffPreparation);
+        }
+        else
+        {
+            SetState(BJState.BJS_MPWaitForResponse);
+        }
+    }
+
+    void MPTurnFailed(string error)
+    {
+        MultiplayerIntegration.endTurnFinishedEvent -= MPTurnSent;
+        MultiplayerIntegration.endTurnFailedEvent -= MPTurnFailed;
+        MultiplayerLobbyManager.notificationMessage = error;
+        SceneManager.Instance.LoadScene("multiPlayerSetupScene");
+    }
+
+    void MPMatchReloaded(MultiplayerMatch match)
+    {
+        MultiplayerIntegration.matchDataLoadFinishedEvent -= MPMatchReloaded;
+        MultiplayerIntegration.matchDataLoadFailedEvent -= MPMatchReloadFailed;
+        if (match.IsPlayerTurn() || match.match.status == GKTurnBasedMatchStatus.Ended)
+        {
+            SceneManager.Instance.LoadScene("battleScene");
+        }
+    }
+
+    void MPMatchReloadFailed(string error)
+    {
+        MultiplayerIntegration.matchDataLoadFinishedEvent -= MPMatchReloaded;
+        MultiplayerIntegration.matchDataLoadFailedEvent -= MPMatchReloadFailed;
+        Debug.Log("Reloading the match failed: " + error);
+    }
 
     public void WinThemeSoundLoaded(AudioSource source)
     {
@@ -4492,6 +4572,14 @@ public class BlackJackFSM : MonoBehaviour
             break;
         case BJState.BJS_DetermineWinner:
             SetReticulePosition(ReticlePosition.Offscreen);
+            break;
+        case BJState.BJS_MPTurnEndResponseWait:
+        case BJState.BJS_MPWinResponseWait:
+            MultiplayerIntegration.endTurnFinishedEvent += MPTurnSent;
+            MultiplayerIntegration.endTurnFailedEvent += MPTurnFailed;
+            break;
+        case BJState.BJS_MPWaitForResponse:
+            mpRefreshTimer = MP_REFRESH_TIME;
             break;
         default:
             break;

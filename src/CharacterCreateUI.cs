@@ -1416,6 +1416,8 @@ public class CharacterCreateUI : MonoBehaviour
 			GoToPopupState(PopupAnchorState.SlidingOut, new System.Action(MPCCMessageBoxClosed));
 			break;
 		case "CCMPExitClicked":
+			MultiplayerIntegration.MatchLoadingStatus = MultiplayerIntegration.MatchLoadStatus.None;
+			MultiplayerIntegration.MatchPlayerID = string.Empty;
 			UIManager.Instance.UnloadScene("CCMultiplayerSetupPopup");
 			UIScene scn = UIManager.Instance.GetUIScene("CharacterCreatePanel");
 			scn.ClearElements();
@@ -2726,6 +2728,8 @@ public class CharacterCreateUI : MonoBehaviour
 		SaveSystem.Instance.ExpendEquippedConsumables();
 		SaveSystem.Instance.DestroyShield();
 			Debug.Log("End turn finished hooray - TODO");
+		MultiplayerIntegration.MatchLoadingStatus = MultiplayerIntegration.MatchLoadStatus.None;
+		MultiplayerIntegration.MatchPlayerID = string.Empty;
 		UIManager.Instance.UnloadScene("CCMultiplayerSetupPopup");
 		UIScene scn = UIManager.Instance.GetUIScene("CharacterCreatePanel");
 		scn.ClearElements();

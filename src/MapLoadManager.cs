@@ -443,6 +443,9 @@ public class MapLoadManager : MonoBehaviour
         SoundManager.Instance.PlayMusic("BJ_OWTheme_lp", loop: true);
 
         loadedMap.mapControls.SetControls(true);
+        // A map left while disabled (Options to a cut scene, the store to multiplayer) opens with
+        // its nodes tappable again.
+        MapManager.Instance.DisableMapControls(false);
 
         loadedMap.mapControls.SetBoundaries();
         loadedMap.mapControls.FullyZoomAndFocusOnPlayer();

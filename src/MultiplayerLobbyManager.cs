@@ -352,9 +352,11 @@ public class MultiplayerLobbyManager : MonoBehaviour
 	/// </summary>
 	public void MoveToAnotherScene(string sceneName)
 	{
-		// Close any open popups
+		// Close any open popups; what their slides do at the end would bring the lobby's scenes back
+		// after the unload below, so it is dropped.
 		CloseCreateMatchDialog();
 		CloseFriendSelectDialog();
+		popupCallback = null;
 		
 		// UI ELEMENTS CLEANUP
 		UIManager.Instance.UnloadScene("MultiplayerFriendSelectPopup");
@@ -692,6 +694,8 @@ public class MultiplayerLobbyManager : MonoBehaviour
 	
 	public	void	matchDataLoadFinished(MultiplayerMatch match)
 	{
+		MultiplayerIntegration.matchDataLoadFinishedEvent -= matchDataLoadFinished;
+		MultiplayerIntegration.matchDataLoadFailedEvent -= matchDataLoadFailed;
 		bool playerEntryFound = false;
 		
 		// A player found in the data with both entries present goes to battle. A player missing
@@ -734,6 +738,8 @@ public class MultiplayerLobbyManager : MonoBehaviour
 	
 	public	void matchDataLoadFailed(string error)
 	{
+		MultiplayerIntegration.matchDataLoadFinishedEvent -= matchDataLoadFinished;
+		MultiplayerIntegration.matchDataLoadFailedEvent -= matchDataLoadFailed;
 		BringUpNotificationPopup(error);
 	}
 	

@@ -26,5 +26,6 @@ public abstract class SerializableSingletonManager
         else
             Debug.LogError( "missing data file Resources/" + GetOriginalPath() + ".xml" );
         managers.Add( this );
+        AssetManager.RestoreFromBundle( this );
     }
 }

@@ -272,6 +272,11 @@ public class UIManagerComponent : MonoBehaviour
 				Application.Quit();
 				return true;
 
+			case "MultiplayerPressed":
+				MapManager.Instance.LeavingMap();
+				SceneManager.Instance.LoadScene("multiPlayerSetupScene");
+				return true;
+
             // These events all belong to the character-create screen and go to its component if
             // that object exists. They report handled even when the object or component is
             // missing.

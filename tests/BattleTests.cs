@@ -57,6 +57,9 @@ public class BattleTests
         TestGame.Run("frames 10");
     }
 
+    static bool Offered(string button) { return GameObject.Find(button).renderer.enabled; }
+
+    // Touches battle buttons (or drags), each given a moment to act.
     static void Tap(params string[] commands)
     {
         foreach (string c in commands) TestGame.Run(c.StartsWith("drag") ? c : "touch " + c, "frames 10");
@@ -79,7 +82,7 @@ public class BattleTests
         TestGame.RunUntil(() => TestGame.Shows("ResultsContinue"), 900);
         Assert.True(TestGame.Shows("ResultsHeaderWin"), TestGame.Screen());
         Assert.False(TestGame.Shows("ResultsHeaderLose"));
-        TestGame.Run("press ResultsContinue");
+        TestGame.Run("frames 90", "press ResultsContinue");
         TestGame.RunUntil(() => Application.loadedLevelName == "unityMap", 600);
 
         TestGame.Restart();
@@ -128,6 +131,24 @@ public class BattleTests
         Assert.Equal(100, Jack.Health);
     }
 
+    // Jack in the iron breastplate (armor 5 of 100) with a shield potion (a quarter off, three
+    // defends) defends a 16 against the foe's 20: the foe's 15 damage is cut by both, and the
+    // defend charge is used.
+    [Fact]
+    public void ADefendedLostHandTakesDamageCutByArmorAndShieldAndUsesADefend()
+    {
+        StartH2Battle(new[] { 10, 10, 6, 10 },
+                      "name=\"ChestJ_00_Name\" />\\s*<item slot=\"Leg\"", "name=\"Chest_ArmorDefault_Name\" /><item slot=\"Leg\"",
+                      "(<item slot=\"Weapon\"[^>]*>)", "$1<item slot=\"Consumable\" name=\"Potion_Shield_Name\" />",
+                      "<consumableInventory />", "<consumableInventory><item name=\"Potion_Shield_Name\" amount=\"1\" /></consumableInventory>",
+                      "numDefends=\"0\"", "numDefends=\"3\"");
+        Tap("Button_Defend");
+        TestGame.RunUntil(() => Foe.Health < 60 || Jack.Health < 100, 900);
+        Assert.Equal(100 - 15 * 0.95f * 0.75f, Jack.Health, 3);
+        Assert.Equal(60, Foe.Health);
+        Assert.Equal(2, SaveSystem.Instance.characterSaveData.numDefends);
+    }
+
     // Split 8s: each hand gets a second card and there is no second split; the main hand doubles
     // down on 11 (one card, then play moves to the split hand); won, the doubled hand hits twice
     // as hard.
@@ -135,11 +156,12 @@ public class BattleTests
     public void SplitThenDoubleDownDealsOneCardPerHandAndTheDoubledWinDoesTwiceTheDamage()
     {
         StartH2Battle(new[] { 8, 10, 8, 7, 3, 10, 10, 10, 10 });
+        Assert.True(Offered("Button_Split"));
         Tap("Button_Split");
         YourTurn();
         Assert.Equal(11, Jack.GetHandTotal(BlackJackPlayer.PlayerHand.MainHand));
         Assert.Equal(18, Jack.GetHandTotal(BlackJackPlayer.PlayerHand.SplitHand));
-        Assert.False(Jack.CanSplit());
+        Assert.False(Offered("Button_Split"));
         Tap("Button_Double");
         YourTurn();
         Assert.Equal(21, Jack.GetHandTotal(BlackJackPlayer.PlayerHand.MainHand));
@@ -152,19 +174,23 @@ public class BattleTests
         Assert.Equal(100, Jack.Health);
     }
 
-    // The Undo spell, cast through the magic menu, takes the last hit back onto the deck, so the
+    // A and 6 is no pair to split, three cards no hand to double (those buttons are not offered);
+    // the Undo spell, cast through the magic menu, takes the last hit back onto the deck, so the
     // next hit draws it again; the cast uses one spell of the inventory.
     [Fact]
-    public void UndoingAHitPutsTheCardBackOnTopOfTheDeck()
+    public void OnlyPairsSplitOnlyTwoCardsDoubleAndAnUndoneHitGoesBackOnTopOfTheDeck()
     {
         StartH2Battle(new[] { 11, 10, 6, 10, 9, 2 },
                       "<spellInventory />", "<spellInventory><item name=\"UndoHit\" amount=\"2\" /></spellInventory>",
                       "<equippedSpells />", "<equippedSpells><spell ID=\"UndoHit\" /></equippedSpells>");
         Assert.Equal(17, Jack.GetActiveHandTotal());
         Assert.False(Jack.CanUndoLastHit());
+        Assert.False(Offered("Button_Split"));
+        Assert.True(Offered("Button_Double"));
         Tap("Button_Hit");
         YourTurn();
         Assert.Equal(16, Jack.GetActiveHandTotal());
+        Assert.False(Offered("Button_Double"));
         Tap("Button_Magic", "Button_UndoHit", "drag 512 500 512 200");
         YourTurn();
         Assert.Equal(17, Jack.GetActiveHandTotal());
@@ -206,13 +232,15 @@ public class BattleTests
     public void LosingTheBattleOffersTheBottledFairyWhichRevivesJackForItsPrice()
     {
         StartH2Battle(new[] { 10, 10, 7, 10 }, "money=\"\\d+\"", "money=\"120\"", "<Money>\\d+</Money>", "<Money>120</Money>");
-        Jack.Health = 10;
+        BlackJackPlayer jack = Jack;
+        jack.Health = 10;
         Tap("Button_Stay");
         TestGame.RunUntil(() => TestGame.Shows("BottledFairyPurchaseButton"), 900);
-        Assert.Equal(0, Jack.Health);
-        TestGame.Run("press BottledFairyPurchaseButton");
+        Assert.Equal(0, jack.Health);
+        TestGame.Run("frames 60", "press BottledFairyPurchaseButton");
         YourTurn(1500);
-        Assert.True(Jack.Health > 0);
+        Assert.Same(jack, Jack);
+        Assert.True(jack.Health > 0);
         Assert.Equal(70, SaveSystem.Instance.Money);
         Assert.Contains("<Money>70</Money>", TestGame.SaveText());
         Assert.False(TestGame.Shows("ResultsHeaderLose"));

@@ -13,11 +13,12 @@ public class CoreTests
         return (o, id) => got.Add((o == null ? "null" : o.name) + ":" + id + ":" + (o as TextAsset)?.text);
     }
 
-    // A bundle folder where the game looks by default (<persistentDataPath>/asset-bundles-android/):
+    // A bundle folder (by default where the game looks, <persistentDataPath>/asset-bundles-android/):
     // the asset list names its entries; each "<bundle>.unity3d" lists name=file lines.
-    static void MakeBundles(string list, params string[] files)
+    static void MakeBundles(string list, params string[] files) { MakeBundlesIn(Path.Combine(TestGame.SaveFolder, "asset-bundles-android"), list, files); }
+
+    static void MakeBundlesIn(string dir, string list, params string[] files)
     {
-        string dir = Path.Combine(TestGame.SaveFolder, "asset-bundles-android");
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "assetbundles.unity3d"), "main=list.xml");
         File.WriteAllText(Path.Combine(dir, "list.xml"), "<assetBundles version=\"1.0.3\">" + list + "</assetBundles>");
@@ -59,22 +60,30 @@ public class CoreTests
         Assert.Equal("v. 1.0.3", EngineHost.LastGui.Last(g => g.Name == "VersionLabel").Text);
     }
 
-    // A data file named in the asset list replaces its manager's data; a bundle asked for again is
-    // served from the one already loaded.
+    // With bundles on from the start, a data file named in the asset list replaces its manager's
+    // data, also for a manager made after the list arrived; a bundle asked for again is served from
+    // the one already loaded. The bundles are in the folder the setting ASSET_BUNDLE_URL names.
     [Fact]
     public void ADataFileInTheAssetListReplacesTheManagersData()
     {
-        TestGame.Start();
-        MakeBundles("<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" />",
+        string dir = Path.Combine(Path.GetTempPath(), "bj-bundles-" + System.Guid.NewGuid().ToString("N"));
+        MakeBundlesIn(dir, "<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" />",
             "strings.unity3d", "Strings=strings.xml", "strings.xml", "<strings><string key=\"HeartRealm\">Realm of Hearts</string></strings>");
-        TuneMenu.Instance.useAssetBundles = true;
-        var got = new List<string>();
-        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "a");
-        TestGame.RunUntil(() => StringLibrary.Instance.GetLocalizedString("HeartRealm") == "Realm of Hearts", 10);
-        Assert.Equal("UNLOCK_HEART", StringLibrary.Instance.GetLocalizedString("UNLOCK_HEART"));
-        AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "b");
-        TestGame.RunUntil(() => got.Count == 2, 5);
-        Assert.All(got, g => Assert.Contains("Realm of Hearts", g));
+        System.Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", new System.Uri(dir).AbsoluteUri);
+        try
+        {
+            TestGame.Start(false);
+            TuneMenu.Instance.useAssetBundles = true;
+            TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapShopButton"), 600);
+            TestGame.Run("frames 120", "press MapShopButton", "frames 30", "press CCExitButton", "frames 60");
+            Assert.Equal("Realm of Hearts", EngineHost.LastGui.Last(g => g.Name == "RealmBox").Text);
+            Assert.Equal("UNLOCK_HEART", StringLibrary.Instance.GetLocalizedString("UNLOCK_HEART"));
+            var got = new List<string>();
+            AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "again");
+            TestGame.RunUntil(() => got.Count == 1, 5);
+            Assert.Contains("Realm of Hearts", got[0]);
+        }
+        finally { System.Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", null); }
     }
 
     // Without the asset list (no bundle folder) requests are still answered, from Resources.

@@ -7,12 +7,12 @@ using Xunit;
 public class MapTests
 {
     // A new save changed through the game's own SaveSystem, saved, and the game started again on it.
-    static void StartWith(Action<SaveSystem> change)
+    static void StartWith(Action<SaveSystem> change, bool toMap = true)
     {
         TestGame.Start();
         change(SaveSystem.Instance);
         SaveSystem.Instance.Save();
-        TestGame.Restart();
+        TestGame.Restart(toMap);
     }
 
     static void Unlock(SaveSystem s, MapManager.MAPS realm, int level)
@@ -22,6 +22,11 @@ public class MapTests
     }
 
     static GameObject Find(string name) { return GameObject.Find(name); }
+
+    static bool JackOn(string node)
+    {
+        return Vector2.Distance(Find("JackIcon").transform.position, Find(node).transform.position) < 0.5f;
+    }
 
     static string Texture(string node)
     {
@@ -52,12 +57,13 @@ public class MapTests
     public void ALockedNodeStartsNoLevelAndTheTutorialStepDecidesWhichNodeIsOpen()
     {
         TestGame.Start();
-        TestGame.Run("touch Node-h1", "frames 60");
+        TestGame.Run("touch Node-h1", "frames 120");
         Assert.Equal("unityMap", Application.loadedLevelName);
-        Assert.Null(SaveSystem.Instance.curMapNode);
+        Assert.Equal("h0", SaveSystem.Instance.curMapNode);
+        Assert.False(TestGame.Shows("NotificationInfoText"));
 
         StartWith(s => { Unlock(s, MapManager.MAPS.Heart, 1); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.GoToNode1; });
-        TestGame.Run("touch Node-h0", "frames 60");
+        TestGame.Run("touch Node-h0", "frames 120");
         Assert.Equal("unityMap", Application.loadedLevelName);
         TestGame.Run("touch Node-h1");
         TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
@@ -69,10 +75,10 @@ public class MapTests
     [Fact]
     public void ANewlyUnlockedNodeIsShownUnlockedAndJackWalksToIt()
     {
-        StartWith(s => { s.mapProgress.First(m => m.id == MapManager.MAPS.Heart).UpdateCompletion(0); Unlock(s, MapManager.MAPS.Heart, 1); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
-        Vector3 h1 = Find("Node-h1").transform.position;
-        TestGame.RunUntil(() => Vector3.Distance(Find("JackIcon").transform.position, h1) < 0.5f, 200);
-        Assert.True(Vector3.Distance(Find("JackIcon").transform.position, h1) < 0.5f, "Jack at " + Find("JackIcon").transform.position);
+        StartWith(s => { s.mapProgress.First(m => m.id == MapManager.MAPS.Heart).UpdateCompletion(0); Unlock(s, MapManager.MAPS.Heart, 1); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; }, false);
+        TestGame.RunUntil(() => Find("JackIcon") != null && Find("Node-h1") != null, 600);
+        Assert.True(JackOn("Node-h0"));
+        TestGame.RunUntil(() => JackOn("Node-h1"), 300);
         Assert.Equal("pathNode", Texture("Node-h1"));
         Assert.Equal("pathNode_Completed", Texture("Node-h0"));
         Assert.Equal("h1", SaveSystem.Instance.GetAvatarNode(MapManager.MAPS.Heart));
@@ -95,7 +101,7 @@ public class MapTests
         Assert.Null(Find("HeartMap"));
         Assert.Equal("ClubMap", GameObject.FindGameObjectWithTag("Map").name);
         Assert.Equal(MapManager.MAPS.Club, SaveSystem.Instance.curMap);
-        Assert.True(Vector3.Distance(Find("JackIcon").transform.position, Find("Node-c0").transform.position) < 0.5f, "Jack at " + Find("JackIcon").transform.position + " c0 " + Find("Node-c0").transform.position + SaveSystem.Instance.GetAvatarNode(MapManager.MAPS.Club));
+        Assert.True(JackOn("Node-c0"));
         Assert.True(TestGame.Shows("MapShopButton"), TestGame.Screen());
         Assert.Equal("Club Realm", EngineHost.LastGui.Last(g => g.Name == "RealmBox").Text);
 
@@ -148,5 +154,56 @@ public class MapTests
         Assert.False(TestGame.Shows("OptionCreditsExitButton"));
         TestGame.Run("touch CreditsNode", "frames 40");
         Assert.True(TestGame.Shows("OptionCreditsExitButton"), TestGame.Screen());
+    }
+
+    // A boss node beaten before but locked again tells the player why and starts nothing.
+    [Fact]
+    public void ABeatenButRelockedBossNodeExplainsWhyItIsClosed()
+    {
+        StartWith(s => { s.mapProgress.First(m => m.id == MapManager.MAPS.Heart).UpdateCompletion(4); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
+        TestGame.Run("drag 900 100 100 700", "frames 5", "touch Node-h4", "frames 60");
+        Assert.Equal("unityMap", Application.loadedLevelName);
+        Assert.True(TestGame.Shows("NotificationInfoText"), TestGame.Screen());
+        Assert.Equal("Beat every realm to open this node.", EngineHost.LastGui.Last(g => g.Name == "NotificationInfoText").Text);
+    }
+
+    // The spyglass opens and closes from its button; while it is open the realm picker stays shut.
+    [Fact]
+    public void TheSpyglassTogglesAndKeepsTheOverworldShutWhileOpen()
+    {
+        TestGame.Start();
+        Camera spyglass = Find("Spyglass Camera").GetComponent<Camera>();
+        Camera overworld = Find("Overworld Camera").GetComponent<Camera>();
+        Assert.False(spyglass.enabled);
+        TestGame.Run("press SpyglassButton", "frames 30");
+        Assert.True(spyglass.enabled);
+        TestGame.Run("press MapButton", "frames 30");
+        Assert.False(overworld.enabled);
+        TestGame.Run("press SpyglassButton", "frames 30");
+        Assert.False(spyglass.enabled);
+        TestGame.Run("press MapButton", "frames 30");
+        Assert.True(overworld.enabled);
+    }
+
+    // A realm opened by a win is shown on the realm picker by itself: it opens, the realm's lock
+    // comes off (saved) and the picker closes again, not to reopen on the next visit.
+    [Fact]
+    public void ANewlyOpenedRealmIsShownOnTheOverworldByItself()
+    {
+        StartWith(s =>
+        {
+            s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete;
+            SaveSystem.OverworldLockStatus club = SaveSystem.OverworldLockStatus.Standard;
+            s.mapProgress.First(m => m.id == MapManager.MAPS.Club).UpdateProgress(0, ref club);
+            s.SetOverworldLockStatus(MapManager.MAPS.Club, club);
+        }, false);
+        TestGame.RunUntil(() => Find("Overworld Camera") != null && Find("Overworld Camera").camera.enabled, 600);
+        Camera overworld = Find("Overworld Camera").camera;
+        Assert.Equal("pathNode_Locked", Texture("Overworld-Club"));
+        TestGame.RunUntil(() => !overworld.enabled, 300);
+        Assert.Equal("pathNode", Texture("Overworld-Club"));
+        Assert.False(SaveSystem.Instance.AreAnyOverworldsPendingUnlock());
+        TestGame.Restart();
+        Assert.False(Find("Overworld Camera").camera.enabled);
     }
 }

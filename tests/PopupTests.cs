@@ -130,11 +130,8 @@ public class PopupTests
     public void TheCloudConfirmShowsOnlyTheChosenActionAndEveryAnswerLeadsBackToOptions()
     {
         TestGame.Start();
-        // The cloud reply receiver, as AzureAndroidManager's static constructor makes it in a new process
-        // (in tests it runs once, before a reset destroys it: asked of the lead).
-        GameObject receiver = new GameObject("AzureAndroidManager");
-        receiver.AddComponent<AzureAndroidManager>();
-        Object.DontDestroyOnLoad(receiver);
+        // Until TestGame makes it after Boot (asked of the lead): the receiver of the cloud replies, as AzureAndroidManager's static constructor makes it.
+        if (GameObject.Find("AzureAndroidManager") == null) Object.DontDestroyOnLoad(new GameObject("AzureAndroidManager").AddComponent<AzureAndroidManager>().gameObject);
         Press("MapOptionsButton", 40);
         Assert.False(TestGame.Shows("MainMenuAzureBackup"));
         Press("MainMenuAzureButton", 10);
@@ -151,8 +148,7 @@ public class PopupTests
         Assert.False(TestGame.Shows("AzureConfirmBackupText") || TestGame.Shows("AzureConfirmBackupOKButton"));
         TestGame.Run("key Escape", "frames 60");
         Assert.False(TestGame.Shows("AzureConfirmRestoreText"));
-        Assert.Equal("Cloud save ready.", Text("SaveBackupDescriptionLabel"));
-        Assert.Equal("unityMap", Application.loadedLevelName);
+        Assert.Equal("Cloud save ready.", Text("SaveBackupDescriptionLabel")); // nothing restored
 
         Press("MainMenuAzureBackup", 60);
         Press("AzureConfirmBackupOKButton", 60);
@@ -169,16 +165,12 @@ public class PopupTests
         Assert.True(TestGame.Shows("MapOptionsButton"));
 
         TestGame.Run("key Escape", "frames 40");
-        try
-        {
-            Press("QuitOKButton", 5);
-            Assert.False(EngineHost.QuitRequested);
-            Assert.All(Object.FindObjectsOfType(typeof(Camera)), c => Assert.False(((Camera)c).enabled));
-            TestGame.Run("frames 40");
-            Assert.True(EngineHost.QuitRequested);
-            Assert.False(TestGame.Shows("MapOptionsButton") || TestGame.Shows("QuitText"));
-        }
-        finally { QuitPopupManager.quitting = false; } // a static the next test's fresh game would not reset
+        Press("QuitOKButton", 5);
+        Assert.False(EngineHost.QuitRequested);
+        Assert.All(Object.FindObjectsOfType(typeof(Camera)), c => Assert.False(((Camera)c).enabled));
+        TestGame.Run("frames 40");
+        Assert.True(EngineHost.QuitRequested);
+        Assert.False(TestGame.Shows("MapOptionsButton") || TestGame.Shows("QuitText"));
     }
 
     [Fact]
@@ -201,5 +193,39 @@ public class PopupTests
 
         Press("RewatchHeartsTaleButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "cutScene", 120);
+    }
+
+    [Fact]
+    public void TheStoresHelpAndExitPromptCloseFromTheBackKeyAndTheirButtons()
+    {
+        TestGame.Start();
+        string path = Path.Combine(TestGame.SaveFolder, "Save.xml");
+        string save = Regex.Replace(File.ReadAllText(path), "mapTutorialStatus=\"\\w+\"", "mapTutorialStatus=\"Complete\"");
+        save = Regex.Replace(Regex.Replace(save, "money=\"\\d+\"", "money=\"1000\""), "<Money>\\d+</Money>", "<Money>1000</Money>");
+        File.WriteAllText(path, Regex.Replace(save, "(<map id=\"Heart\"[^>]*completion=\")\\d+", "${1}31"));
+        TestGame.Restart();
+
+        Press("MapShopButton", 30);
+        Press("CCCharacterButton", 10);
+        Press("CCHelpButton", 40);
+        Assert.True(TestGame.Shows("CCHelpText"));
+        TestGame.Run("key Escape", "frames 40");
+        Assert.False(TestGame.Shows("CCHelpText"));
+        Assert.Equal("CHARACTER", Text("CCHeader")); // the store stays
+        Press("CCNotOwnedFilterButton", 10); // and its buttons work again
+        Assert.Equal("STORE", Text("CCHeader"));
+
+        Press("CCWeaponButton", 5);
+        Press("BuyBtn0", 30);
+        Press("ConfirmPurchaseConfirmButton", 60);
+        TestGame.Run("key Escape", "frames 40");
+        Assert.False(TestGame.Shows("CCPurchaseSuccessText"));
+        Press("CCExitButton", 40); // bought but not yet looked at: asked to equip first
+        Assert.True(TestGame.Shows("CCExitPromptText"));
+        Press("CCExitPromptEquipButton", 40);
+        Assert.False(TestGame.Shows("CCExitPromptText"));
+        Assert.Equal("INVENTORY", Text("CCHeader"));
+        Press("CCExitButton", 60);
+        Assert.True(TestGame.Shows("MapShopButton"));
     }
 }

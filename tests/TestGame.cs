@@ -32,7 +32,11 @@ public static class TestGame
         log?.Dispose();
         Console.SetError(log = new StreamWriter(Path.Combine(SaveFolder, "log.txt"), true) { AutoFlush = true });
         Host.Program.Boot();
-        typeof(AzureAndroidManager).TypeInitializer.Invoke(null, null); // its static constructor makes the receiver of the native replies
+        // AzureAndroidManager's static constructor made the receiver of the native replies once per
+        // process; the engine's reset took it away.
+        GameObject azure = new GameObject("AzureAndroidManager");
+        azure.AddComponent<AzureAndroidManager>();
+        UnityEngine.Object.DontDestroyOnLoad(azure);
         if (toMap) RunUntil(() => Application.loadedLevelName == "unityMap" && Shows("MapOptionsButton"), 600);
         if (toMap) EngineHost.Frames(120); // the HUD slides in and the map settles
     }

@@ -1,7 +1,8 @@
 // Stands in for the MoPub ads plugin for Android (MoPubAndroid, MoPubAndroidManager, MoPubManager;
-// global namespace): banners and interstitials are "served" blank, with no network. As with the
-// real plugin, replies reach the game only through a MoPubManager object in the scene (created by
-// BJAdManager.Init), on a later frame.
+// global namespace): banners and interstitials are "served" blank, with no network, and drawn where
+// the player would see them (labels "MoPubBanner" and "MoPubInterstitial"; a tap closes the
+// interstitial). As with the real plugin, replies reach the game only through a MoPubManager object
+// in the scene (created by BJAdManager.Init), on a later frame.
 using System;
 using UnityEngine;
 
@@ -15,6 +16,25 @@ public class MoPubManager : MonoBehaviour
 	{
 		receiver = this;
 		DontDestroyOnLoad(gameObject);
+	}
+
+	void Update()
+	{
+		if (Input.GetMouseButtonDown(0)) MoPubAndroid.shownInterstitial = null;
+	}
+
+	void OnGUI()
+	{
+		if (MoPubAndroid.banner != null && !MoPubAndroid.bannerHidden)
+		{
+			GUI.SetNextControlName("MoPubBanner");
+			GUI.Label(new Rect((Screen.width - 320) / 2, MoPubAndroid.bannerOnTop ? 0 : Screen.height - 50, 320, 50), "Ad " + MoPubAndroid.banner);
+		}
+		if (MoPubAndroid.shownInterstitial != null)
+		{
+			GUI.SetNextControlName("MoPubInterstitial");
+			GUI.Label(new Rect(0, 0, Screen.width, Screen.height), "Ad " + MoPubAndroid.shownInterstitial);
+		}
 	}
 }
 
@@ -42,19 +62,26 @@ public static class MoPubAndroidManager
 public static class MoPubAndroid
 {
 	private static string interstitialUnit;
+	internal static string banner, shownInterstitial;
+	internal static bool bannerHidden, bannerOnTop;
 
 	public static void createBanner(string adUnitId, MoPubAdPlacement position)
 	{
 		Debug.Log("MoPub stand-in: banner " + adUnitId + " at " + position);
-		MoPubAndroidManager.BannerDone(!string.IsNullOrEmpty(adUnitId));
+		banner = string.IsNullOrEmpty(adUnitId) ? null : adUnitId;
+		bannerHidden = false;
+		bannerOnTop = position <= MoPubAdPlacement.TopRight;
+		MoPubAndroidManager.BannerDone(banner != null);
 	}
 
 	public static void hideBanner(bool shouldHide)
 	{
+		bannerHidden = shouldHide;
 	}
 
 	public static void destroyBanner()
 	{
+		banner = null;
 	}
 
 	public static void requestInterstitalAd(string adUnitId)
@@ -67,6 +94,7 @@ public static class MoPubAndroid
 	{
 		if (interstitialUnit == null) return;
 		Debug.Log("MoPub stand-in: interstitial " + interstitialUnit + " shown");
+		shownInterstitial = interstitialUnit;
 		interstitialUnit = null;
 	}
 }

@@ -1,0 +1,98 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Cut scenes (dialog, tap to continue, skip, their exits) and the scrolling credits.
+public class CutSceneTests
+{
+    static string Text(string name) { return EngineHost.LastGui.Last(g => g.Name == name).Text; }
+
+    static void Press(string name, int frames)
+    {
+        TestGame.RunUntil(() => TestGame.Shows(name), 300);
+        TestGame.Run("press " + name, "frames " + frames);
+    }
+
+    static void PlayFromOptions(string button)
+    {
+        Press("MapOptionsButton", 40);
+        Press(button, 10);
+        TestGame.RunUntil(() => Application.loadedLevelName == "cutScene" && TestGame.Shows("SkipButton"), 300);
+    }
+
+    [Fact]
+    public void ACutSceneShowsItsDialogAdvancesOnTapAndEndsInTheSceneItExitsTo()
+    {
+        TestGame.Start();
+        CutSceneManager.Instance.SetNextCutScene("CutScenes/CS_Intro");
+        SceneManager.Instance.LoadScene("cutScene");
+        TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
+        Assert.Equal("Long ago, the four card realms lived in peace.", Text("ChatText"));
+        Assert.True(TestGame.Shows("LeftChatBubble"));
+        Assert.NotEmpty(GameObject.Find("JackNode").GetComponentsInChildren<CharacterCustomizationComponent>());
+        TestGame.Run("frames 150");
+        Assert.Equal("Long ago, the four card realms lived in peace.", Text("ChatText"));
+
+        Press("AdvanceCutSceneDialogButton", 20);
+        Assert.Equal("Then the Joker shuffled the deck and cast the realms into chaos.", Text("ChatText"));
+        Assert.True(TestGame.Shows("RightChatBubble"));
+        Assert.False(TestGame.Shows("LeftChatBubble"));
+        Press("AdvanceCutSceneDialogButton", 20);
+        Press("AdvanceCutSceneDialogButton", 20);
+        TestGame.RunUntil(() => TestGame.Shows("CutSceneTapToContinueLabel"), 300);
+        Assert.Equal("Jack! Your journey starts in the Heart Realm.", Text("BottomChatText"));
+        TestGame.Run("frames 150");
+        Assert.Equal("cutScene", Application.loadedLevelName);
+        Press("CutSceneTapToContinue", 5);
+        TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
+    }
+
+    // Skip leaves for the exit the scene set: a tale after a battle returns to the map, the intro
+    // replayed from Options returns to the map, and after that the intro from h0 goes to battle again.
+    [Fact]
+    public void SkipLeavesForTheExitTheCutSceneSet()
+    {
+        TestGame.Start();
+        CutSceneManager.Instance.SetNextCutScene("CutScenes/CS_AceTale");
+        SceneManager.Instance.LoadScene("cutScene");
+        TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
+        Press("SkipButton", 5);
+        TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
+
+        PlayFromOptions("WatchIntroButton");
+        Press("SkipButton", 5);
+        TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
+
+        TestGame.Run("frames 120");
+        TestGame.Run("touch Node-h0");
+        TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
+        Press("SkipButton", 5);
+        TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
+    }
+
+    // The ending rolls into the scrolling credits; they move up and both Back and the back key
+    // return to the map.
+    [Fact]
+    public void TheEndingRollsTheCreditsWhichScrollAndExitToTheMap()
+    {
+        TestGame.Start();
+        CutSceneManager.Instance.SetNextCutScene("CutScenes/Outro/CSOutro_V2");
+        SceneManager.Instance.LoadScene("cutScene");
+        TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
+        for (int i = 0; i < 2; i++) Press("AdvanceCutSceneDialogButton", 20);
+        TestGame.RunUntil(() => Application.loadedLevelName == "creditsScene" && TestGame.Shows("line0"), 600);
+        Assert.Equal("Credits", Text("line0"));
+        float y = EngineHost.LastGui.Last(g => g.Name == "line0").Rect.y;
+        TestGame.Run("frames 30");
+        Assert.True(EngineHost.LastGui.Last(g => g.Name == "line0").Rect.y < y - 20);
+        TestGame.RunUntil(() => TestGame.Shows("line3"), 300);
+        Assert.Equal("Designer One", Text("line3"));
+        Press("CreditsExitButton", 5);
+        TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
+
+        SceneManager.Instance.LoadScene("creditsScene");
+        TestGame.RunUntil(() => Application.loadedLevelName == "creditsScene" && TestGame.Shows("line0"), 600);
+        TestGame.Run("key Escape", "frames 5");
+        TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
+    }
+}
