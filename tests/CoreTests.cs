@@ -13,11 +13,8 @@ public class CoreTests
         return (o, id) => got.Add((o == null ? "null" : o.name) + ":" + id + ":" + (o as TextAsset)?.text);
     }
 
-    // A bundle folder (by default where the game looks, <persistentDataPath>/asset-bundles-android/):
-    // the asset list names its entries; each "<bundle>.unity3d" lists name=file lines.
-    static void MakeBundles(string list, params string[] files) { MakeBundlesIn(Path.Combine(TestGame.SaveFolder, "asset-bundles-android"), list, files); }
-
-    static void MakeBundlesIn(string dir, string list, params string[] files)
+    // A bundle folder: the asset list names its entries; each "<bundle>.unity3d" lists name=file lines.
+    static void MakeBundles(string dir, string list, params string[] files)
     {
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "assetbundles.unity3d"), "main=list.xml");
@@ -39,7 +36,8 @@ public class CoreTests
         Assert.StartsWith("Strings:strings:", got[0]);
         Assert.Contains("<string key=\"HeartRealm\">Heart Realm</string>", got[0]);
 
-        MakeBundles("<asset name=\"Greeting\" bundle=\"texts\" version=\"1\" async=\"false\" /><asset name=\"MapNodeOffset\" bundle=\"fx\" version=\"1\" async=\"true\" />",
+        // The folder where the game looks by default: <persistentDataPath>/asset-bundles-android/
+        MakeBundles(Path.Combine(TestGame.SaveFolder, "asset-bundles-android"), "<asset name=\"Greeting\" bundle=\"texts\" version=\"1\" async=\"false\" /><asset name=\"MapNodeOffset\" bundle=\"fx\" version=\"1\" async=\"true\" />",
             "texts.unity3d", "Greeting=greeting.txt", "greeting.txt", "hello from the bundle", "fx.unity3d", "MapNodeOffset=Particles/UIFX/MapNodeOffset");
         TuneMenu.Instance.useAssetBundles = true;
         AssetManager.Instance.LoadAsset("Text/Greeting", Into(got), "greet");
@@ -67,7 +65,7 @@ public class CoreTests
     public void ADataFileInTheAssetListReplacesTheManagersData()
     {
         string dir = Path.Combine(Path.GetTempPath(), "bj-bundles-" + System.Guid.NewGuid().ToString("N"));
-        MakeBundlesIn(dir, "<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" />",
+        MakeBundles(dir, "<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" />",
             "strings.unity3d", "Strings=strings.xml", "strings.xml", "<strings><string key=\"HeartRealm\">Realm of Hearts</string></strings>");
         System.Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", new System.Uri(dir).AbsoluteUri);
         try

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -6,99 +5,180 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// Turn-based matches between two local players (GameCenterBinding.localPlayerId switches who is
+// signed in), from the map's Multiplayer button through the lobby, the loadout and the battle.
 public class MultiplayerTests
 {
-    readonly ITestOutputHelper output;
-    public MultiplayerTests(ITestOutputHelper o) { output = o; }
-
     static BlackJackFSM Fsm { get { GameObject go = GameObject.Find("BlackJackFSM"); return go == null ? null : go.GetComponent<BlackJackFSM>(); } }
-
-    static BlackJackPlayer Team(string name)
+    static bool In(BlackJackFSM.BJState s) { return Fsm != null && Fsm.CurrentState == s; }
+    static string Hand(string team)
     {
-        FieldInfo f = typeof(BlackJackFSM).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-        return ((List<BlackJackPlayer>)f.GetValue(Fsm))[0];
+        FieldInfo f = typeof(BlackJackFSM).GetField(team, BindingFlags.NonPublic | BindingFlags.Instance);
+        return string.Join(",", ((List<BlackJackPlayer>)f.GetValue(Fsm))[0].GetActiveHandCards().Select(c => c.tex));
     }
-    static BlackJackPlayer Me() { return Team("myTeam"); }
-    static BlackJackPlayer Foe() { return Team("oppoTeam"); }
 
-    static void StartPastTutorial()
+    // player1, past the tutorial, in the lobby.
+    static void StartInLobby()
     {
         TestGame.Start();
         string path = Path.Combine(TestGame.SaveFolder, "Save.xml");
         File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "mapTutorialStatus=\"\\w+\"", "mapTutorialStatus=\"Complete\""));
         TestGame.Restart();
+        Lobby();
     }
 
+    static void Lobby()
+    {
+        TestGame.Run("press MapMultiplayerButton");
+        TestGame.RunUntil(() => TestGame.Shows("MPLobbyCreateMatch"), 600);
+    }
+
+    // Create match, random opponent, then the loadout confirmed.
+    static void CreateRandomMatch()
+    {
+        TestGame.Run("press MPLobbyCreateMatch", "frames 20", "press MPLobbyCMRandomButton");
+        TestGame.RunUntil(() => TestGame.Shows("CCMPExitButton"), 600);
+        TestGame.Run("frames 250", "press CCMPExitButton", "frames 20", "press CCMPConfirmButton");
+    }
+
+    // player1 makes a match with an open seat; player2 takes it and is in the battle.
+    static void Player2JoinsPlayer1sMatch()
+    {
+        StartInLobby();
+        CreateRandomMatch();
+        TestGame.RunUntil(() => TestGame.Shows("MPMessageBoxButton") && TestGame.Shows("oppTurn0"), 900);
+        GameCenterBinding.localPlayerId = "player2";
+        TestGame.Run("frames 30", "press MPMessageBoxButton", "frames 30");
+        CreateRandomMatch();
+        TestGame.RunUntil(() => Fsm != null, 900);
+    }
+
+    // Dialogs advanced; on the live turn the given button first if it is up, then stays.
+    static void PlayUntil(BlackJackFSM.BJState target, string first = "Button_Stay")
+    {
+        for (int i = 0; i < 4000 && !In(target); i++)
+        {
+            if (In(BlackJackFSM.BJState.BJS_YourTurn) && GameObject.Find("Button_Stay").collider.enabled)
+            {
+                TestGame.Run("touch " + (GameObject.Find(first).collider.enabled ? first : "Button_Stay"));
+                first = "Button_Stay";
+            }
+            else if (TestGame.Shows("AdvanceDialogButton")) TestGame.Run("press AdvanceDialogButton");
+            EngineHost.Frame();
+        }
+        Assert.True(In(target), "not in " + target + "\n" + TestGame.Screen());
+    }
+
+    static void Send(string message)
+    {
+        TestGame.Run("type MPSubmitTextField " + message, "press MPSubmitButton");
+        TestGame.RunUntil(() => In(BlackJackFSM.BJState.BJS_MPWaitForResponse), 60);
+    }
+
+    // player2 answers player1's new match (player1's loadout and deck) with a double down (its turn
+    // ends by itself) and a message; player1 finds it under "Your Turn", sees the message, watches
+    // player2's cards and moves again and plays on; player1's turn sent, the battle left waiting
+    // stays until player2 is signed in, then reloads and shows player1's message.
     [Fact]
-    public void Explore()
+    public void AMatchCreatedByOnePlayerAndAnsweredByTheOtherCarriesEachTurnAndMessageAcross()
     {
         try
         {
-            StartPastTutorial();
-            TestGame.Run("press MapMultiplayerButton");
-            TestGame.RunUntil(() => TestGame.Shows("MPLobbyCreateMatch"), 600);
-            TestGame.Run("press MPLobbyCreateMatch", "frames 20", "press MPLobbyCMRandomButton");
-            TestGame.RunUntil(() => TestGame.Shows("CCMPExitButton"), 600);
-            TestGame.Run("frames 250", "press CCMPExitButton", "frames 20", "press CCMPConfirmButton");
-            TestGame.RunUntil(() => TestGame.Shows("MPMessageBoxButton"), 900);
-            output.WriteLine(TestGame.Screen());
-            GameCenterBinding.localPlayerId = "player2";
-            TestGame.Run("frames 30", "press MPMessageBoxButton", "frames 30");
-            output.WriteLine(TestGame.Screen());
-            TestGame.Run("press MPLobbyCreateMatch", "frames 20");
-            output.WriteLine(TestGame.Screen());
-            TestGame.Run("press MPLobbyCMRandomButton");
-            TestGame.RunUntil(() => TestGame.Shows("CCMPExitButton"), 600);
-            TestGame.Run("frames 250", "press CCMPExitButton", "frames 20", "press CCMPConfirmButton");
-            TestGame.RunUntil(() => Fsm != null, 900);
-            BlackJackFSM.BJState last = BlackJackFSM.BJState.BJS_Preload;
-            for (int i = 0; i < 900; i++)
-            {
-                EngineHost.Frame();
-                if (Fsm.CurrentState != last) { last = Fsm.CurrentState; output.WriteLine(i + " " + last); }
-                if (last == BlackJackFSM.BJState.BJS_YourTurn) break;
-            }
-            output.WriteLine(TestGame.Screen());
-            int hits = 0;
-            for (int i = 0; i < 900 && Fsm.CurrentState != BlackJackFSM.BJState.BJS_MPSubmitPopupWait; i++)
-            {
-                if (Fsm.CurrentState == BlackJackFSM.BJState.BJS_YourTurn) TestGame.Run(hits++ == 0 ? "touch Button_Hit" : "touch Button_Stay");
-                EngineHost.Frame();
-                if (Fsm.CurrentState != last) { last = Fsm.CurrentState; output.WriteLine(i + " " + last); }
-            }
-            output.WriteLine(TestGame.Screen());
-            TestGame.Run("type MPSubmitTextField Good luck!", "press MPSubmitButton");
-            for (int i = 0; i < 900 && Fsm != null; i++)
-            {
-                EngineHost.Frame();
-                if (Fsm != null && Fsm.CurrentState != last) { last = Fsm.CurrentState; output.WriteLine(i + " " + last); }
-            }
-            output.WriteLine(TestGame.Screen());
-            output.WriteLine(string.Join(",", Foe().GetActiveHandCards().Select(c => c.tex)) + " / me " + string.Join(",", Me().GetActiveHandCards().Select(c => c.tex)));
+            Player2JoinsPlayer1sMatch();
+            PlayUntil(BlackJackFSM.BJState.BJS_MPSubmitPopupWait, "Button_Double");
+            Assert.False(TestGame.Shows("MPLobbyCreateMatch"), TestGame.Screen());
+            string p2Hand = Hand("myTeam"), p2FoeHand = Hand("oppoTeam");
+            Send("Good luck!");
+
             TestGame.Run("key Escape", "frames 30", "press ExitCombatOKButton");
             TestGame.RunUntil(() => TestGame.Shows("MapMultiplayerButton"), 900);
             GameCenterBinding.localPlayerId = "player1";
-            TestGame.Run("frames 60", "press MapMultiplayerButton");
-            TestGame.RunUntil(() => TestGame.Shows("playerTurn0"), 600);
-            output.WriteLine(TestGame.Screen());
+            TestGame.Run("frames 60");
+            Lobby();
+            TestGame.RunUntil(() => TestGame.Shows("playerTurn0"), 300);
+            Assert.False(TestGame.Shows("oppTurn0"));
             TestGame.Run("press playerTurn0");
-            TestGame.RunUntil(() => Fsm != null, 900);
-            last = BlackJackFSM.BJState.BJS_Preload;
-            for (int i = 0; i < 1500; i++)
-            {
-                EngineHost.Frame();
-                if (Fsm.CurrentState != last) { last = Fsm.CurrentState; output.WriteLine(i + " " + last); }
-                if (last == BlackJackFSM.BJState.BJS_YourTurn) break;
-                if (last == BlackJackFSM.BJState.BJS_CombatDialogWait && TestGame.Shows("AdvanceDialogButton")) TestGame.Run("press AdvanceDialogButton");
-            }
-            output.WriteLine(string.Join(",", Foe().GetActiveHandCards().Select(c => c.tex)) + " / me " + string.Join(",", Me().GetActiveHandCards().Select(c => c.tex)));
-            output.WriteLine(TestGame.Screen());
+            TestGame.RunUntil(() => TestGame.Screen().Contains("\"Good luck!\""), 900);
+            PlayUntil(BlackJackFSM.BJState.BJS_YourTurn);
+            Assert.Equal(p2Hand, Hand("oppoTeam"));
+            Assert.Equal(p2FoeHand, Hand("myTeam"));
+
+            PlayUntil(BlackJackFSM.BJState.BJS_MPSubmitPopupWait);
+            Send("Your go");
+            TestGame.Run("frames 500");
+            Assert.True(In(BlackJackFSM.BJState.BJS_MPWaitForResponse));
+            GameCenterBinding.localPlayerId = "player2";
+            TestGame.RunUntil(() => TestGame.Screen().Contains("\"Your go\""), 1200);
         }
         finally
         {
             GameCenterBinding.localPlayerId = "player1";
         }
+    }
+
+    // A won match ends: the results show the win, and the lobby lists it under "Completed" for the
+    // winner and the loser, in no other section.
+    [Fact]
+    public void AWonMatchShowsItsResultsAndIsListedAsCompletedForBothPlayers()
+    {
+        try
+        {
+            Player2JoinsPlayer1sMatch();
+            TuneMenu.Instance.autoWin = true;
+            TestGame.RunUntil(() => TestGame.Shows("ResultsContinue"), 1500);
+            Assert.True(TestGame.Shows("ResultsHeaderWin"), TestGame.Screen());
+            TestGame.Run("frames 90", "press ResultsContinue");
+            foreach (string player in new[] { "player2", "player1" })
+            {
+                TestGame.RunUntil(() => TestGame.Shows("MapMultiplayerButton"), 900);
+                GameCenterBinding.localPlayerId = player;
+                TestGame.Run("frames 120");
+                Lobby();
+                TestGame.RunUntil(() => TestGame.Shows("complete0"), 300);
+                Assert.False(TestGame.Shows("playerTurn0") || TestGame.Shows("oppTurn0"), TestGame.Screen());
+                TestGame.Run("press MPLobbyExitButton");
+            }
+        }
+        finally
+        {
+            GameCenterBinding.localPlayerId = "player1";
+        }
+    }
+
+    // A turn sent while another player is signed in is refused: the lobby says so, and the match
+    // still waits on player2.
+    [Fact]
+    public void ATurnSentWhenItIsNotTheSignedInPlayersTurnIsRefusedAndTheTurnStays()
+    {
+        try
+        {
+            Player2JoinsPlayer1sMatch();
+            PlayUntil(BlackJackFSM.BJState.BJS_MPSubmitPopupWait);
+            GameCenterBinding.localPlayerId = "player1";
+            TestGame.Run("press MPSubmitButton");
+            TestGame.RunUntil(() => TestGame.Shows("oppTurn0") && TestGame.Shows("MPMessageBoxLabel"), 900);
+            Assert.Equal("It is not the local player's turn.", UIManager.Instance.GetUILabel("MPMessageBoxLabel").content.text);
+            Assert.False(TestGame.Shows("playerTurn0"));
+        }
+        finally
+        {
+            GameCenterBinding.localPlayerId = "player1";
+        }
+    }
+
+    // Once the match is made, the map's store is the plain store again: its exit button, not the
+    // match's loadout button.
+    [Fact]
+    public void AfterCreatingAMatchTheMapsStoreNoLongerSetsUpAMatch()
+    {
+        StartInLobby();
+        CreateRandomMatch();
+        TestGame.RunUntil(() => TestGame.Shows("MPMessageBoxButton"), 900);
+        TestGame.Run("frames 30", "press MPMessageBoxButton", "frames 30", "press MPLobbyExitButton");
+        TestGame.RunUntil(() => TestGame.Shows("MapShopButton"), 900);
+        TestGame.Run("frames 120", "press MapShopButton");
+        TestGame.RunUntil(() => TestGame.Shows("CCCharacterButton"), 600);
+        Assert.True(TestGame.Shows("CCExitButton") && !TestGame.Shows("CCMPExitButton"), TestGame.Screen());
     }
 }

@@ -16,8 +16,6 @@ public class SocialTests
 
     static void OpenCloudSave()
     {
-        if (GameObject.Find("AzureAndroidManager") == null) // TEMP until TestGame makes the receiver of the native replies after Boot
-            Object.DontDestroyOnLoad(new GameObject("AzureAndroidManager", typeof(AzureAndroidManager)));
         Press("MapOptionsButton", 40);
         Press("MainMenuAzureButton");
     }
