@@ -328,6 +328,8 @@ public class UIManagerComponent : MonoBehaviour
                 return true;
 
             case "LoginToFacebook":
+                // The sign-in answers later; the buttons follow it then.
+                BJFacebookManager.somethingHappenedCallback = SetFacebookButtonVisibility;
                 BJFacebookManager.Instance.Login();
                 return true;
 

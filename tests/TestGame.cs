@@ -25,8 +25,9 @@ public static class TestGame
     // The game started again, as a new process, on the save folder of the last Start.
     public static void Restart(bool toMap = true)
     {
+        EngineHost.Reset(); // the last game ends (and may save) in its own folder
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
-        EngineHost.Reset();
+        SerializableSingletonManager.managers.Clear();
         ResetStatics(typeof(SaveSystem).Assembly);
         ResetStatics(typeof(EngineHost).Assembly);
         log?.Dispose();
