@@ -126,19 +126,6 @@ public class CoreTests
         TestGame.RunUntil(() => Application.loadedLevelName == "sceneLoaderScene", 5);
     }
 
-    // The Options sliders set the volumes, kept in the save and used after a reload.
-    [Fact]
-    public void TheOptionsVolumeSlidersAreSavedAndUsedAfterAReload()
-    {
-        TestGame.Start();
-        TestGame.Run("press MapOptionsButton", "frames 40", "slider SoundVolumeSlider 0.25", "slider MusicVolumeSlider 0.5", "frames 2");
-        Assert.Equal(0.5f, Music().volume);
-        TestGame.Run("press OptionsExitButton", "frames 40");
-        TestGame.Restart();
-        Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume());
-        Assert.Equal(0.5f, Music().volume);
-    }
-
     [Fact]
     public void TuneMenuAndStringLibraryReadTheirDataFiles()
     {

@@ -81,6 +81,7 @@ public class PopupTests
         TestGame.Restart();
         Assert.Contains("soundVolume=\"0.25\" musicVolume=\"0.75\"", TestGame.SaveText());
         Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume());
+        Assert.Equal(0.75f, SoundManager.Instance.GetMusicVolume());
         Press("MapOptionsButton", 40);
         Assert.Equal(0.25f, EngineHost.LastGui.Last(g => g.Name == "SoundVolumeSlider").Value);
         Assert.Equal(0.75f, EngineHost.LastGui.Last(g => g.Name == "MusicVolumeSlider").Value);

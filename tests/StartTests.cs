@@ -3,11 +3,12 @@ using Xunit;
 
 public class StartTests
 {
+    // The host's first scene sets the game going: through the loader scene to the map and its HUD.
     [Fact]
-    public void TheHostStartsTheGameOnTheMapWithANewSave()
+    public void TheHostStartsTheGameOnTheMap()
     {
         TestGame.Start();
         Assert.Equal("unityMap", Application.loadedLevelName);
-        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(TestGame.SaveFolder, "Save.xml")));
+        Assert.NotNull(GameObject.Find("Node-h0"));
     }
 }
