@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend, Additive }
 
     public sealed class AnimationEvent
     {
@@ -27,16 +26,9 @@ namespace UnityEngine
         readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
         // Settable here (Unity derives it from the curves): prefab builders give each clip its length.
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events.Clear(); m_Events.AddRange(value); } }
         public void AddEvent(AnimationEvent e) { m_Events.Add(e); }
-        // Curves animate nothing here; a curve only stretches the clip's length to its last key.
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-        {
-            if (curve != null && curve.keys.Length > 0) length = Math.Max(length, curve.keys[curve.keys.Length - 1].time);
-        }
-        public void ClearCurves() { }
     }
 
     public struct Keyframe
@@ -51,14 +43,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
         public int length { get { return keys.Length; } }
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) { return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd)); }
-        public float Evaluate(float t)
-        {
-            if (keys.Length == 0) return 0;
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-                if (t <= keys[i].time) return Mathf.Lerp(keys[i - 1].value, keys[i].value, Mathf.InverseLerp(keys[i - 1].time, keys[i].time, t));
-            return keys[keys.Length - 1].value;
-        }
     }
 
     public sealed class AnimationState
@@ -69,14 +53,10 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public float time { get; set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; }
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
-        public float normalizedSpeed { get { return length > 0 ? speed / length : 0f; } set { speed = value * length; } }
-        internal AnimationState Copy() { return new AnimationState { name = name, clip = clip, speed = speed, layer = layer, wrapMode = wrapMode, blendMode = blendMode }; }
+        internal AnimationState Copy() { return new AnimationState { name = name, clip = clip, speed = speed, layer = layer, wrapMode = wrapMode }; }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
@@ -90,8 +70,6 @@ namespace UnityEngine
         public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
         public bool isPlaying { get { return m_States.Exists(s => s.enabled); } }
         public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
-        public int GetClipCount() { return m_States.Count; }
-        public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s != null ? s.clip : null; }
         public void AddClip(AnimationClip clip, string newName)
         {
             RemoveClip(newName);
@@ -122,11 +100,10 @@ namespace UnityEngine
             Start(s);
             return true;
         }
-        void Start(AnimationState s) { s.enabled = true; s.weight = 1f; s.time = 0; s.m_Prev = -1e-4f; }
+        void Start(AnimationState s) { s.enabled = true; s.time = 0; s.m_Prev = -1e-4f; }
         public void CrossFade(string animation) { Play(animation); }
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { AnimationState s = StateFor(animation); if (s != null) { if (!s.enabled) Start(s); s.weight = targetWeight; } }
         public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
         public AnimationState PlayQueued(string animation, QueueMode queue) { return PlayQueued(animation, queue, PlayMode.StopSameLayer); }
         public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode)
@@ -136,13 +113,11 @@ namespace UnityEngine
             if (queue == QueueMode.PlayNow || !isPlaying) Play(animation, mode); else m_Queue.Add(s);
             return s;
         }
-        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { return PlayQueued(animation, queue, mode); }
         public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0; } m_Queue.Clear(); }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
         public void Rewind() { foreach (AnimationState s in m_States) s.time = 0; }
         public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
-        public void Sample() { }
 
         internal override void EngineAwake() { if (playAutomatically && clip != null) Play(); }
         internal override void AfterClone(Dictionary<object, object> map)
@@ -188,10 +163,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; set; }
-        public int samples { get; set; }
-        public int channels { get; set; } = 1;
-        public int frequency { get; set; } = 44100;
-        public bool isReadyToPlay { get { return true; } }
     }
 
     public sealed class AudioSource : Behaviour
@@ -204,7 +175,6 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Playing; } }
         public void Play() { if (clip == null) return; m_Playing = true; time = 0; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { m_Playing = false; time = 0; }
@@ -221,9 +191,4 @@ namespace UnityEngine
         }
     }
 
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
 }

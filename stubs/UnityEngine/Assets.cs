@@ -9,18 +9,12 @@ using System.Text;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7 }
 
     public class Texture : Object
     {
         internal int m_Width, m_Height;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture
@@ -30,10 +24,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { m_Width = width; m_Height = height; this.format = format; m_Pixels = new Color[Math.Max(0, width * height)]; }
         Color[] Px { get { if (m_Pixels.Length != m_Width * m_Height) Array.Resize(ref m_Pixels, m_Width * m_Height); return m_Pixels; } }
-        public Color GetPixel(int x, int y) { return m_Width == 0 || m_Height == 0 ? Color.clear : Px[Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1)]; }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Px[y * m_Width + x] = c; }
-        public Color[] GetPixels() { return (Color[])Px.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, Px, Math.Min(colors.Length, Px.Length)); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
@@ -60,20 +50,14 @@ namespace UnityEngine
     {
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
-        public bool isPowerOfTwo { get; set; }
         bool m_Created;
         public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
-        public bool IsCreated() { return m_Created; }
-        public void DiscardContents() { }
     }
 
     public sealed class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public bool isSupported { get { return true; } }
     }
 
     public class Material : Object
@@ -88,17 +72,12 @@ namespace UnityEngine
         T Get<T>(string p, T def) { object v; return m_Props.TryGetValue(p, out v) && v is T t ? t : def; }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Vector2 mainTextureOffset { get { return Get("_MainTex_ST_o", Vector2.zero); } set { m_Props["_MainTex_ST_o"] = value; } }
-        public Vector2 mainTextureScale { get { return Get("_MainTex_ST_s", Vector2.one); } set { m_Props["_MainTex_ST_s"] = value; } }
         public Texture GetTexture(string p) { return Get<Texture>(p, null); }
         public void SetTexture(string p, Texture t) { m_Props[p] = t; }
         public Color GetColor(string p) { return Get(p, Color.white); }
         public void SetColor(string p, Color c) { m_Props[p] = c; }
         public float GetFloat(string p) { return Get(p, 0f); }
         public void SetFloat(string p, float f) { m_Props[p] = f; }
-        public void SetTextureOffset(string p, Vector2 o) { m_Props[p + "_ST_o"] = o; }
-        public void SetTextureScale(string p, Vector2 s) { m_Props[p + "_ST_s"] = s; }
-        public bool HasProperty(string p) { return true; }
     }
 
     public sealed class Mesh : Object
@@ -111,8 +90,6 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Bounds bounds;
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
-        public int subMeshCount { get; set; } = 1;
         public void RecalculateBounds()
         {
             if (m_Vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -121,10 +98,7 @@ namespace UnityEngine
             bounds = b;
         }
         public void RecalculateNormals() { normals = new Vector3[m_Vertices.Length]; for (int i = 0; i < normals.Length; i++) normals[i] = Vector3.back; }
-        public void Optimize() { }
         public void Clear() { m_Vertices = new Vector3[0]; normals = new Vector3[0]; uv = uv2 = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; bounds = new Bounds(); }
-        public void SetTriangles(int[] tris, int submesh) { triangles = tris; }
-        public int[] GetTriangles(int submesh) { return triangles; }
         internal override Object CloneAsset()
         {
             Mesh m = new Mesh { name = name, normals = (Vector3[])normals.Clone(), uv = (Vector2[])uv.Clone(), uv2 = (Vector2[])uv2.Clone(), colors = (Color[])colors.Clone(), triangles = (int[])triangles.Clone(), tangents = (Vector4[])tangents.Clone() };
@@ -135,7 +109,6 @@ namespace UnityEngine
     public sealed class Font : Object
     {
         public Material material { get; set; }
-        public bool dynamic { get { return true; } }
         public Font() { }
         public Font(string name) { this.name = name; }
     }
@@ -153,7 +126,6 @@ namespace UnityEngine
         }
     }
 
-    public enum TextAlignment { Left, Center, Right }
     public sealed class TextMesh : Component
     {
         public string text = "";
@@ -161,9 +133,7 @@ namespace UnityEngine
         public int fontSize;
         public FontStyle fontStyle;
         public TextAnchor anchor;
-        public TextAlignment alignment;
         public Color color = Color.white;
-        public float characterSize = 1f, lineSpacing = 1f, offsetZ, tabSize = 4f;
         public bool richText = true;
     }
 
@@ -209,10 +179,8 @@ namespace UnityEngine
             }
             return Placeholder(path, t);
         }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { m_Asset = Load(path, type), m_Done = true }; }
-        public static void UnloadAsset(Object asset) { }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
     }
 
@@ -262,7 +230,6 @@ namespace UnityEngine
         }
         public AssetBundleRequest LoadAsync(string n, Type type) { return new AssetBundleRequest { m_Asset = Load(n, type), m_Done = true }; }
         public void Unload(bool unloadAllLoadedObjects) { m_Unloaded = true; }
-        public static AssetBundle CreateFromFile(string path) { return File.Exists(path) ? new AssetBundle(path) : null; }
     }
 
     public static class Caching
@@ -271,7 +238,6 @@ namespace UnityEngine
         public static bool ready { get { return true; } }
         public static bool enabled { get { return true; } set { } }
         public static bool IsVersionCached(string url, int version) { return s_Cached.Contains(url + "#" + version); }
-        public static bool CleanCache() { s_Cached.Clear(); return true; }
     }
 
     // Reads file:// URLs on this machine, finishing on the next frame; any other scheme fails with an
@@ -284,7 +250,6 @@ namespace UnityEngine
         AssetBundle m_Bundle;
         public string url { get; private set; }
         public WWW(string url) : this(url, (byte[])null) { }
-        public WWW(string url, WWWForm form) : this(url, (byte[])null) { }
         public WWW(string url, byte[] postData)
         {
             this.url = url;
@@ -306,17 +271,6 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public AssetBundle assetBundle { get { return m_File == null ? null : m_Bundle ?? (m_Bundle = new AssetBundle(m_File)); } }
-        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
         public void Dispose() { }
-    }
-
-    public sealed class WWWForm
-    {
-        readonly Dictionary<string, string> m_Fields = new Dictionary<string, string>();
-        public void AddField(string fieldName, string value) { m_Fields[fieldName] = value; }
-        public void AddField(string fieldName, int i) { m_Fields[fieldName] = i.ToString(); }
-        public byte[] data { get { List<string> p = new List<string>(); foreach (var kv in m_Fields) p.Add(Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value)); return Encoding.UTF8.GetBytes(string.Join("&", p)); } }
     }
 }

@@ -1,19 +1,17 @@
 // Stand-in for Unity's engine (UnityEngine): Camera (orthographic and perspective projection),
-// renderers, mesh filter, colliders, Rigidbody and Physics raycasts against box-shaped colliders.
+// renderers, mesh filter, colliders and Physics raycasts against box-shaped colliders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
         public bool orthographic;
         public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture;
@@ -22,13 +20,10 @@ namespace UnityEngine
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera current { get { return main; } }
         public static Camera[] allCameras { get { return ((Camera[])FindObjectsOfType(typeof(Camera))).Where(c => c.enabled).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
         public Rect pixelRect { get { return new Rect(targetTexture != null ? 0 : Screen.width * rect.x, targetTexture != null ? 0 : Screen.height * rect.y, pixelWidth, pixelHeight); } }
         public float aspect { get { return m_Aspect > 0 ? m_Aspect : pixelHeight > 0 ? pixelWidth / (float)pixelHeight : 1f; } set { m_Aspect = value; } }
-        public void ResetAspect() { m_Aspect = -1; }
-        public void Render() { }
 
         Matrix4x4 CamToWorld { get { return Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one); } }
         // Half extents of the view at distance z from the camera.
@@ -56,10 +51,7 @@ namespace UnityEngine
             return new Ray(o, orthographic ? transform.forward : o - transform.position);
         }
         public Vector3 ViewportToScreenPoint(Vector3 v) { Rect pr = pixelRect; return new Vector3(pr.x + v.x * pr.width, pr.y + v.y * pr.height, v.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 s) { Rect pr = pixelRect; return new Vector3((s.x - pr.x) / pr.width, (s.y - pr.y) / pr.height, s.z); }
         public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(ViewportToScreenPoint(v)); }
-        public Vector3 WorldToViewportPoint(Vector3 p) { return ScreenToViewportPoint(WorldToScreenPoint(p)); }
-        public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
     }
 
     public class Renderer : Component
@@ -67,13 +59,6 @@ namespace UnityEngine
         internal Material[] m_Materials = new Material[0];
         internal bool m_Owned;
         public bool enabled { get; set; } = true;
-        public bool castShadows { get; set; } = true;
-        public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; m_Owned = false; } }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_Owned = false; } }
         // As in Unity, reading material/materials gives this renderer its own copies.
         public Material material { get { return materials[0]; } set { m_Materials = new[] { value }; m_Owned = true; } }
         public Material[] materials
@@ -98,7 +83,6 @@ namespace UnityEngine
         internal override void AfterClone(Dictionary<object, object> map) { m_Materials = (Material[])m_Materials.Clone(); m_Owned = false; }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
 
     public sealed class MeshFilter : Component
     {
@@ -115,8 +99,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
         internal virtual void LocalBox(out Vector3 min, out Vector3 max)
         {
             MeshFilter mf = GetComponent<MeshFilter>();
@@ -124,7 +106,6 @@ namespace UnityEngine
             min = b.min; max = b.max;
         }
         public Bounds bounds { get { Vector3 a, b; LocalBox(out a, out b); return Physics.WorldBounds(transform.localToWorldMatrix, a, b); } }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { Bounds b = bounds; return Vector3.Min(Vector3.Max(p, b.min), b.max); }
         public bool Raycast(Ray ray, out RaycastHit hit, float distance)
         {
             hit = new RaycastHit();
@@ -155,31 +136,10 @@ namespace UnityEngine
         public Vector3 center, size = Vector3.one;
         internal override void LocalBox(out Vector3 min, out Vector3 max) { min = center - size * 0.5f; max = center + size * 0.5f; }
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center; public float radius = 0.5f;
-        internal override void LocalBox(out Vector3 min, out Vector3 max) { min = center - Vector3.one * radius; max = center + Vector3.one * radius; }
-    }
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh; public bool convex;
-        internal override void LocalBox(out Vector3 min, out Vector3 max) { if (sharedMesh != null) { min = sharedMesh.bounds.min; max = sharedMesh.bounds.max; } else base.LocalBox(out min, out max); }
-    }
-
-    public enum ForceMode { Force, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity, angularVelocity;
-        public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true;
-        public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-        public void AddForce(Vector3 f, ForceMode mode) { velocity += mode == ForceMode.VelocityChange ? f : mode == ForceMode.Impulse ? f / mass : f / mass * Time.fixedDeltaTime; }
-    }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5, AllLayers = -1, IgnoreRaycastLayer = 4;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static Bounds WorldBounds(Matrix4x4 m, Vector3 a, Vector3 b)
         {
             Bounds r = new Bounds(m.MultiplyPoint3x4(a), Vector3.zero);

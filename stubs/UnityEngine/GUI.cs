@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (UnityEngine): immediate-mode GUI (GUI, GUIUtility, GUIStyle, GUIContent,
+// Stand-in for Unity's engine (UnityEngine): immediate-mode GUI (GUI, GUIStyle, GUIContent,
 // GUISkin, Event, GL). Each control drawn in the frame's OnGUI pass is recorded for the host; a Button
 // answers the tap that ended this frame (pressed and released inside its rect).
 using System;
@@ -18,8 +18,6 @@ namespace UnityEngine
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
-    public enum TextClipping { Overflow, Clip }
     public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, DragUpdated, DragPerform, Ignore = 11, Used = 12 }
 
     public static class GUI
@@ -80,8 +78,6 @@ namespace UnityEngine
         static string Text(Texture t) { return t != null ? "[" + t.name + "]" : ""; }
 
         public static void SetNextControlName(string name) { s_NextName = name; }
-        public static string GetNameOfFocusedControl() { return ""; }
-        public static void FocusControl(string name) { }
 
         public static void Label(Rect r, string text) { Record("Label", r, text); }
         public static void Label(Rect r, string text, GUIStyle style) { Record("Label", r, text); }
@@ -172,33 +168,13 @@ namespace UnityEngine
         public static void EndScrollView(bool handleScrollWheel) { EndGroup(); }
     }
 
-    public static class GUIUtility
-    {
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
-        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivot)
-        {
-            GUI.matrix = Matrix4x4.TRS(pivot, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale.x, scale.y, 1)) * Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one) * GUI.matrix;
-        }
-        public static void RotateAroundPivot(float angle, Vector2 pivot)
-        {
-            GUI.matrix = Matrix4x4.TRS(pivot, Quaternion.identity, Vector3.one) * Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, 0, angle), Vector3.one) * Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one) * GUI.matrix;
-        }
-        public static Vector2 GUIToScreenPoint(Vector2 p) { return GUI.matrix.MultiplyPoint3x4(p); }
-        public static Vector2 ScreenToGUIPoint(Vector2 p) { return GUI.matrix.inverse.MultiplyPoint3x4(p); }
-    }
-
     public sealed class Event
     {
         internal static Event s_Current;
         public static Event current { get { return s_Current; } set { s_Current = value; } }
         public EventType type;
         public Vector2 mousePosition;
-        public int button, clickCount;
-        public KeyCode keyCode;
         public char character;
-        public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag || type == EventType.MouseMove; } }
-        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
         public void Use() { type = EventType.Used; }
     }
 
@@ -230,8 +206,6 @@ namespace UnityEngine
         public FontStyle fontStyle;
         public TextAnchor alignment;
         public bool wordWrap, richText = true, stretchWidth = true, stretchHeight;
-        public TextClipping clipping;
-        public ImagePosition imagePosition;
         public Vector2 contentOffset;
         public float fixedWidth, fixedHeight;
         public GUIStyle() { }
@@ -239,7 +213,7 @@ namespace UnityEngine
         {
             if (other == null) return;
             name = other.name; font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; wordWrap = other.wordWrap;
-            richText = other.richText; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight; clipping = other.clipping; imagePosition = other.imagePosition;
+            richText = other.richText; stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight;
             contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
             normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active); focused = Copy(other.focused);
             onNormal = Copy(other.onNormal); onHover = Copy(other.onHover); onActive = Copy(other.onActive); onFocused = Copy(other.onFocused);
@@ -248,23 +222,6 @@ namespace UnityEngine
         static GUIStyleState Copy(GUIStyleState s) { return new GUIStyleState { textColor = s.textColor, background = s.background }; }
         static RectOffset Copy(RectOffset o) { return new RectOffset(o.left, o.right, o.top, o.bottom); }
         public static GUIStyle none { get { return new GUIStyle(); } }
-        public float lineHeight { get { return (fontSize > 0 ? fontSize : 13) * 1.2f; } }
-        // Text is measured at 0.6 em per character, one line per '\n' (no font files here).
-        public Vector2 CalcSize(GUIContent c)
-        {
-            string[] lines = (c != null && c.text != null ? c.text : "").Split('\n');
-            int longest = 0; foreach (string l in lines) longest = Math.Max(longest, l.Length);
-            float em = fontSize > 0 ? fontSize : 13;
-            return new Vector2(longest * em * 0.6f + padding.horizontal, lines.Length * lineHeight + padding.vertical);
-        }
-        public float CalcHeight(GUIContent c, float width)
-        {
-            Vector2 s = CalcSize(c);
-            if (!wordWrap || width <= padding.horizontal) return s.y;
-            int rows = Math.Max(1, (int)Math.Ceiling((s.x - padding.horizontal) / (width - padding.horizontal)));
-            return rows * lineHeight + padding.vertical;
-        }
-        public void CalcMinMaxWidth(GUIContent c, out float min, out float max) { min = max = CalcSize(c).x; }
         public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
     }
 
@@ -302,8 +259,5 @@ namespace UnityEngine
     public static class GL
     {
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
     }
 }

@@ -12,9 +12,7 @@ namespace UnityEngine
         internal int m_FingerId; internal Vector2 m_Position, m_Delta; internal TouchPhase m_Phase;
         public int fingerId { get { return m_FingerId; } }
         public Vector2 position { get { return m_Position; } }
-        public Vector2 deltaPosition { get { return m_Delta; } }
         public float deltaTime { get { return Time.deltaTime; } }
-        public int tapCount { get { return 1; } }
         public TouchPhase phase { get { return m_Phase; } }
     }
 
@@ -90,22 +88,12 @@ namespace UnityEngine
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition { get { return s_Mouse; } }
-        public static Vector3 acceleration { get { return new Vector3(0, 0, -1); } }
         static TouchPhase? Phase0 { get { foreach (Touch t in s_Touches) if (t.m_FingerId == 0) return t.m_Phase; return null; } }
         public static bool GetMouseButton(int button) { TouchPhase? p = Phase0; return button == 0 && p != null && p != TouchPhase.Ended && p != TouchPhase.Canceled; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && Phase0 == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && Phase0 == TouchPhase.Ended; }
-        public static bool GetButton(string name) { return name == "Fire1" && GetMouseButton(0); }
         public static bool GetButtonDown(string name) { return name == "Fire1" && GetMouseButtonDown(0); }
-        public static bool GetButtonUp(string name) { return name == "Fire1" && GetMouseButtonUp(0); }
-        public static float GetAxis(string name) { return 0f; }
         public static bool GetKeyDown(KeyCode key) { return key != KeyCode.None && s_Key == key || key == KeyCode.Mouse0 && GetMouseButtonDown(0); }
-        public static bool GetKey(KeyCode key) { return key != KeyCode.None && s_Key == key || key == KeyCode.Mouse0 && GetMouseButton(0); }
-        public static bool GetKeyUp(KeyCode key) { return key != KeyCode.None && s_KeyUp == key || key == KeyCode.Mouse0 && GetMouseButtonUp(0); }
         public static bool GetKeyDown(string name) { KeyCode k; return Enum.TryParse(name, true, out k) && GetKeyDown(k); }
-        public static bool anyKeyDown { get { return s_Key != KeyCode.None || GetMouseButtonDown(0); } }
-        public static bool anyKey { get { return s_Key != KeyCode.None || GetMouseButton(0); } }
     }
 }

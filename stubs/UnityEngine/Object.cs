@@ -19,7 +19,6 @@ namespace UnityEngine
         public HideFlags hideFlags;
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public int GetInstanceID() { return m_Id; }
         internal static bool Alive(Object o) { return (object)o != null && !o.m_Destroyed; }
 
         public static implicit operator bool(Object o) { return Alive(o); }
@@ -48,7 +47,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Core.Clone(original, Vector3.zero, Quaternion.identity, false); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Core.Clone(original, position, rotation, true); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -64,7 +62,6 @@ namespace UnityEngine
             for (int i = 0; i < found.Count; i++) arr[i] = found[i];
             return arr;
         }
-        public static Object FindObjectOfType(Type type) { Object[] a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
 
         // Used by Instantiate for non-GameObject assets (materials, textures, scriptable objects).
         internal virtual Object CloneAsset() { Object o = (Object)MemberwiseClone(); o.m_Id = ++s_NextId; o.m_Destroyed = false; return o; }
