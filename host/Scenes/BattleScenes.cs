@@ -10,10 +10,7 @@ namespace Host
 		// A named node under parent; a blank renderer if drawn, a box collider the size of its scale if tapped.
 		static GameObject BNode(string name, GameObject parent, float x, float y, float z, bool drawn = true, bool tapped = false)
 		{
-			GameObject go = new GameObject(name);
-			if (parent != null)
-				go.transform.parent = parent.transform;
-			go.transform.localPosition = new Vector3(x, y, z);
+			GameObject go = Obj(name, parent, x, y, z);
 			if (drawn)
 				go.AddComponent<MeshRenderer>();
 			if (tapped)
@@ -51,10 +48,7 @@ namespace Host
 		{
 			Scenes["battleScene"] = () =>
 			{
-				Camera cam = BNode("Main Camera", null, 0f, 0f, -10f, false).AddComponent<Camera>();
-				cam.tag = "MainCamera";
-				cam.orthographic = true;
-				cam.orthographicSize = 5f;
+				Cam("Main Camera", 0f, 0f, 5f, 0f).tag = "MainCamera";
 				BNode("DeckManager", null, 0f, 0f, 0f, false).AddComponent<DeckManager>().gameObject.tag = "DeckManager";
 				// A tap on the table hits, a swipe across it stands: it lies behind everything else.
 				BNode("SwipeAndTapHandler", null, 0f, 0f, 5f, false, true).transform.localScale = new Vector3(14f, 10f, 0.1f);

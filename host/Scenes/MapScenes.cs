@@ -91,9 +91,7 @@ namespace Host
 
 		static GameObject Blank(string name)
 		{
-			GameObject go = new GameObject(name);
-			go.AddComponent<MeshRenderer>();
-			return go;
+			return BNode(name, null, 0f, 0f, 0f);
 		}
 
 		static partial void RegisterMap()

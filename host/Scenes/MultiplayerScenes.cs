@@ -9,9 +9,7 @@ namespace Host
 		{
 			Scenes["multiPlayerSetupScene"] = () =>
 			{
-				GameObject camera = new GameObject("Main Camera");
-				camera.tag = "MainCamera";
-				camera.AddComponent<Camera>();
+				MainCamera();
 				// UIManagerComponent finds the lobby by this name to pass it the lobby's UI events.
 				new GameObject("MultiplayerLobbyManager").AddComponent<MultiplayerLobbyManager>();
 			};
