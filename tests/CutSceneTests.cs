@@ -5,18 +5,11 @@ using Xunit;
 // Cut scenes (dialog, tap to continue, skip, their exits) and the scrolling credits.
 public class CutSceneTests
 {
-    static string Text(string name) { return EngineHost.LastGui.Last(g => g.Name == name).Text; }
-
-    static void Press(string name, int frames)
-    {
-        TestGame.RunUntil(() => TestGame.Shows(name), 300);
-        TestGame.Run("press " + name, "frames " + frames);
-    }
 
     static void PlayFromOptions(string button)
     {
-        Press("MapOptionsButton", 40);
-        Press(button, 10);
+        TestGame.PressWhenShown("MapOptionsButton", 40);
+        TestGame.PressWhenShown(button, 10);
         TestGame.RunUntil(() => Application.loadedLevelName == "cutScene" && TestGame.Shows("SkipButton"), 300);
     }
 
@@ -27,23 +20,23 @@ public class CutSceneTests
         CutSceneManager.Instance.SetNextCutScene("CutScenes/CS_Intro");
         SceneManager.Instance.LoadScene("cutScene");
         TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
-        Assert.Equal("Long ago, the four card realms lived in peace.", Text("ChatText"));
+        Assert.Equal("Long ago, the four card realms lived in peace.", TestGame.Text("ChatText"));
         Assert.True(TestGame.Shows("LeftChatBubble"));
         Assert.NotEmpty(GameObject.Find("JackNode").GetComponentsInChildren<CharacterCustomizationComponent>());
         TestGame.Run("frames 150");
-        Assert.Equal("Long ago, the four card realms lived in peace.", Text("ChatText"));
+        Assert.Equal("Long ago, the four card realms lived in peace.", TestGame.Text("ChatText"));
 
-        Press("AdvanceCutSceneDialogButton", 20);
-        Assert.Equal("Then the Joker shuffled the deck and cast the realms into chaos.", Text("ChatText"));
+        TestGame.PressWhenShown("AdvanceCutSceneDialogButton", 20);
+        Assert.Equal("Then the Joker shuffled the deck and cast the realms into chaos.", TestGame.Text("ChatText"));
         Assert.True(TestGame.Shows("RightChatBubble"));
         Assert.False(TestGame.Shows("LeftChatBubble"));
-        Press("AdvanceCutSceneDialogButton", 20);
-        Press("AdvanceCutSceneDialogButton", 20);
+        TestGame.PressWhenShown("AdvanceCutSceneDialogButton", 20);
+        TestGame.PressWhenShown("AdvanceCutSceneDialogButton", 20);
         TestGame.RunUntil(() => TestGame.Shows("CutSceneTapToContinueLabel"), 300);
-        Assert.Equal("Jack! Your journey starts in the Heart Realm.", Text("BottomChatText"));
+        Assert.Equal("Jack! Your journey starts in the Heart Realm.", TestGame.Text("BottomChatText"));
         TestGame.Run("frames 150");
         Assert.Equal("cutScene", Application.loadedLevelName);
-        Press("CutSceneTapToContinue", 5);
+        TestGame.PressWhenShown("CutSceneTapToContinue", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
     }
 
@@ -56,17 +49,17 @@ public class CutSceneTests
         CutSceneManager.Instance.SetNextCutScene("CutScenes/CS_AceTale");
         SceneManager.Instance.LoadScene("cutScene");
         TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
-        Press("SkipButton", 5);
+        TestGame.PressWhenShown("SkipButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
 
         PlayFromOptions("WatchIntroButton");
-        Press("SkipButton", 5);
+        TestGame.PressWhenShown("SkipButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
 
         TestGame.Run("frames 120");
         TestGame.Run("touch Node-h0");
         TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
-        Press("SkipButton", 5);
+        TestGame.PressWhenShown("SkipButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "battleScene", 300);
     }
 
@@ -79,15 +72,15 @@ public class CutSceneTests
         CutSceneManager.Instance.SetNextCutScene("CutScenes/Outro/CSOutro_V2");
         SceneManager.Instance.LoadScene("cutScene");
         TestGame.RunUntil(() => TestGame.Shows("ChatText"), 300);
-        for (int i = 0; i < 2; i++) Press("AdvanceCutSceneDialogButton", 20);
+        for (int i = 0; i < 2; i++) TestGame.PressWhenShown("AdvanceCutSceneDialogButton", 20);
         TestGame.RunUntil(() => Application.loadedLevelName == "creditsScene" && TestGame.Shows("line0"), 600);
-        Assert.Equal("Credits", Text("line0"));
+        Assert.Equal("Credits", TestGame.Text("line0"));
         float y = EngineHost.LastGui.Last(g => g.Name == "line0").Rect.y;
         TestGame.Run("frames 30");
         Assert.True(EngineHost.LastGui.Last(g => g.Name == "line0").Rect.y < y - 20);
         TestGame.RunUntil(() => TestGame.Shows("line3"), 300);
-        Assert.Equal("Designer One", Text("line3"));
-        Press("CreditsExitButton", 5);
+        Assert.Equal("Designer One", TestGame.Text("line3"));
+        TestGame.PressWhenShown("CreditsExitButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
 
         SceneManager.Instance.LoadScene("creditsScene");

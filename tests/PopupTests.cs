@@ -8,26 +8,19 @@ using Xunit;
 // and lead on to one another.
 public class PopupTests
 {
-    static void Press(string name, int frames)
-    {
-        Assert.True(TestGame.Shows(name), name + " is not on screen\n" + TestGame.Screen());
-        TestGame.Run("press " + name, "frames " + frames);
-    }
-
-    static string Text(string name) { return EngineHost.LastGui.Last(g => g.Name == name).Text; }
 
     [Fact]
     public void APopupClosesFromItsButtonAndAHideCallbackRunsOnlyOnceThePanelIsGone()
     {
         TestGame.Start();
-        Press("MapOptionsButton", 40);
-        Press("OptionsExitButton", 5);
+        TestGame.Press("MapOptionsButton", 40);
+        TestGame.Press("OptionsExitButton", 5);
         Assert.True(TestGame.Shows("OptionsTitle")); // still sliding out
         TestGame.Run("frames 50");
         Assert.False(TestGame.Shows("OptionsTitle"));
         Assert.True(TestGame.Shows("MapOptionsButton")); // the close button's callback brings the map back
 
-        Press("MapOptionsButton", 40);
+        TestGame.Press("MapOptionsButton", 40);
         int first = 0, second = 0;
         bool goneWhenRun = false;
         OptionsPopupManager.Instance.Hide(() => { first++; goneWhenRun = UIManager.Instance.GetUIScene("Options").hidden; });
@@ -51,14 +44,14 @@ public class PopupTests
     public void EscapeClosesThePopupThatIsOpenAndOnTheBareMapOpensTheQuitPopup()
     {
         TestGame.Start();
-        Press("MapOptionsButton", 40);
+        TestGame.Press("MapOptionsButton", 40);
         TestGame.Run("key Escape", "frames 50");
         Assert.False(TestGame.Shows("OptionsTitle"));
         Assert.True(TestGame.Shows("MapOptionsButton"));
 
         AchievementManager.Instance.IncrementAchievement("ACH_WNOD", 1);
         TestGame.Run("frames 40");
-        Assert.Equal("Untouchable", Text("AchievementPopupText"));
+        Assert.Equal("Untouchable", TestGame.Text("AchievementPopupText"));
         TestGame.Run("key Escape", "frames 40");
         Assert.False(TestGame.Shows("AchievementPopupText"));
         Assert.False(TestGame.Shows("QuitText")); // one action a press
@@ -74,15 +67,15 @@ public class PopupTests
     public void TheOptionsSlidersSetTheVolumesThatAReloadKeeps()
     {
         TestGame.Start();
-        Press("MapOptionsButton", 40);
+        TestGame.Press("MapOptionsButton", 40);
         TestGame.Run("slider SoundVolumeSlider 0.25", "slider MusicVolumeSlider 0.75", "frames 2");
-        Press("OptionsExitButton", 40);
+        TestGame.Press("OptionsExitButton", 40);
 
         TestGame.Restart();
         Assert.Contains("soundVolume=\"0.25\" musicVolume=\"0.75\"", TestGame.SaveText());
         Assert.Equal(0.25f, SoundManager.Instance.GetSoundVolume());
         Assert.Equal(0.75f, SoundManager.Instance.GetMusicVolume());
-        Press("MapOptionsButton", 40);
+        TestGame.Press("MapOptionsButton", 40);
         Assert.Equal(0.25f, EngineHost.LastGui.Last(g => g.Name == "SoundVolumeSlider").Value);
         Assert.Equal(0.75f, EngineHost.LastGui.Last(g => g.Name == "MusicVolumeSlider").Value);
     }
@@ -94,36 +87,36 @@ public class PopupTests
         AchievementManager.Instance.IncrementAchievement("ACH_WDDN", 3);
         AchievementManager.Instance.IncrementAchievement("ACH_WNOD", 1);
         TestGame.Run("frames 40");
-        Press("MapOptionsButton", 40);
-        Press("MapAchievementsButton", 40);
-        Press("MapExitButton", 5);
+        TestGame.Press("MapOptionsButton", 40);
+        TestGame.Press("MapAchievementsButton", 40);
+        TestGame.Press("MapExitButton", 5);
         Assert.False(TestGame.Shows("OptionsTitle"));
         Assert.False(TestGame.Shows("AchievementListTitle"));
         Assert.False(EngineHost.QuitRequested);
 
-        Press("AchievementPopupCloseButton", 40);
+        TestGame.Press("AchievementPopupCloseButton", 40);
         Assert.False(TestGame.Shows("AchievementPopupText"));
-        Press("MapAchievementsButton", 40);
-        Assert.Equal("Untouchable   1 / 1", Text("AchievementLine0"));
-        Assert.Equal("Double Trouble   3 / 10", Text("AchievementLine2"));
+        TestGame.Press("MapAchievementsButton", 40);
+        Assert.Equal("Untouchable   1 / 1", TestGame.Text("AchievementLine0"));
+        Assert.Equal("Double Trouble   3 / 10", TestGame.Text("AchievementLine2"));
     }
 
     [Fact]
     public void TheAchievementsScreenClosesFromItsButtonOrTheBackKeyAndOpensAgain()
     {
         TestGame.Start();
-        Press("MapAchievementsButton", 40);
-        Press("AchievementListExitButton", 40);
+        TestGame.Press("MapAchievementsButton", 40);
+        TestGame.Press("AchievementListExitButton", 40);
         Assert.False(TestGame.Shows("AchievementListTitle"));
         TestGame.Run("frames 30");
-        Press("MapAchievementsButton", 40);
+        TestGame.Press("MapAchievementsButton", 40);
         Assert.True(TestGame.Shows("AchievementLine4"));
 
         TestGame.Run("key Escape"); // the back key leaves the screen for a fresh map
         TestGame.RunUntil(() => TestGame.Shows("MapOptionsButton") && !TestGame.Shows("AchievementListTitle"), 300);
         TestGame.Run("frames 120");
         Assert.False(TestGame.Shows("QuitText"));
-        Press("MapAchievementsButton", 40);
+        TestGame.Press("MapAchievementsButton", 40);
         Assert.True(TestGame.Shows("AchievementLine4"));
     }
 
@@ -133,27 +126,27 @@ public class PopupTests
         TestGame.Start();
         // Until TestGame makes it after Boot (asked of the lead): the receiver of the cloud replies, as AzureAndroidManager's static constructor makes it.
         if (GameObject.Find("AzureAndroidManager") == null) Object.DontDestroyOnLoad(new GameObject("AzureAndroidManager").AddComponent<AzureAndroidManager>().gameObject);
-        Press("MapOptionsButton", 40);
+        TestGame.Press("MapOptionsButton", 40);
         Assert.False(TestGame.Shows("MainMenuAzureBackup"));
-        Press("MainMenuAzureButton", 10);
-        Press("MainMenuAzureBackup", 60);
+        TestGame.Press("MainMenuAzureButton", 10);
+        TestGame.Press("MainMenuAzureBackup", 60);
         Assert.False(TestGame.Shows("OptionsTitle"));
         Assert.True(TestGame.Shows("AzureConfirmBackupText") && TestGame.Shows("AzureConfirmBackupOKButton"));
         Assert.False(TestGame.Shows("AzureConfirmRestoreText") || TestGame.Shows("AzureConfirmRestoreOKButton"));
-        Press("AzureConfirmCancelButton", 60);
+        TestGame.Press("AzureConfirmCancelButton", 60);
         Assert.False(TestGame.Shows("AzureConfirmBackupText"));
-        Assert.Equal("Cloud save ready.", Text("SaveBackupDescriptionLabel")); // nothing sent
+        Assert.Equal("Cloud save ready.", TestGame.Text("SaveBackupDescriptionLabel")); // nothing sent
 
-        Press("MainMenuAzureRestore", 60);
+        TestGame.Press("MainMenuAzureRestore", 60);
         Assert.True(TestGame.Shows("AzureConfirmRestoreText") && TestGame.Shows("AzureConfirmRestoreOKButton"));
         Assert.False(TestGame.Shows("AzureConfirmBackupText") || TestGame.Shows("AzureConfirmBackupOKButton"));
         TestGame.Run("key Escape", "frames 60");
         Assert.False(TestGame.Shows("AzureConfirmRestoreText"));
-        Assert.Equal("Cloud save ready.", Text("SaveBackupDescriptionLabel")); // nothing restored
+        Assert.Equal("Cloud save ready.", TestGame.Text("SaveBackupDescriptionLabel")); // nothing restored
 
-        Press("MainMenuAzureBackup", 60);
-        Press("AzureConfirmBackupOKButton", 60);
-        Assert.Equal("Game backed up.", Text("SaveBackupDescriptionLabel"));
+        TestGame.Press("MainMenuAzureBackup", 60);
+        TestGame.Press("AzureConfirmBackupOKButton", 60);
+        Assert.Equal("Game backed up.", TestGame.Text("SaveBackupDescriptionLabel"));
     }
 
     [Fact]
@@ -161,12 +154,12 @@ public class PopupTests
     {
         TestGame.Start();
         TestGame.Run("key Escape", "frames 40");
-        Press("QuitCancelButton", 40);
+        TestGame.Press("QuitCancelButton", 40);
         Assert.False(TestGame.Shows("QuitText"));
         Assert.True(TestGame.Shows("MapOptionsButton"));
 
         TestGame.Run("key Escape", "frames 40");
-        Press("QuitOKButton", 5);
+        TestGame.Press("QuitOKButton", 5);
         Assert.False(EngineHost.QuitRequested);
         Assert.All(Object.FindObjectsOfType(typeof(Camera)), c => Assert.False(((Camera)c).enabled));
         TestGame.Run("frames 40");
@@ -182,17 +175,17 @@ public class PopupTests
         File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "(<map id=\"Heart\"[^>]*completion=\")\\d+", "${1}2048"));
         TestGame.Restart();
 
-        Press("MapOptionsButton", 40);
+        TestGame.Press("MapOptionsButton", 40);
         Assert.True(TestGame.Shows("RewatchHeartsTaleButton"));
         Assert.False(TestGame.Shows("RewatchDiamondTaleButton") || TestGame.Shows("RewatchOutroButton"));
-        Press("CreditsButton", 60);
+        TestGame.Press("CreditsButton", 60);
         Assert.False(TestGame.Shows("OptionsTitle"));
-        Press("OptionCreditsExitButton", 60);
+        TestGame.Press("OptionCreditsExitButton", 60);
         Assert.True(TestGame.Shows("OptionsTitle"));
         Assert.True(TestGame.Shows("RewatchHeartsTaleButton"));
         Assert.False(TestGame.Shows("RewatchDiamondTaleButton") || TestGame.Shows("RewatchOutroButton"));
 
-        Press("RewatchHeartsTaleButton", 5);
+        TestGame.Press("RewatchHeartsTaleButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "cutScene", 120);
     }
 
@@ -206,27 +199,27 @@ public class PopupTests
         File.WriteAllText(path, Regex.Replace(save, "(<map id=\"Heart\"[^>]*completion=\")\\d+", "${1}31"));
         TestGame.Restart();
 
-        Press("MapShopButton", 30);
-        Press("CCCharacterButton", 10);
-        Press("CCHelpButton", 40);
+        TestGame.Press("MapShopButton", 30);
+        TestGame.Press("CCCharacterButton", 10);
+        TestGame.Press("CCHelpButton", 40);
         Assert.True(TestGame.Shows("CCHelpText"));
         TestGame.Run("key Escape", "frames 40");
         Assert.False(TestGame.Shows("CCHelpText"));
-        Assert.Equal("CHARACTER", Text("CCHeader")); // the store stays
-        Press("CCNotOwnedFilterButton", 10); // and its buttons work again
-        Assert.Equal("STORE", Text("CCHeader"));
+        Assert.Equal("CHARACTER", TestGame.Text("CCHeader")); // the store stays
+        TestGame.Press("CCNotOwnedFilterButton", 10); // and its buttons work again
+        Assert.Equal("STORE", TestGame.Text("CCHeader"));
 
-        Press("CCWeaponButton", 5);
-        Press("BuyBtn0", 30);
-        Press("ConfirmPurchaseConfirmButton", 60);
+        TestGame.Press("CCWeaponButton", 5);
+        TestGame.Press("BuyBtn0", 30);
+        TestGame.Press("ConfirmPurchaseConfirmButton", 60);
         TestGame.Run("key Escape", "frames 40");
         Assert.False(TestGame.Shows("CCPurchaseSuccessText"));
-        Press("CCExitButton", 40); // bought but not yet looked at: asked to equip first
+        TestGame.Press("CCExitButton", 40); // bought but not yet looked at: asked to equip first
         Assert.True(TestGame.Shows("CCExitPromptText"));
-        Press("CCExitPromptEquipButton", 40);
+        TestGame.Press("CCExitPromptEquipButton", 40);
         Assert.False(TestGame.Shows("CCExitPromptText"));
-        Assert.Equal("INVENTORY", Text("CCHeader"));
-        Press("CCExitButton", 60);
+        Assert.Equal("INVENTORY", TestGame.Text("CCHeader"));
+        TestGame.Press("CCExitButton", 60);
         Assert.True(TestGame.Shows("MapShopButton"));
     }
 }

@@ -6,18 +6,11 @@ using Xunit;
 // backup of the save.
 public class SocialTests
 {
-    static void Press(string name, int frames = 10)
-    {
-        TestGame.RunUntil(() => TestGame.Shows(name), 300);
-        TestGame.Run("press " + name, "frames " + frames);
-    }
-
-    static string Text(string name) { return EngineHost.LastGui.Last(g => g.Name == name).Text; }
 
     static void OpenCloudSave()
     {
-        Press("MapOptionsButton", 40);
-        Press("MainMenuAzureButton");
+        TestGame.PressWhenShown("MapOptionsButton", 40);
+        TestGame.PressWhenShown("MainMenuAzureButton");
     }
 
     [Fact]
@@ -25,22 +18,22 @@ public class SocialTests
     {
         TestGame.Start();
         OpenCloudSave();
-        Press("MainMenuAzureRestore", 60); // nothing backed up yet: the restore fails and keeps the save
-        Press("AzureConfirmRestoreOKButton", 60);
-        Assert.StartsWith("Restore failed: ", Text("SaveBackupDescriptionLabel"));
+        TestGame.PressWhenShown("MainMenuAzureRestore", 60); // nothing backed up yet: the restore fails and keeps the save
+        TestGame.PressWhenShown("AzureConfirmRestoreOKButton", 60);
+        Assert.StartsWith("Restore failed: ", TestGame.Text("SaveBackupDescriptionLabel"));
         Assert.Equal(50, SaveSystem.Instance.Money);
 
-        Press("MainMenuAzureBackup", 60);
-        Press("AzureConfirmBackupOKButton", 60);
-        Assert.Equal("Game backed up.", Text("SaveBackupDescriptionLabel"));
+        TestGame.PressWhenShown("MainMenuAzureBackup", 60);
+        TestGame.PressWhenShown("AzureConfirmBackupOKButton", 60);
+        Assert.Equal("Game backed up.", TestGame.Text("SaveBackupDescriptionLabel"));
         SaveSystem.Instance.Money = 999;
         SaveSystem.Instance.Save();
         Assert.Contains("<Money>999</Money>", TestGame.SaveText());
 
-        Press("MainMenuAzureRestore", 60);
-        Press("AzureConfirmRestoreOKButton", 5);
+        TestGame.PressWhenShown("MainMenuAzureRestore", 60);
+        TestGame.PressWhenShown("AzureConfirmRestoreOKButton", 5);
         TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapCoinLabel") && !TestGame.Shows("OptionsTitle"), 900);
-        Assert.Equal("50", Text("MapCoinLabel")); // the game reloaded with the restored save
+        Assert.Equal("50", TestGame.Text("MapCoinLabel")); // the game reloaded with the restored save
         TestGame.Restart();
         Assert.Equal(50, SaveSystem.Instance.Money);
     }
@@ -50,8 +43,8 @@ public class SocialTests
     {
         TestGame.Start();
         TestGame.Run("touch Node-h0");
-        Press("SkipButton", 0);
-        Press("AdvanceDialogButton");
+        TestGame.PressWhenShown("SkipButton", 0);
+        TestGame.PressWhenShown("AdvanceDialogButton");
         TestGame.Run("press AdvanceDialogButton", "frames 60", "press TutorialButtonYes", "frames 30", "press AdvanceDialogButton", "frames 30",
                      "touch Button_Hit", "frames 60", "touch Button_Stay", "frames 400", "touch Button_Split", "frames 200",
                      "touch Button_Stay", "frames 60", "touch Button_Hit", "frames 60", "touch Button_Stay", "frames 500",
@@ -62,10 +55,10 @@ public class SocialTests
     static void Share(string site, string popup)
     {
         TestGame.Run("frames 60"); // the results slide in
-        Press("Results" + site + "Share", 0);
-        Press(popup + "SubmitTextField", 30);
+        TestGame.PressWhenShown("Results" + site + "Share", 0);
+        TestGame.PressWhenShown(popup + "SubmitTextField", 30);
         TestGame.Run("type " + popup + "SubmitTextField I won!");
-        Press(popup + "SubmitButton", 0);
+        TestGame.PressWhenShown(popup + "SubmitButton", 0);
     }
 
     [Fact]
@@ -87,12 +80,12 @@ public class SocialTests
     {
         WinH0();
         TestGame.Run("frames 60");
-        Press("ResultsTwitterShare", 0);
-        Press("TwitterSubmitTextField", 30);
+        TestGame.PressWhenShown("ResultsTwitterShare", 0);
+        TestGame.PressWhenShown("TwitterSubmitTextField", 30);
         TwitterAndroid.logout(); // the account's session ends before the post
         TestGame.Run("type TwitterSubmitTextField I won!", "press TwitterSubmitButton");
         TestGame.RunUntil(() => TestGame.Shows("FBTWErrorText"), 300);
-        Assert.Equal("Not logged in to Twitter", Text("FBTWErrorText"));
+        Assert.Equal("Not logged in to Twitter", TestGame.Text("FBTWErrorText"));
         Assert.Contains("<Money>70</Money>", TestGame.SaveText());
         TestGame.Run("frames 40", "press FBTWErrorButton");
         TestGame.RunUntil(() => TestGame.Shows("ResultsTwitterShare"), 300);
@@ -102,12 +95,12 @@ public class SocialTests
     public void TheOptionsLoginButtonsFollowTheSignInState()
     {
         TestGame.Start();
-        Press("MapOptionsButton", 40);
+        TestGame.PressWhenShown("MapOptionsButton", 40);
         foreach (string site in new[] { "Facebook", "Twitter" })
         {
-            Press(site + "Login");
+            TestGame.PressWhenShown(site + "Login");
             Assert.False(TestGame.Shows(site + "Login"), site);
-            Press(site + "Logout");
+            TestGame.PressWhenShown(site + "Logout");
             Assert.True(TestGame.Shows(site + "Login"), site);
         }
     }

@@ -22,14 +22,6 @@ public class StoreTests
         TestGame.Restart();
     }
 
-    static void Press(string name, int frames)
-    {
-        Assert.True(TestGame.Shows(name), name + " is not on screen\n" + TestGame.Screen());
-        TestGame.Run("press " + name, "frames " + frames);
-    }
-
-    static string Text(string name) { return EngineHost.LastGui.Last(g => g.Name == name).Text; }
-
     static string WeaponInventory()
     {
         return Regex.Match(TestGame.SaveText(), "<weaponInventory>.*?</weaponInventory>", RegexOptions.Singleline).Value;
@@ -39,26 +31,26 @@ public class StoreTests
     public void BuyingAnItemWithCoinsLowersTheMoneyAndAfterAReloadItIsOwnedAndEquipped()
     {
         StartWithCoins(1000);
-        Press("MapShopButton", 30);
-        Press("CCWeaponButton", 5);
-        Assert.Equal("Axe", Text("ItemName0"));
-        Press("BuyBtn0", 30);
-        Press("ConfirmPurchaseConfirmButton", 60);
+        TestGame.Press("MapShopButton", 30);
+        TestGame.Press("CCWeaponButton", 5);
+        Assert.Equal("Axe", TestGame.Text("ItemName0"));
+        TestGame.Press("BuyBtn0", 30);
+        TestGame.Press("ConfirmPurchaseConfirmButton", 60);
         Assert.True(TestGame.Shows("CCPurchaseSuccessText"));
-        Assert.Equal("850", Text("CCYourCoins"));
-        Press("CCPurchaseSuccessOKButton", 30);
-        Press("CCOwnedFilterButton", 5);
-        Assert.Equal("Axe", Text("ItemName1"));
-        Press("EquipBtn1", 5);
-        Press("CCExitButton", 60);
+        Assert.Equal("850", TestGame.Text("CCYourCoins"));
+        TestGame.Press("CCPurchaseSuccessOKButton", 30);
+        TestGame.Press("CCOwnedFilterButton", 5);
+        Assert.Equal("Axe", TestGame.Text("ItemName1"));
+        TestGame.Press("EquipBtn1", 5);
+        TestGame.Press("CCExitButton", 60);
         Assert.True(TestGame.Shows("MapShopButton"));
 
         TestGame.Restart();
-        Assert.Equal("850", Text("MapCoinLabel"));
+        Assert.Equal("850", TestGame.Text("MapCoinLabel"));
         Assert.Contains("<item slot=\"Weapon\" name=\"Weapon_Axe_Name\" />", TestGame.SaveText());
-        Press("MapInventoryButton", 30);
-        Press("CCWeaponButton", 5);
-        Assert.Equal("Axe", Text("ItemName1"));
+        TestGame.Press("MapInventoryButton", 30);
+        TestGame.Press("CCWeaponButton", 5);
+        Assert.Equal("Axe", TestGame.Text("ItemName1"));
         Assert.True(TestGame.Shows("InUseLabel1"), TestGame.Screen());
         Assert.True(TestGame.Shows("EquipBtn0"));
     }
@@ -68,14 +60,14 @@ public class StoreTests
     {
         StartWithCoins(100);
         string weaponsBefore = WeaponInventory();
-        Press("MapShopButton", 30);
-        Press("CCWeaponButton", 5);
-        Press("BuyBtn0", 30);
-        Press("ConfirmPurchaseConfirmButton", 60);
+        TestGame.Press("MapShopButton", 30);
+        TestGame.Press("CCWeaponButton", 5);
+        TestGame.Press("BuyBtn0", 30);
+        TestGame.Press("ConfirmPurchaseConfirmButton", 60);
         Assert.True(TestGame.Shows("NotEnoughMoneyText"), TestGame.Screen());
         Assert.False(TestGame.Shows("CCPurchaseSuccessText"));
-        Assert.Equal("100", Text("CCYourCoins"));
-        Press("NotEnoughMoneyOKButton", 40);
+        Assert.Equal("100", TestGame.Text("CCYourCoins"));
+        TestGame.Press("NotEnoughMoneyOKButton", 40);
         Assert.False(TestGame.Shows("NotEnoughMoneyText"));
         Assert.True(TestGame.Shows("BuyBtn0"));
         Assert.Equal(100, SaveSystem.Instance.Money);
@@ -88,17 +80,17 @@ public class StoreTests
     public void BuyingSeveralOfAStackableChargesTheUnitPriceTimesTheQuantity()
     {
         StartWithCoins(1000);
-        Press("MapShopButton", 30);
-        Press("CCSpellButton", 5);
-        Assert.Equal("30", Text("ItemCost0"));
-        Press("BuyBtn0", 30);
-        Press("ConfirmPurchaseIncrementCount", 5);
-        Press("ConfirmPurchaseIncrementCount", 30);
-        Assert.Equal("3", Text("ConfirmPurchaseQuantity"));
-        Assert.Equal("90", Text("ConfirmItemCost"));
-        Press("ConfirmPurchaseConfirmButton", 60);
-        Assert.Equal("910", Text("CCYourCoins"));
-        Assert.Equal("3", Text("OwnedStat0"));
+        TestGame.Press("MapShopButton", 30);
+        TestGame.Press("CCSpellButton", 5);
+        Assert.Equal("30", TestGame.Text("ItemCost0"));
+        TestGame.Press("BuyBtn0", 30);
+        TestGame.Press("ConfirmPurchaseIncrementCount", 5);
+        TestGame.Press("ConfirmPurchaseIncrementCount", 30);
+        Assert.Equal("3", TestGame.Text("ConfirmPurchaseQuantity"));
+        Assert.Equal("90", TestGame.Text("ConfirmItemCost"));
+        TestGame.Press("ConfirmPurchaseConfirmButton", 60);
+        Assert.Equal("910", TestGame.Text("CCYourCoins"));
+        Assert.Equal("3", TestGame.Text("OwnedStat0"));
         Assert.Contains("<item name=\"HitPlusOne\" amount=\"3\" />", TestGame.SaveText());
     }
 
@@ -107,14 +99,14 @@ public class StoreTests
     public void AnUnpaidCoinPackReportsTheFailureAndAddsNoCoins()
     {
         StartWithCoins(1000);
-        Press("MapShopButton", 30);
-        Assert.Equal("Pouch of Coins", Text("ItemName0"));
-        Press("BuyBtn0", 30);
-        Press("ConfirmPurchaseConfirmButton", 60);
+        TestGame.Press("MapShopButton", 30);
+        Assert.Equal("Pouch of Coins", TestGame.Text("ItemName0"));
+        TestGame.Press("BuyBtn0", 30);
+        TestGame.Press("ConfirmPurchaseConfirmButton", 60);
         Assert.True(TestGame.Shows("CCPurchaseErrorText"), TestGame.Screen());
         Assert.False(TestGame.Shows("CCPurchaseSuccessText"));
-        Assert.Equal("1000", Text("CCYourCoins"));
-        Press("CCPurchaseSuccessOKButton", 30);
+        Assert.Equal("1000", TestGame.Text("CCYourCoins"));
+        TestGame.Press("CCPurchaseSuccessOKButton", 30);
         Assert.Equal(1000, SaveSystem.Instance.Money);
     }
 }

@@ -75,5 +75,22 @@ public static class TestGame
 
     public static bool Shows(string controlName) { return EngineHost.LastGui.Any(g => g.Name == controlName); }
 
+    // The text of the control as last drawn.
+    public static string Text(string controlName) { return EngineHost.LastGui.Last(g => g.Name == controlName).Text; }
+
+    // Presses a control that is on screen now, then runs the frames.
+    public static void Press(string controlName, int frames)
+    {
+        Assert.True(Shows(controlName), controlName + " is not on screen\n" + Screen());
+        Run("press " + controlName, "frames " + frames);
+    }
+
+    // Presses a control once it has come on screen (within 300 frames), then runs the frames.
+    public static void PressWhenShown(string controlName, int frames = 10)
+    {
+        RunUntil(() => Shows(controlName), 300);
+        Run("press " + controlName, "frames " + frames);
+    }
+
     public static string SaveText() { return File.ReadAllText(Path.Combine(SaveFolder, "Save.xml")); }
 }
