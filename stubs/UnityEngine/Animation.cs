@@ -31,20 +31,6 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent e) { m_Events.Add(e); }
     }
 
-    public struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-    }
-
-    public class AnimationCurve
-    {
-        public Keyframe[] keys;
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length { get { return keys.Length; } }
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) { return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd)); }
-    }
-
     public sealed class AnimationState
     {
         internal float m_Prev;
@@ -171,14 +157,12 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f, pitch = 1f, time, minDistance = 1f, maxDistance = 500f, panLevel = 1f;
         public bool loop, mute, playOnAwake = true, ignoreListenerVolume, bypassEffects;
-        public int priority = 128;
         public bool isPlaying { get { return m_Playing; } }
         public void Play() { if (clip == null) return; m_Playing = true; time = 0; }
         public void Play(ulong delay) { Play(); }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { m_Playing = false; time = 0; }
-        public void Pause() { m_Playing = false; }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
         internal override void EngineAwake() { if (playOnAwake) Play(); }

@@ -48,11 +48,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public static RenderTexture active { get; set; }
-        public int depth { get; set; }
-        bool m_Created;
-        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
-        public bool Create() { m_Created = true; return true; }
+        public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
     }
 
     public sealed class Shader : Object
@@ -76,8 +72,6 @@ namespace UnityEngine
         public void SetTexture(string p, Texture t) { m_Props[p] = t; }
         public Color GetColor(string p) { return Get(p, Color.white); }
         public void SetColor(string p, Color c) { m_Props[p] = c; }
-        public float GetFloat(string p) { return Get(p, 0f); }
-        public void SetFloat(string p, float f) { m_Props[p] = f; }
     }
 
     public sealed class Mesh : Object

@@ -34,8 +34,7 @@ namespace UnityEngine
         static GUISkin s_Skin;
 
         public static Matrix4x4 matrix = Matrix4x4.identity;
-        public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
-        public static bool enabled = true, changed;
+        public static bool enabled = true;
         public static string tooltip = "";
         public static GUISkin skin { get { return s_Skin ?? (s_Skin = ScriptableObject.CreateInstance<GUISkin>()); } set { s_Skin = value; } }
         public static int depth
@@ -50,7 +49,7 @@ namespace UnityEngine
         internal static void EndPass() { s_Last = s_Records; s_Current = null; Event.s_Current = null; }
         internal static void ResetState()
         {
-            matrix = Matrix4x4.identity; color = backgroundColor = contentColor = Color.white; enabled = true; changed = false; s_Groups.Clear(); s_NextName = null;
+            matrix = Matrix4x4.identity; enabled = true; s_Groups.Clear(); s_NextName = null;
             Event.s_Current.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
         }
 
@@ -71,7 +70,7 @@ namespace UnityEngine
         static bool Clicked(GuiRecord g)
         {
             if (!enabled || s_Click == null || s_ClickUsed || !g.Rect.Contains(s_Click[0]) || !g.Rect.Contains(s_Click[1])) return false;
-            s_ClickUsed = true; changed = true;
+            s_ClickUsed = true;
             return true;
         }
         static string Text(GUIContent c) { return c == null ? "" : c.text; }
@@ -128,7 +127,7 @@ namespace UnityEngine
             {
                 s_Typed.Remove(g.Name);
                 if (maxLength >= 0 && typed.Length > maxLength) typed = typed.Substring(0, maxLength);
-                g.Text = text = typed; changed = true;
+                g.Text = text = typed;
             }
             return text;
         }
@@ -147,7 +146,7 @@ namespace UnityEngine
         {
             GuiRecord g = Record("Slider", r, "", value);
             float v;
-            if (g.Name != null && s_Sliders.TryGetValue(g.Name, out v)) { s_Sliders.Remove(g.Name); g.Value = value = Mathf.Clamp(v, Math.Min(a, b), Math.Max(a, b)); changed = true; }
+            if (g.Name != null && s_Sliders.TryGetValue(g.Name, out v)) { s_Sliders.Remove(g.Name); g.Value = value = Mathf.Clamp(v, Math.Min(a, b), Math.Max(a, b)); }
             return value;
         }
         public static float HorizontalSlider(Rect r, float value, float left, float right) { return Slider(r, value, left, right); }
@@ -174,8 +173,6 @@ namespace UnityEngine
         public static Event current { get { return s_Current; } set { s_Current = value; } }
         public EventType type;
         public Vector2 mousePosition;
-        public char character;
-        public void Use() { type = EventType.Used; }
     }
 
     public class RectOffset
