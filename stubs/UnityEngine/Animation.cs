@@ -87,9 +87,6 @@ namespace UnityEngine
             return true;
         }
         void Start(AnimationState s) { s.enabled = true; s.time = 0; s.m_Prev = -1e-4f; }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
         public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
         public AnimationState PlayQueued(string animation, QueueMode queue) { return PlayQueued(animation, queue, PlayMode.StopSameLayer); }
         public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode)
@@ -102,8 +99,6 @@ namespace UnityEngine
         public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0; } m_Queue.Clear(); }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-        public void Rewind() { foreach (AnimationState s in m_States) s.time = 0; }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
 
         internal override void EngineAwake() { if (playAutomatically && clip != null) Play(); }
         internal override void AfterClone(Dictionary<object, object> map)
@@ -160,11 +155,7 @@ namespace UnityEngine
         public bool isPlaying { get { return m_Playing; } }
         public void Play() { if (clip == null) return; m_Playing = true; time = 0; }
         public void Play(ulong delay) { Play(); }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
         public void Stop() { m_Playing = false; time = 0; }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
         internal override void EngineAwake() { if (playOnAwake) Play(); }
         internal override void Advance(float dt)
         {

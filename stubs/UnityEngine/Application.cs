@@ -78,8 +78,6 @@ namespace UnityEngine
         static Dictionary<string, object> Values { get { if (!s_Loaded) Load(); return s_Values; } }
         static void Set(string key, object value) { Values[key] = value; Save(); }
         static T Get<T>(string key, T def) { object v; return Values.TryGetValue(key, out v) && v is T t ? t : def; }
-        public static int GetInt(string key) { return Get(key, 0); }
-        public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
         public static string GetString(string key) { return Get(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
         public static void Save()

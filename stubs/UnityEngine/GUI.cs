@@ -30,12 +30,9 @@ namespace UnityEngine
         static readonly Dictionary<MonoBehaviour, int> s_Depths = new Dictionary<MonoBehaviour, int>(ReferenceEqualityComparer.Instance);
         internal static MonoBehaviour s_Current;
         static string s_NextName;
-        static readonly Stack<Vector2> s_Groups = new Stack<Vector2>();
         static GUISkin s_Skin;
 
-        public static Matrix4x4 matrix = Matrix4x4.identity;
         public static bool enabled = true;
-        public static string tooltip = "";
         public static GUISkin skin { get { return s_Skin ?? (s_Skin = ScriptableObject.CreateInstance<GUISkin>()); } set { s_Skin = value; } }
         public static int depth
         {
@@ -49,20 +46,13 @@ namespace UnityEngine
         internal static void EndPass() { s_Last = s_Records; s_Current = null; Event.s_Current = null; }
         internal static void ResetState()
         {
-            matrix = Matrix4x4.identity; enabled = true; s_Groups.Clear(); s_NextName = null;
+            enabled = true; s_NextName = null;
             Event.s_Current.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
         }
 
-        // The rect in screen GUI coordinates: group offsets, then GUI.matrix.
-        static Rect ToScreen(Rect r)
-        {
-            Vector2 o = s_Groups.Count > 0 ? s_Groups.Peek() : Vector2.zero;
-            Vector3 a = matrix.MultiplyPoint3x4(new Vector3(r.x + o.x, r.y + o.y, 0)), b = matrix.MultiplyPoint3x4(new Vector3(r.xMax + o.x, r.yMax + o.y, 0));
-            return Rect.MinMaxRect(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-        }
         static GuiRecord Record(string kind, Rect r, string text, float value = 0)
         {
-            GuiRecord g = new GuiRecord { Kind = kind, Rect = ToScreen(r), Text = text, Name = s_NextName, Value = value };
+            GuiRecord g = new GuiRecord { Kind = kind, Rect = r, Text = text, Name = s_NextName, Value = value };
             s_NextName = null;
             s_Records.Add(g);
             return g;
@@ -84,17 +74,10 @@ namespace UnityEngine
         public static void Label(Rect r, GUIContent c, GUIStyle style) { Record("Label", r, Text(c)); }
         public static void Label(Rect r, Texture t) { Record("Label", r, Text(t)); }
         public static void Label(Rect r, Texture t, GUIStyle style) { Record("Label", r, Text(t)); }
-        public static void Box(Rect r, string text) { Record("Box", r, text); }
-        public static void Box(Rect r, string text, GUIStyle style) { Record("Box", r, text); }
-        public static void Box(Rect r, GUIContent c) { Record("Box", r, Text(c)); }
-        public static void Box(Rect r, GUIContent c, GUIStyle style) { Record("Box", r, Text(c)); }
-        public static void Box(Rect r, Texture t) { Record("Box", r, Text(t)); }
         public static void DrawTexture(Rect r, Texture t) { Record("Texture", r, Text(t)); }
         public static void DrawTexture(Rect r, Texture t, ScaleMode m) { Record("Texture", r, Text(t)); }
         public static void DrawTexture(Rect r, Texture t, ScaleMode m, bool alphaBlend) { Record("Texture", r, Text(t)); }
         public static void DrawTexture(Rect r, Texture t, ScaleMode m, bool alphaBlend, float aspect) { Record("Texture", r, Text(t)); }
-        public static void DrawTextureWithTexCoords(Rect r, Texture t, Rect texCoords) { Record("Texture", r, Text(t)); }
-        public static void DrawTextureWithTexCoords(Rect r, Texture t, Rect texCoords, bool alphaBlend) { Record("Texture", r, Text(t)); }
 
         public static bool Button(Rect r, string text) { return Clicked(Record("Button", r, text)); }
         public static bool Button(Rect r, string text, GUIStyle style) { return Clicked(Record("Button", r, text)); }
@@ -135,12 +118,6 @@ namespace UnityEngine
         public static string TextField(Rect r, string text, int maxLength) { return Field("TextField", r, text, maxLength); }
         public static string TextField(Rect r, string text, GUIStyle style) { return Field("TextField", r, text, -1); }
         public static string TextField(Rect r, string text, int maxLength, GUIStyle style) { return Field("TextField", r, text, maxLength); }
-        public static string TextArea(Rect r, string text) { return Field("TextField", r, text, -1); }
-        public static string TextArea(Rect r, string text, GUIStyle style) { return Field("TextField", r, text, -1); }
-        public static string TextArea(Rect r, string text, int maxLength, GUIStyle style) { return Field("TextField", r, text, maxLength); }
-        public static string PasswordField(Rect r, string text, char mask) { return Field("TextField", r, text, -1); }
-        public static string PasswordField(Rect r, string text, char mask, int maxLength) { return Field("TextField", r, text, maxLength); }
-        public static string PasswordField(Rect r, string text, char mask, int maxLength, GUIStyle style) { return Field("TextField", r, text, maxLength); }
 
         static float Slider(Rect r, float value, float a, float b)
         {
@@ -151,20 +128,7 @@ namespace UnityEngine
         }
         public static float HorizontalSlider(Rect r, float value, float left, float right) { return Slider(r, value, left, right); }
         public static float HorizontalSlider(Rect r, float value, float left, float right, GUIStyle slider, GUIStyle thumb) { return Slider(r, value, left, right); }
-        public static float VerticalSlider(Rect r, float value, float top, float bottom) { return Slider(r, value, top, bottom); }
-        public static float VerticalSlider(Rect r, float value, float top, float bottom, GUIStyle slider, GUIStyle thumb) { return Slider(r, value, top, bottom); }
 
-        public static void BeginGroup(Rect r) { Vector2 o = s_Groups.Count > 0 ? s_Groups.Peek() : Vector2.zero; s_Groups.Push(o + r.position); }
-        public static void BeginGroup(Rect r, GUIStyle style) { BeginGroup(r); }
-        public static void BeginGroup(Rect r, string text) { BeginGroup(r); }
-        public static void BeginGroup(Rect r, GUIContent c) { BeginGroup(r); }
-        public static void BeginGroup(Rect r, GUIContent c, GUIStyle style) { BeginGroup(r); }
-        public static void EndGroup() { if (s_Groups.Count > 0) s_Groups.Pop(); }
-        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view) { BeginGroup(new Rect(position.x - scroll.x, position.y - scroll.y, view.width, view.height)); return scroll; }
-        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, bool h, bool v) { return BeginScrollView(position, scroll, view); }
-        public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect view, GUIStyle h, GUIStyle v) { return BeginScrollView(position, scroll, view); }
-        public static void EndScrollView() { EndGroup(); }
-        public static void EndScrollView(bool handleScrollWheel) { EndGroup(); }
     }
 
     public sealed class Event
@@ -218,7 +182,6 @@ namespace UnityEngine
         }
         static GUIStyleState Copy(GUIStyleState s) { return new GUIStyleState { textColor = s.textColor, background = s.background }; }
         static RectOffset Copy(RectOffset o) { return new RectOffset(o.left, o.right, o.top, o.bottom); }
-        public static GUIStyle none { get { return new GUIStyle(); } }
         public static implicit operator GUIStyle(string styleName) { return GUI.skin.GetStyle(styleName); }
     }
 
@@ -232,7 +195,6 @@ namespace UnityEngine
         public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
         public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
         public GUIContent(GUIContent src) { text = src.text; tooltip = src.tooltip; image = src.image; }
-        public static GUIContent none { get { return new GUIContent(""); } }
     }
 
     public sealed class GUISkin : ScriptableObject

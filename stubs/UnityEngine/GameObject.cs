@@ -40,11 +40,6 @@ namespace UnityEngine
             bool was = activeInHierarchy; m_ActiveSelf = value;
             if (was != activeInHierarchy) Core.ActivationChanged(this, !was);
         }
-        public void SetActiveRecursively(bool value)
-        {
-            foreach (Transform t in m_Transform.m_Children.ToArray()) t.gameObject.SetActiveRecursively(value);
-            SetActive(value);
-        }
 
         public Component AddComponent(Type type) { return Core.AddComponent(this, type); }
         public T AddComponent<T>() where T : Component { return (T)Core.AddComponent(this, typeof(T)); }
@@ -76,7 +71,6 @@ namespace UnityEngine
         public Collider collider { get { return (Collider)GetComponent(typeof(Collider)); } }
         public Camera camera { get { return (Camera)GetComponent(typeof(Camera)); } }
         public Animation animation { get { return (Animation)GetComponent(typeof(Animation)); } }
-        public AudioSource audio { get { return (AudioSource)GetComponent(typeof(AudioSource)); } }
 
         public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
@@ -84,16 +78,6 @@ namespace UnityEngine
         public void SendMessage(string method, object value, SendMessageOptions options)
         {
             if (!Core.Send(this, method, value, true) && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
-        }
-        public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent) Core.Send(t.gameObject, method, value, true);
-        }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (!activeInHierarchy) return;
-            Core.Send(this, method, value, true);
-            foreach (Transform t in m_Transform.m_Children.ToArray()) t.gameObject.BroadcastMessage(method, value, options);
         }
 
         public static GameObject Find(string name)
@@ -133,7 +117,6 @@ namespace UnityEngine
         public Collider collider { get { return m_GameObject.collider; } }
         public Camera camera { get { return m_GameObject.camera; } }
         public Animation animation { get { return m_GameObject.animation; } }
-        public AudioSource audio { get { return m_GameObject.audio; } }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
@@ -149,8 +132,6 @@ namespace UnityEngine
         public void SendMessage(string method, object value) { m_GameObject.SendMessage(method, value); }
         public void SendMessage(string method, SendMessageOptions o) { m_GameObject.SendMessage(method, o); }
         public void SendMessage(string method, object value, SendMessageOptions o) { m_GameObject.SendMessage(method, value, o); }
-        public void SendMessageUpwards(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(method, value, o); }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(method, value, o); }
         internal virtual void EngineAwake() { }
         internal virtual void AfterClone(Dictionary<object, object> map) { }
     }
@@ -176,21 +157,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-        public Coroutine StartCoroutine(IEnumerator routine) { return Core.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            System.Reflection.MethodInfo m = Core.FindMethod(GetType(), methodName, value != null);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Core.StartCoroutine(this, (IEnumerator)m.Invoke(this, value != null ? new object[] { value } : null), methodName);
-        }
-        public void StopCoroutine(string methodName) { Core.StopCoroutines(this, c => c.m_Method == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Core.StopCoroutines(this, c => c.m_Stack.Count > 0 && c.m_Stack.ToArray()[c.m_Stack.Count - 1] == routine); }
-        public void StopCoroutine(Coroutine routine) { Core.StopCoroutines(this, c => c == routine); }
-        public void Invoke(string methodName, float time) { Core.StartCoroutine(this, Core.InvokeRoutine(this, methodName, time, -1), "\u0001" + methodName); }
-        public void CancelInvoke() { Core.StopCoroutines(this, c => c.m_Method != null && c.m_Method.StartsWith("\u0001")); }
-        public void CancelInvoke(string methodName) { Core.StopCoroutines(this, c => c.m_Method == "\u0001" + methodName); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Core.StartCoroutine(this, routine); }
     }
 
     public class ScriptableObject : Object
@@ -271,11 +238,6 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(Vector3 t, Space space) { position += space == Space.Self ? TransformDirection(t) : t; }
-        public void Translate(float x, float y, float z, Space space) { Translate(new Vector3(x, y, z), space); }
         public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
         public void Rotate(Vector3 euler, Space space)
@@ -288,8 +250,5 @@ namespace UnityEngine
         {
             if (space == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 p) { LookAt(p, Vector3.up); }
-        public void LookAt(Vector3 p, Vector3 worldUp) { if (p != position) rotation = Quaternion.LookRotation(p - position, worldUp); }
     }
 }

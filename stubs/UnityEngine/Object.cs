@@ -37,8 +37,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { if (Alive(obj)) Core.ScheduleDestroy(obj, t); }
         public static void DestroyImmediate(Object obj) { if (Alive(obj)) Core.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component c ? c.gameObject : null);
