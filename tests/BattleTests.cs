@@ -42,12 +42,29 @@ public class BattleTests
         for (int i = 0; i < replacements.Length; i += 2) save = Regex.Replace(save, replacements[i], replacements[i + 1]);
         File.WriteAllText(path, save);
         TestGame.Restart();
-        TestGame.Run("touch Node-h2");
+        EnterBattle("h2", top);
+    }
+
+    // From the map, the node's battle with the deal starting as StartH2Battle's.
+    static void EnterBattle(string node, int[] top)
+    {
+        TestGame.Run("touch Node-" + node);
         Until(BlackJackFSM.BJState.BJS_InitialDeal);
         DeckManager deck = GameObject.FindGameObjectWithTag("DeckManager").GetComponent<DeckManager>();
         for (int i = top.Length - 1; i >= 0; --i)
             deck.ReplaceCardAtTop(new Card { suit = "S", val = top[i], split = top[i], tex = "Cards/S_" + top[i] });
         YourTurn();
+    }
+
+    // Wins the node's one-wave battle from the map by play: the foe on its last hearts, Jack's 20
+    // stands against its 17 (a hit busts it); then on from the results.
+    internal static void WinByPlay(string node)
+    {
+        EnterBattle(node, new[] { 10, 10, 10, 7, 10 });
+        Foe.Health = 10;
+        Tap("Button_Stay");
+        TestGame.RunUntil(() => TestGame.Shows("ResultsContinue"), 900);
+        TestGame.Run("frames 90", "press ResultsContinue");
     }
 
     // Back to the player's turn, once the button bar is up.

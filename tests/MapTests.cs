@@ -160,8 +160,8 @@ public class MapTests
     [Fact]
     public void ABeatenButRelockedBossNodeExplainsWhyItIsClosed()
     {
-        StartWith(s => { s.mapProgress.First(m => m.id == MapManager.MAPS.Heart).UpdateCompletion(4); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
-        TestGame.Run("drag 900 100 100 700", "frames 5", "touch Node-h4", "frames 60");
+        StartWith(s => { s.mapProgress.First(m => m.id == MapManager.MAPS.Heart).UpdateCompletion(11); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
+        TestGame.Run("drag 900 100 100 700", "frames 5", "touch Node-h11", "frames 60");
         Assert.Equal("unityMap", Application.loadedLevelName);
         Assert.True(TestGame.Shows("NotificationInfoText"), TestGame.Screen());
         Assert.Equal("Beat every realm to open this node.", EngineHost.LastGui.Last(g => g.Name == "NotificationInfoText").Text);
@@ -205,5 +205,59 @@ public class MapTests
         Assert.False(SaveSystem.Instance.AreAnyOverworldsPendingUnlock());
         TestGame.Restart();
         Assert.False(Find("Overworld Camera").camera.enabled);
+    }
+
+    // Levels 0 to 22 of the realm won and 23 open, Jack on 23.
+    static void OneWinShortOf23(SaveSystem s, MapManager.MAPS realm)
+    {
+        MapSaveData map = s.mapProgress.First(m => m.id == realm);
+        for (int i = 0; i <= 23; i++) { Unlock(s, realm, i); if (i < 23) map.UpdateCompletion(i); }
+        map.avatarNode = 23;
+    }
+
+    // Level 23 won by play lifts the realm's vines and plays its spyglass reveal (saved).
+    [Fact]
+    public void WinningLevel23LiftsTheVinesAndRevealsTheRealmInTheSpyglass()
+    {
+        StartWith(s => { OneWinShortOf23(s, MapManager.MAPS.Heart); s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete; });
+        Assert.NotNull(Find("Vine"));
+        BattleTests.WinByPlay("h23");
+        TestGame.RunUntil(() => Find("Spyglass Camera") != null && Find("Spyglass Camera").camera.enabled, 600);
+        TestGame.RunUntil(() => !Find("Spyglass Camera").camera.enabled, 300);
+        Assert.Null(Find("Vine"));
+        Assert.True(TestGame.Shows("SG_Heart"));
+        Assert.Contains("heartSG=\"Unlocked\"", TestGame.SaveText());
+        Assert.Contains("<map id=\"Heart\" vinesLifted=\"true\"", TestGame.SaveText());
+    }
+
+    // Level 23 won in the last of the four suit realms opens the Joker realm and each suit realm's
+    // advanced Ace (level 32, in place of level 11), with both notes and the spyglass cut scene.
+    [Fact]
+    public void Level23WonInTheLastSuitRealmOpensTheJokerRealmAndTheAdvancedAces()
+    {
+        MapManager.MAPS[] suits = { MapManager.MAPS.Heart, MapManager.MAPS.Club, MapManager.MAPS.Diamond, MapManager.MAPS.Spade };
+        StartWith(s =>
+        {
+            foreach (MapManager.MAPS m in suits) OneWinShortOf23(s, m);
+            foreach (MapManager.MAPS m in suits.Take(3)) s.mapProgress.First(x => x.id == m).UpdateCompletion(23);
+            s.curMap = MapManager.MAPS.Spade;
+            s.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete;
+        });
+        Assert.Equal("SpadeMap", GameObject.FindGameObjectWithTag("Map").name);
+        Assert.False(SaveSystem.Instance.IsMapUnlocked(MapManager.MAPS.Joker));
+        BattleTests.WinByPlay("s23");
+        TestGame.RunUntil(() => Application.loadedLevelName == "cutScene" && TestGame.Shows("ChatText"), 600);
+        Assert.Equal("The Aces have awoken in every realm!", TestGame.Text("ChatText"));
+        Assert.True(SaveSystem.Instance.IsMapUnlocked(MapManager.MAPS.Joker));
+        foreach (MapManager.MAPS m in suits)
+        {
+            Assert.Equal(MapSaveData.NodeStatus.Unlocked, SaveSystem.Instance.GetNodeStatus(m, 32));
+            Assert.Equal(MapSaveData.NodeStatus.Invisible, SaveSystem.Instance.GetNodeStatus(m, 11));
+        }
+        TestGame.Run("press SkipButton");
+        TestGame.RunUntil(() => TestGame.Shows("NotificationInfoText"), 600);
+        Assert.Equal("The Ace nodes are now open in every realm!", TestGame.Text("NotificationInfoText"));
+        TestGame.Run("press NotificationCloseButton");
+        TestGame.RunUntil(() => TestGame.Shows("NotificationInfoText") && TestGame.Text("NotificationInfoText") == "The Joker Realm is now open!", 1500);
     }
 }

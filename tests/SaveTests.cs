@@ -70,7 +70,7 @@ public class SaveTests
     public void TheBossNodeOpensTheNextRealmAndANodeCanUnlockAnAlly()
     {
         TestGame.Start();
-        Assert.True(Win("h4"));
+        Assert.True(Win("h11"));
         Assert.True(Save.IsMapUnlocked(MapManager.MAPS.Club));
         Assert.Equal(MapSaveData.NodeStatus.Unlocked, Save.GetNodeStatus(MapManager.MAPS.Club, 0));
         Assert.Equal(SaveSystem.OverworldLockStatus.PendingUnlock, Save.GetOverworldLockStatus(MapManager.MAPS.Club));

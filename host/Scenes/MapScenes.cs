@@ -35,13 +35,15 @@ namespace Host
 			return go;
 		}
 
-		// One realm map: nodes along a rising path from (-6,-3) in steps of (3,1.5), inside edges at
-		// x +-10 and y +-8. MapControls.SetBounds takes "left" as the largest x and "right" as the
-		// smallest, so the edge named "left" stands on the right side of the map.
-		static void Realm(string map, char letter, int nodes)
+		// One realm map: a node for each of the realm's levels in the map data, winding up in rows of
+		// six (3 apart, rows 2.5 apart from y -6.5), inside edges at x +-10 and y +-8.
+		// MapControls.SetBounds takes "left" as the largest x and "right" as the smallest, so the
+		// edge named "left" stands on the right side of the map.
+		static void Realm(string map, char letter, MapManager.MAPS realm)
 		{
 			Scenes[map + "_Scene"] = () =>
 			{
+				int nodes = MapManager.Instance.GetNumLevels(realm);
 				GameObject root = new GameObject(map);
 				root.tag = "Map";
 				root.AddComponent<MapControls>();
@@ -51,12 +53,16 @@ namespace Host
 				back.center = new Vector3(0f, 0f, 1f);
 				back.size = new Vector3(20f, 16f, 0.1f);
 				for (int i = 0; i < nodes; i++)
-					Tappable("Node-" + letter + i, root, -6f + 3f * i, -3f + 1.5f * i, 0.8f).AddComponent<MapNode>().nodeName = "" + letter + i;
+				{
+					int row = i / 6, col = row % 2 == 0 ? i % 6 : 5 - i % 6;
+					Tappable("Node-" + letter + i, root, -7.5f + 3f * col, -6.5f + 2.5f * row, 0.8f).AddComponent<MapNode>().nodeName = "" + letter + i;
+				}
 				string[] edges = { "top", "bottom", "left", "right" };
 				float[,] edgePos = { { 0f, 8f }, { 0f, -8f }, { 10f, 0f }, { -10f, 0f } };
 				for (int i = 0; i < 4; i++)
 					Obj("Edge-" + edges[i], root, edgePos[i, 0], edgePos[i, 1]).AddComponent<MapEdge>().borderType = edges[i];
-				GameObject vine = Obj("Vine", root, 7.5f, 3.75f, -0.5f, 2f);
+				// The vines lie across the path between levels 23 and 24.
+				GameObject vine = Obj("Vine", root, -7.5f, 2.25f, -0.5f, 2f);
 				vine.AddComponent<MeshRenderer>();
 				vine.AddComponent<MapVine>().disappearFX = "Particles/UIFX/VineDisappear";
 				Obj("DoomCloud", root, 8f, 6f, -0.5f, 3f).AddComponent<MeshRenderer>().gameObject.AddComponent<DoomCloudMovement>();
@@ -114,11 +120,11 @@ namespace Host
 				mlm.tag = "MapLoadManager";
 				mlm.AddComponent<MapLoadManager>();
 			};
-			Realm("HeartMap", 'h', 5);
-			Realm("ClubMap", 'c', 4);
-			Realm("DiamondMap", 'd', 4);
-			Realm("SpadeMap", 's', 4);
-			Realm("JokerMap", 'j', 4);
+			Realm("HeartMap", 'h', MapManager.MAPS.Heart);
+			Realm("ClubMap", 'c', MapManager.MAPS.Club);
+			Realm("DiamondMap", 'd', MapManager.MAPS.Diamond);
+			Realm("SpadeMap", 's', MapManager.MAPS.Spade);
+			Realm("JokerMap", 'j', MapManager.MAPS.Joker);
 			Prefabs["Particles/UIFX/MapNodeOffset"] = () => Blank("MapNodeOffset");
 			Prefabs["Particles/UIFX/VineDisappear"] = () => Blank("VineDisappear");
 
