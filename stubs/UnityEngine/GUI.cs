@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): immediate-mode GUI (GUI, GUIStyle, GUIContent,
 // GUISkin, Event, GL). Each control drawn in the frame's OnGUI pass is recorded for the host; a Button
-// answers the tap that ended this frame (pressed and released inside its rect).
+// takes the touch that began inside its rect as drawn then, and is clicked when that touch ends inside it.
 using System;
 using System.Collections.Generic;
 
@@ -23,8 +23,9 @@ namespace UnityEngine
     public static class GUI
     {
         internal static List<GuiRecord> s_Records = new List<GuiRecord>(), s_Last = new List<GuiRecord>();
-        internal static Vector2[] s_Click;
+        internal static Vector2? s_Press, s_Release; // where touch 0 began or ended this frame
         static bool s_ClickUsed;
+        static MonoBehaviour s_HotOwner; static int s_Id, s_HotId; // the control that took the press (Unity's hotControl): the n-th of its script's OnGUI
         internal static readonly Dictionary<string, string> s_Typed = new Dictionary<string, string>();
         internal static readonly Dictionary<string, float> s_Sliders = new Dictionary<string, float>();
         static readonly Dictionary<MonoBehaviour, int> s_Depths = new Dictionary<MonoBehaviour, int>(ReferenceEqualityComparer.Instance);
@@ -40,13 +41,13 @@ namespace UnityEngine
             set { if (s_Current != null) s_Depths[s_Current] = value; }
         }
 
-        internal static void Reset() { s_Records = new List<GuiRecord>(); s_Last = new List<GuiRecord>(); s_Click = null; s_Typed.Clear(); s_Sliders.Clear(); s_Depths.Clear(); s_Current = null; s_Skin = null; }
+        internal static void Reset() { s_Records = new List<GuiRecord>(); s_Last = new List<GuiRecord>(); s_Press = s_Release = null; s_HotId = 0; s_Typed.Clear(); s_Sliders.Clear(); s_Depths.Clear(); s_Current = null; s_Skin = null; }
         internal static int DepthOf(MonoBehaviour b) { int d; return s_Depths.TryGetValue(b, out d) ? d : 0; }
         internal static void BeginPass() { s_Records = new List<GuiRecord>(); s_ClickUsed = false; Event.s_Current = new Event { type = EventType.Repaint }; }
-        internal static void EndPass() { s_Last = s_Records; s_Current = null; Event.s_Current = null; }
+        internal static void EndPass() { if (s_Release != null) s_HotId = 0; s_Last = s_Records; s_Current = null; Event.s_Current = null; }
         internal static void ResetState()
         {
-            enabled = true; s_NextName = null;
+            enabled = true; s_NextName = null; s_Id = 0;
             Event.s_Current.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
         }
 
@@ -59,9 +60,11 @@ namespace UnityEngine
         }
         static bool Clicked(GuiRecord g)
         {
-            if (!enabled || s_Click == null || s_ClickUsed || !g.Rect.Contains(s_Click[0]) || !g.Rect.Contains(s_Click[1])) return false;
-            s_ClickUsed = true;
-            return true;
+            int id = ++s_Id;
+            if (!enabled || s_ClickUsed) return false;
+            if (s_Press != null && g.Rect.Contains(s_Press.Value)) { s_ClickUsed = true; s_HotOwner = s_Current; s_HotId = id; }
+            else if (s_Release != null && s_HotId == id && ReferenceEquals(s_HotOwner, s_Current)) { s_ClickUsed = true; s_HotId = 0; return g.Rect.Contains(s_Release.Value); }
+            return false;
         }
         static string Text(GUIContent c) { return c == null ? "" : c.text; }
         static string Text(Texture t) { return t != null ? "[" + t.name + "]" : ""; }

@@ -35,7 +35,6 @@ namespace UnityEngine
         static readonly Dictionary<int, Vector2> s_Last = new Dictionary<int, Vector2>();
         static Vector3 s_Mouse;
         static KeyCode s_Key, s_KeyUp, s_PendingUp;
-        static Vector2 s_DownGui;
 
         internal static void Reset() { s_Queue.Clear(); s_Touches = new Touch[0]; s_Last.Clear(); s_Mouse = Vector3.zero; s_Key = s_KeyUp = s_PendingUp = KeyCode.None; }
         static void Enqueue(TouchPhase phase, params Vector2[] guiPoints)
@@ -65,7 +64,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             s_KeyUp = s_PendingUp; s_PendingUp = KeyCode.None; s_Key = KeyCode.None;
-            GUI.s_Click = null;
+            GUI.s_Press = GUI.s_Release = null;
             Step s = s_Queue.Count > 0 ? s_Queue.Dequeue() : null;
             if (s == null || s.key != KeyCode.None) { s_Touches = new Touch[0]; if (s != null) s_Key = s_PendingUp = s.key; return; }
             s_Touches = new Touch[s.points.Count];
@@ -79,8 +78,8 @@ namespace UnityEngine
                 if (id == 0)
                 {
                     s_Mouse = p;
-                    if (ph == TouchPhase.Began) s_DownGui = g;
-                    if (ph == TouchPhase.Ended) GUI.s_Click = new[] { s_DownGui, g };
+                    if (ph == TouchPhase.Began) GUI.s_Press = g;
+                    if (ph == TouchPhase.Ended) GUI.s_Release = g;
                 }
             }
         }
