@@ -1,8 +1,9 @@
 // Stands in for the MoPub ads plugin for Android (MoPubAndroid, MoPubAndroidManager, MoPubManager;
 // global namespace): banners and interstitials are "served" blank, with no network, and drawn where
-// the player would see them (labels "MoPubBanner" and "MoPubInterstitial"; a tap closes the
-// interstitial). As with the real plugin, replies reach the game only through a MoPubManager object
-// in the scene (created by BJAdManager.Init), on a later frame.
+// the player would see them (labels "MoPubBanner" and "MoPubInterstitial"). The interstitial is
+// full-screen: it takes every touch while it shows, and a tap closes it. As with the real plugin,
+// replies reach the game only through a MoPubManager object in the scene (created by
+// BJAdManager.Init), on a later frame.
 using System;
 using UnityEngine;
 
@@ -16,11 +17,6 @@ public class MoPubManager : MonoBehaviour
 	{
 		receiver = this;
 		DontDestroyOnLoad(gameObject);
-	}
-
-	void Update()
-	{
-		if (Input.GetMouseButtonDown(0)) MoPubAndroid.shownInterstitial = null;
 	}
 
 	void OnGUI()
@@ -96,5 +92,6 @@ public static class MoPubAndroid
 		Debug.Log("MoPub stand-in: interstitial " + interstitialUnit + " shown");
 		shownInterstitial = interstitialUnit;
 		interstitialUnit = null;
+		Input.s_Overlay = () => shownInterstitial = null;
 	}
 }

@@ -35,8 +35,12 @@ namespace UnityEngine
         static readonly Dictionary<int, Vector2> s_Last = new Dictionary<int, Vector2>();
         static Vector3 s_Mouse;
         static KeyCode s_Key, s_KeyUp, s_PendingUp;
+        // A native view over the whole game (an SDK's full-screen ad): while it is up it takes the
+        // touches, and a touch that ends on it calls it once; the game sees none of them.
+        internal static Action s_Overlay;
+        static bool s_OverlayTouch;
 
-        internal static void Reset() { s_Queue.Clear(); s_Touches = new Touch[0]; s_Last.Clear(); s_Mouse = Vector3.zero; s_Key = s_KeyUp = s_PendingUp = KeyCode.None; }
+        internal static void Reset() { s_Queue.Clear(); s_Touches = new Touch[0]; s_Last.Clear(); s_Mouse = Vector3.zero; s_Key = s_KeyUp = s_PendingUp = KeyCode.None; s_Overlay = null; s_OverlayTouch = false; }
         static void Enqueue(TouchPhase phase, params Vector2[] guiPoints)
         {
             Step s = new Step { phase = phase };
@@ -67,6 +71,13 @@ namespace UnityEngine
             GUI.s_Press = GUI.s_Release = null;
             Step s = s_Queue.Count > 0 ? s_Queue.Dequeue() : null;
             if (s == null || s.key != KeyCode.None) { s_Touches = new Touch[0]; if (s != null) s_Key = s_PendingUp = s.key; return; }
+            if (s.phase == TouchPhase.Began) s_OverlayTouch = s_Overlay != null;
+            if (s_OverlayTouch)
+            {
+                s_Touches = new Touch[0];
+                if (s.phase == TouchPhase.Ended) { Action tapped = s_Overlay; s_Overlay = null; s_OverlayTouch = false; if (tapped != null) tapped(); }
+                return;
+            }
             s_Touches = new Touch[s.points.Count];
             for (int i = 0; i < s.points.Count; i++)
             {
