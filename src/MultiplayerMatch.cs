@@ -69,9 +69,17 @@ public class MultiplayerMatch
 			GameCenterTurnBased.saveCurrentTurn(match, data.Save(), sent);
 	}
 
-	/// <summary>Ends the match with the data and the local player's result (endTurn events).</summary>
+	/// <summary>
+	/// Ends the match with the data and the local player's result (endTurn events). A match that
+	/// has already ended (opened again, its last hand replayed) is left as it is.
+	/// </summary>
 	public void EndMatch(bool won)
 	{
+		if (match.status == GKTurnBasedMatchStatus.Ended)
+		{
+			MultiplayerIntegration.Instance.TurnSent(true, null);
+			return;
+		}
 		foreach (GKTurnBasedParticipant p in match.participants)
 		{
 			p.matchOutcome = (p.playerId == GetPlayerId()) == won ? GKTurnBasedMatchOutcome.Won : GKTurnBasedMatchOutcome.Lost;

@@ -12,11 +12,11 @@ public class MultiplayerTests
 {
     static BlackJackFSM Fsm { get { GameObject go = GameObject.Find("BlackJackFSM"); return go == null ? null : go.GetComponent<BlackJackFSM>(); } }
     static bool In(BlackJackFSM.BJState s) { return Fsm != null && Fsm.CurrentState == s; }
-    static string Hand(string team)
+    static BlackJackPlayer Front(string team)
     {
-        FieldInfo f = typeof(BlackJackFSM).GetField(team, BindingFlags.NonPublic | BindingFlags.Instance);
-        return string.Join(",", ((List<BlackJackPlayer>)f.GetValue(Fsm))[0].GetActiveHandCards().Select(c => c.tex));
+        return ((List<BlackJackPlayer>)typeof(BlackJackFSM).GetField(team, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Fsm))[0];
     }
+    static string Hand(string team) { return string.Join(",", Front(team).GetActiveHandCards().Select(c => c.tex)); }
 
     // player1, past the tutorial, in the lobby.
     static void StartInLobby()
@@ -138,6 +138,44 @@ public class MultiplayerTests
                 TestGame.RunUntil(() => TestGame.Shows("complete0"), 300);
                 Assert.False(TestGame.Shows("playerTurn0") || TestGame.Shows("oppTurn0"), TestGame.Screen());
                 TestGame.Run("press MPLobbyExitButton");
+            }
+        }
+        finally
+        {
+            GameCenterBinding.localPlayerId = "player1";
+        }
+    }
+
+    // A match played to its end (both on their last heart from player2's first deal, so player1's
+    // reply ends it), then opened again twice by each player: each replay ends on that player's
+    // result, and the stored match stays as it was.
+    [Fact]
+    public void ACompletedMatchOpenedAgainByEitherPlayerShowsItsResultAndStaysAsItWas()
+    {
+        try
+        {
+            Player2JoinsPlayer1sMatch();
+            TestGame.RunUntil(() => In(BlackJackFSM.BJState.BJS_InitialDeal), 900);
+            Front("myTeam").Health = Front("oppoTeam").Health = 1;
+            PlayUntil(BlackJackFSM.BJState.BJS_MPSubmitPopupWait);
+            Send("Last heart");
+            TestGame.Run("key Escape", "frames 30", "press ExitCombatOKButton");
+            string file = null, stored = null, loser = null;
+            foreach (string player in new[] { "player1", "player1", "player2", "player1", "player2" })
+            {
+                TestGame.RunUntil(() => TestGame.Shows("MapMultiplayerButton"), 900);
+                GameCenterBinding.localPlayerId = player;
+                TestGame.Run("frames 120");
+                Lobby();
+                TestGame.PressWhenShown(file == null ? "playerTurn0" : "complete0");
+                PlayUntil(BlackJackFSM.BJState.BJS_ShowResultsWaitingToContinue);
+                TestGame.RunUntil(() => TestGame.Shows("ResultsContinue"), 300);
+                loser = loser ?? (TestGame.Shows("ResultsHeaderLose") ? "player1" : "player2");
+                Assert.True(TestGame.Shows(player == loser ? "ResultsHeaderLose" : "ResultsHeaderWin"), player + "\n" + TestGame.Screen());
+                file = file ?? Directory.GetFiles(Path.Combine(TestGame.SaveFolder, "GameCenter"), "0*.xml").Single();
+                stored = stored ?? File.ReadAllText(file);
+                Assert.Equal(stored, File.ReadAllText(file));
+                TestGame.Run("frames 90", "press ResultsContinue");
             }
         }
         finally

@@ -198,19 +198,19 @@ public static class GameCenterTurnBased
 	/// <summary>Stores the data and passes the turn to the next participant.</summary>
 	public static void endTurn(GKTurnBasedMatch match, string matchData, Action<GKTurnBasedMatch, string> done)
 	{
-		Change(match, true, m => { m.matchData = matchData; m.currentParticipantIndex = (m.currentParticipantIndex + 1) % m.participants.Count; }, done);
+		Change(match, m => { m.matchData = matchData; m.currentParticipantIndex = (m.currentParticipantIndex + 1) % m.participants.Count; }, done);
 	}
 
 	/// <summary>Stores the data; the turn stays with the local player.</summary>
 	public static void saveCurrentTurn(GKTurnBasedMatch match, string matchData, Action<GKTurnBasedMatch, string> done)
 	{
-		Change(match, true, m => m.matchData = matchData, done);
+		Change(match, m => m.matchData = matchData, done);
 	}
 
 	/// <summary>Stores the data and the outcomes set on the given match's participants, and ends the match.</summary>
 	public static void endMatch(GKTurnBasedMatch match, string matchData, Action<GKTurnBasedMatch, string> done)
 	{
-		Change(match, false, m =>
+		Change(match, m =>
 		{
 			m.matchData = matchData;
 			m.status = GKTurnBasedMatchStatus.Ended;
@@ -222,15 +222,16 @@ public static class GameCenterTurnBased
 		}, done);
 	}
 
-	private static void Change(GKTurnBasedMatch match, bool turnOnly, Action<GKTurnBasedMatch> edit, Action<GKTurnBasedMatch, string> done)
+	// Only the participant whose turn it is may change a match that has not ended.
+	private static void Change(GKTurnBasedMatch match, Action<GKTurnBasedMatch> edit, Action<GKTurnBasedMatch, string> done)
 	{
 		Run(me =>
 		{
 			if (!File.Exists(MatchFile(match.matchId))) throw new FileNotFoundException("The match no longer exists.");
 			GKTurnBasedMatch m = Read(MatchFile(match.matchId));
 			if (!m.participants.Any(p => p.playerId == me)) throw new InvalidOperationException("The local player is not in this match.");
-			if (turnOnly && m.status == GKTurnBasedMatchStatus.Ended) throw new InvalidOperationException("The match has ended.");
-			if (turnOnly && m.currentParticipant.playerId != me) throw new InvalidOperationException("It is not the local player's turn.");
+			if (m.status == GKTurnBasedMatchStatus.Ended) throw new InvalidOperationException("The match has ended.");
+			if (m.currentParticipant.playerId != me) throw new InvalidOperationException("It is not the local player's turn.");
 			edit(m);
 			Write(m);
 			return m;
