@@ -42,6 +42,7 @@ public sealed class AssetManager
     private bool assetFileRequested = false;
     private bool assetFileDone = false;
     private List<AssetBundleQueueObj> waitingForAssetFile = new List<AssetBundleQueueObj>();
+    private List<AssetXMLRestorer> restorers = new List<AssetXMLRestorer>();
 
     private AssetManager()
     {
@@ -61,16 +62,31 @@ public sealed class AssetManager
         if ( TuneMenu.Instance.useAssetBundles && !assetFileDone )
         {
             waitingForAssetFile.Add( abqo );
-            if ( !assetFileRequested )
-            {
-                assetFileRequested = true;
-                amc.DownloadAssetFile();
-            }
+            RequestAssetFile();
         }
         else
         {
             assetBundleQueue.Add( abqo );
         }
+    }
+
+    /// <summary>Asks once for the asset list (LoadAsset does so too while bundles are on).</summary>
+    public void RequestAssetFile()
+    {
+        if ( !assetFileRequested )
+        {
+            assetFileRequested = true;
+            amc.DownloadAssetFile();
+        }
+    }
+
+    /// <summary>
+    /// True once the asset list has been answered (or has failed) and every data file it names
+    /// has been restored into its manager: the first scene waits for this before the map.
+    /// </summary>
+    public bool DataReady
+    {
+        get { return assetFileDone && restorers.TrueForAll( r => r.Complete ); }
     }
 
     public void UnloadBundle( LoadedAssetBundle lab )
@@ -114,6 +130,7 @@ public sealed class AssetManager
         if ( m_Instance != null && m_Instance.assets.Exists( a => a.name == manager.GetFileName() ) )
         {
             AssetXMLRestorer restorer = new AssetXMLRestorer( manager );
+            m_Instance.restorers.Add( restorer );
             m_Instance.LoadAsset( restorer.originalPath, delegate( UnityEngine.Object o, string identifier ) {
                 TextAsset text = o as TextAsset;
                 if ( text != null )
