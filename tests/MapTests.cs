@@ -254,7 +254,8 @@ public class MapTests
             Assert.Equal(MapSaveData.NodeStatus.Unlocked, SaveSystem.Instance.GetNodeStatus(m, 32));
             Assert.Equal(MapSaveData.NodeStatus.Invisible, SaveSystem.Instance.GetNodeStatus(m, 11));
         }
-        TestGame.Run("press SkipButton");
+        TestGame.RunUntil(() => TestGame.Shows("MoPubInterstitial"), 60); // the ad after the battle: a tap closes it
+        TestGame.Run("tap 512 384", "frames 5", "press SkipButton");
         TestGame.RunUntil(() => TestGame.Shows("NotificationInfoText"), 600);
         Assert.Equal("The Ace nodes are now open in every realm!", TestGame.Text("NotificationInfoText"));
         TestGame.Run("press NotificationCloseButton");
