@@ -83,8 +83,10 @@ public class UIScene
         }
     }
 
-    public void Unload()
+    // Called by UIManager.UnloadScene: the elements added at run time go with the scene
+    public virtual void Unload()
     {
+        RemoveTemporaryElements();
     }
 
     // The scene gets the first pick of every event while it is UIManager.currentScene; true

@@ -47,6 +47,13 @@ public class UIScrollViewScene : UIScene
         scrollPosition = Vector2.zero;
     }
 
+    // Shown again, the content starts at the top
+    public override void Unload()
+    {
+        base.Unload();
+        ResetScrollPosition();
+    }
+
     // The view's place on screen, and how far the content may scroll
     public void CalculateBoundingBox()
     {

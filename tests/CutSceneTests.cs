@@ -88,4 +88,23 @@ public class CutSceneTests
         TestGame.Run("key Escape", "frames 5");
         TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
     }
+
+    // Seen a second time in one run, the credits start at the top again with each line once.
+    [Fact]
+    public void TheCreditsSeenAgainStartAtTheTopWithEachLineOnce()
+    {
+        TestGame.Start();
+        float[] y = new float[2];
+        for (int visit = 0; visit < 2; visit++)
+        {
+            SceneManager.Instance.LoadScene("creditsScene");
+            TestGame.RunUntil(() => Application.loadedLevelName == "creditsScene" && TestGame.Shows("line0"), 600);
+            Assert.Single(EngineHost.LastGui.Where(g => g.Name == "line0"));
+            y[visit] = EngineHost.LastGui.Last(g => g.Name == "line0").Rect.y;
+            TestGame.Run("frames 60");
+            TestGame.PressWhenShown("CreditsExitButton", 5);
+            TestGame.RunUntil(() => Application.loadedLevelName == "unityMap" && TestGame.Shows("MapOptionsButton"), 600);
+        }
+        Assert.Equal(y[0], y[1]);
+    }
 }
