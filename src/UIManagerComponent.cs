@@ -351,11 +351,10 @@ public class UIManagerComponent : MonoBehaviour
             case "LogoutOfTwitter":
                 BJTwitterManager.Instance.Logout();
                 SetTwitterButtonVisibility();
-                // Logging out resets the flag and re-initialises without a callback, so
-                // SetTwitterButtonVisibility returns early from here on until something sets the
-                // flag again.
+                // Logging out resets the flag and re-initialises; TwitterInitializedCallback sets
+                // it again and refreshes the button.
                 isTwitterInitialized = false;
-                BJTwitterManager.Instance.Init(null);
+                BJTwitterManager.Instance.Init(TwitterInitializedCallback);
                 return true;
 
             case "ResultsContinue":
@@ -728,6 +727,9 @@ public class UIManagerComponent : MonoBehaviour
 
             case "Options":
                 OptionsPopupManager.Instance.SceneLoaded();
+                // The scene load put the login buttons back as UI.xml has them.
+                SetFacebookButtonVisibility();
+                SetTwitterButtonVisibility();
                 break;
 
             case "CharacterCreate":

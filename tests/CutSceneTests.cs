@@ -99,7 +99,7 @@ public class CutSceneTests
         {
             SceneManager.Instance.LoadScene("creditsScene");
             TestGame.RunUntil(() => Application.loadedLevelName == "creditsScene" && TestGame.Shows("line0"), 600);
-            Assert.Single(EngineHost.LastGui.Where(g => g.Name == "line0"));
+            Assert.Single(EngineHost.LastGui, g => g.Name == "line0");
             y[visit] = EngineHost.LastGui.Last(g => g.Name == "line0").Rect.y;
             TestGame.Run("frames 60");
             TestGame.PressWhenShown("CreditsExitButton", 5);

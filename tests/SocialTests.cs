@@ -105,6 +105,20 @@ public class SocialTests
         }
     }
 
+    // Signed in again after a Twitter log-out, and with Options closed and opened again, the Login
+    // buttons stay hidden.
+    [Fact]
+    public void TheLoginButtonsStayHiddenAfterASecondSignInAndWhenOptionsOpenAgain()
+    {
+        TestGame.Start();
+        TestGame.PressWhenShown("MapOptionsButton", 40);
+        foreach (string button in new[] { "TwitterLogin", "TwitterLogout", "TwitterLogin", "FacebookLogin" }) TestGame.PressWhenShown(button);
+        Assert.False(TestGame.Shows("TwitterLogin"));
+        TestGame.PressWhenShown("OptionsExitButton", 60);
+        TestGame.PressWhenShown("MapOptionsButton", 40);
+        Assert.False(TestGame.Shows("TwitterLogin") || TestGame.Shows("FacebookLogin"), TestGame.Screen());
+    }
+
     [Fact]
     public void AdsShowOnTheMapAndAfterABattleUnlessDisabled()
     {
