@@ -583,11 +583,13 @@ public class UIManagerComponent : MonoBehaviour
                 break;
 
             case "TutorialSkipNoButtonPressed":
-                // No reloads exactly the scenes the matching hide button unloaded and clears the
+                // No brings back exactly the scenes the matching hide button unloaded and clears the
                 // hidden flag. An ActiveEvent matching neither name only closes the popup.
                 if (TutorialSkipConfrimPopupManager.Instance.ActiveEvent.Equals("TutorialButtonHidePressed"))
                 {
-                    UIManager.Instance.LoadScene("TutorialDialog");
+                    // Shown again as the battle last set it, with the current step's line; a
+                    // LoadScene would put it back as UI.xml has it.
+                    UIManager.Instance.GetUIScene("TutorialDialog").hidden = false;
                     TutorialManager.Instance.SetHidden(false);
                 } 
                 else if (TutorialSkipConfrimPopupManager.Instance.ActiveEvent.Equals("TutorialButtonStoreHidePressed"))

@@ -92,6 +92,22 @@ public class BattleTests
         Assert.Equal(SaveSystem.MapTutorialStatus.GoToNode1, SaveSystem.Instance.mapTutorialStatus);
     }
 
+    // Hide, then keeping the tutorial, brings the dialog back with the current step's line.
+    [Fact]
+    public void KeepingTheTutorialAfterHideShowsTheCurrentStepAgain()
+    {
+        TestGame.Start();
+        TestGame.Run("touch Node-h0");
+        TestGame.PressWhenShown("SkipButton", 0);
+        TestGame.PressWhenShown("AdvanceDialogButton");
+        TestGame.Run("press AdvanceDialogButton", "frames 60", "press TutorialButtonYes", "frames 30");
+        string line = TestGame.Text("ChatText");
+        TestGame.PressWhenShown("TutorialButtonHide", 30);
+        TestGame.PressWhenShown("TutorialSkipNoButton", 30);
+        Assert.True(TestGame.Shows("ChatText") && TestGame.Shows("AdvanceDialogButton"), TestGame.Screen());
+        Assert.Equal(line, TestGame.Text("ChatText"));
+    }
+
     // An ace counts 11 unless that busts the hand, each ace on its own; a spell's card adds its
     // value but is no dealt card.
     [Fact]
