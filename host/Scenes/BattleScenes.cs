@@ -50,8 +50,9 @@ namespace Host
 			{
 				Cam("Main Camera", 0f, 0f, 5f, 0f).tag = "MainCamera";
 				BNode("DeckManager", null, 0f, 0f, 0f, false).AddComponent<DeckManager>().gameObject.tag = "DeckManager";
-				// A tap on the table hits, a swipe across it stands: it lies behind everything else.
-				BNode("SwipeAndTapHandler", null, 0f, 0f, 5f, false, true).transform.localScale = new Vector3(14f, 10f, 0.1f);
+				// A tap on the table hits, a swipe across it stands: it lies behind everything else, in the
+				// band of the cards (screen y 131 to 361), clear of every battle dialog's and popup's buttons.
+				BNode("SwipeAndTapHandler", null, 0f, 1.8f, 5f, false, true).transform.localScale = new Vector3(14f, 3f, 0.1f);
 				// The deck: each card is a copy of it; its face takes the second material.
 				GameObject template = BNode("TemplateCard", null, 0f, 2.6f, 0f, false);
 				GameObject face = BNode("heartAce", BNode("centerBone", template, 0f, 0f, 0f, false), 0f, 0f, 0f);
