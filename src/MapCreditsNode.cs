@@ -84,6 +84,9 @@ public class MapCreditsNode : MonoBehaviour {
 			if(timesTapped >= TimesToTap)
 			{
 				MapManager.Instance.LeavingMap();
+				// As on the Options route the map holds still under the credits; closing them brings
+				// Options back, whose Close lets the map move again.
+				MapManager.Instance.DisableMapControls(true);
 				OptionsCreditsPopupManager.Instance.Show();
 			}
 		}
