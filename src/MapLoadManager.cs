@@ -611,6 +611,8 @@ public class MapLoadManager : MonoBehaviour
                 if (SaveSystem.Instance.mapTutorialStatus != SaveSystem.MapTutorialStatus.Complete)
                 {
                     SwrveComponent.Instance.SDK.NamedEvent("EnterStoreDuringTutorial", new Dictionary<string, string>() { { string.Empty, string.Empty } });
+                    // The fairy's step, the way to the shop, is over.
+                    MapTutorial1PopupManager.Instance.Hide(null);
                 }
                 else
                 {
