@@ -351,11 +351,10 @@ public class UIManagerComponent : MonoBehaviour
             case "LogoutOfTwitter":
                 BJTwitterManager.Instance.Logout();
                 SetTwitterButtonVisibility();
-                // Logging out resets the flag and re-initialises without a callback, so
-                // SetTwitterButtonVisibility returns early from here on until something sets the
-                // flag again.
+                // Logging out resets the flag and re-initialises; TwitterInitializedCallback sets
+                // it again and refreshes the button.
                 isTwitterInitialized = false;
-                BJTwitterManager.Instance.Init(null);
+                BJTwitterManager.Instance.Init(TwitterInitializedCallback);
                 return true;
 
             case "ResultsContinue":
@@ -584,11 +583,13 @@ public class UIManagerComponent : MonoBehaviour
                 break;
 
             case "TutorialSkipNoButtonPressed":
-                // No reloads exactly the scenes the matching hide button unloaded and clears the
+                // No brings back exactly the scenes the matching hide button unloaded and clears the
                 // hidden flag. An ActiveEvent matching neither name only closes the popup.
                 if (TutorialSkipConfrimPopupManager.Instance.ActiveEvent.Equals("TutorialButtonHidePressed"))
                 {
-                    UIManager.Instance.LoadScene("TutorialDialog");
+                    // Shown again as the battle last set it, with the current step's line; a
+                    // LoadScene would put it back as UI.xml has it.
+                    UIManager.Instance.GetUIScene("TutorialDialog").hidden = false;
                     TutorialManager.Instance.SetHidden(false);
                 } 
                 else if (TutorialSkipConfrimPopupManager.Instance.ActiveEvent.Equals("TutorialButtonStoreHidePressed"))
@@ -728,6 +729,9 @@ public class UIManagerComponent : MonoBehaviour
 
             case "Options":
                 OptionsPopupManager.Instance.SceneLoaded();
+                // The scene load put the login buttons back as UI.xml has them.
+                SetFacebookButtonVisibility();
+                SetTwitterButtonVisibility();
                 break;
 
             case "CharacterCreate":
