@@ -241,6 +241,8 @@ public class MapControls : MonoBehaviour
 
 			if(prevMag < currentSize)
 			{
+				zoomingIn = false;
+				
 				if(zoomingOut == false)
 				{
 					zoomingOut = true;
@@ -391,11 +393,11 @@ public class MapControls : MonoBehaviour
 		}
 		if(dir == "left")
 		{
-			maxX = boundLocation.x;
+			minX = boundLocation.x;
 		}
 		if(dir == "right")
 		{
-			minX = boundLocation.x;
+			maxX = boundLocation.x;
 		}
 	}
 	

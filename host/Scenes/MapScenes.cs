@@ -37,8 +37,6 @@ namespace Host
 
 		// One realm map: a node for each of the realm's levels in the map data, winding up in rows of
 		// six (3 apart, rows 2.5 apart from y -6.5), inside edges at x +-10 and y +-8.
-		// MapControls.SetBounds takes "left" as the largest x and "right" as the smallest, so the
-		// edge named "left" stands on the right side of the map.
 		static void Realm(string map, char letter, MapManager.MAPS realm)
 		{
 			Scenes[map + "_Scene"] = () =>
@@ -58,7 +56,7 @@ namespace Host
 					Tappable("Node-" + letter + i, root, -7.5f + 3f * col, -6.5f + 2.5f * row, 0.8f).AddComponent<MapNode>().nodeName = "" + letter + i;
 				}
 				string[] edges = { "top", "bottom", "left", "right" };
-				float[,] edgePos = { { 0f, 8f }, { 0f, -8f }, { 10f, 0f }, { -10f, 0f } };
+				float[,] edgePos = { { 0f, 8f }, { 0f, -8f }, { -10f, 0f }, { 10f, 0f } };
 				for (int i = 0; i < 4; i++)
 					Obj("Edge-" + edges[i], root, edgePos[i, 0], edgePos[i, 1]).AddComponent<MapEdge>().borderType = edges[i];
 				// The vines lie across the path between levels 23 and 24.
