@@ -310,6 +310,15 @@ public class MapLoadManager : MonoBehaviour
         MapLoaderCurtain.curtainDrawingEvent -= SwitchMaps;
    }
 
+    void OnDestroy()
+    {
+        // The curtain and path events are static: handlers still waiting on them go with the
+        // manager.
+        MapLoaderCurtain.curtainDrawnEvent -= CurtainDrawn;
+        MapLoaderCurtain.curtainRaisedEvent -= CurtainRaised;
+        JackAvatar.PathOverCallback -= JackDoneMoving;
+    }
+
     void LoadCurrentMap()
     {
         isOkayToNotify = false;
@@ -701,7 +710,7 @@ public class MapLoadManager : MonoBehaviour
                 {
                     // These handlers unsubscribe themselves when they fire. OnDisable removes only
                     // SwitchMaps, so disabling mid-transition can leave CurtainDrawn subscribed to
-                    // the static event.
+                    // the static event until OnDestroy removes it.
                     MapLoaderCurtain.curtainDrawingEvent += SwitchMaps;
                     MapLoaderCurtain.curtainDrawnEvent += CurtainDrawn;
                     // The curtain raises curtainDrawingEvent partway through drawing, at 75% of
@@ -910,10 +919,11 @@ public class MapLoadManager : MonoBehaviour
     }
     /// <summary>
     /// Subscribes before the walk starts; JackDoneMoving unsubscribes and then runs the spyglass
-    /// reveal. If no node matches, no path starts and the callback stays subscribed.
+    /// reveal. If no node matches, no path starts and the callback stays subscribed, once.
     /// </summary>
     public void MoveJackAvatar()
     {
+        JackAvatar.PathOverCallback -= JackDoneMoving;
         JackAvatar.PathOverCallback += JackDoneMoving;
 
         SetMapControls(false);

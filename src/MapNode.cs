@@ -95,10 +95,17 @@ public class MapNode : MonoBehaviour
 	
 	private void NumberTheNode( bool green )
 	{
+		// The meshes made for the digit planes go with them; destroying a GameObject leaves them.
 		if( onesPlane != null )
+		{
+			Destroy( onesPlane.GetComponent<MeshFilter>().mesh );
 			Destroy( onesPlane );
+		}
 		if( tensPlane != null )
+		{
+			Destroy( tensPlane.GetComponent<MeshFilter>().mesh );
 			Destroy( tensPlane );
+		}
 		
 		// Shows the 1-based level number: index 0 displays as 1.
 		int val = this.val + 1;

@@ -284,6 +284,10 @@ public class OverworldButton : MonoBehaviour
 	public void SetButtonActive(bool val) 
 	{
 		activeToClick = val;
+		// An inactive button takes no touches, so it drops any pressed look (callers then call
+		// UpdateButtonStatus).
+		if (!val)
+			down = false;
 	}
 	
 	// checks status and updates accordingly
