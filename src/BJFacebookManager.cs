@@ -354,15 +354,13 @@ public class BJFacebookManager
 
 
     /// <summary>
-    /// When the player still holds only read permissions, Login asks for publish permissions again.
-    /// This repeats on every failure.
+    /// A refused publish request is not asked again here: the player keeps read permissions, and
+    /// the next Login asks once more.
     /// </summary>
     void reauthorizationFailedEvent( P31Error error ) 
     {
         Debug.Log("reauthorizationFailedEvent: " + error);
-		if (this.UpdateStatus() == FacebookLoginStatus.LoggedInWithReadPermissions) {
-			this.Login();
-		}
+		this.UpdateStatus();
 		if (somethingHappenedCallback != null)
 		{
 			somethingHappenedCallback();

@@ -91,6 +91,20 @@ public class SocialTests
         TestGame.RunUntil(() => TestGame.Shows("ResultsTwitterShare"), 300);
     }
 
+    // The player declines Facebook's publish prompt: it is not asked again and no post opens until
+    // the player shares again and grants it.
+    [Fact]
+    public void ADeclinedFacebookPublishPromptIsNotAskedAgainUntilTheNextShare()
+    {
+        WinH0();
+        TestGame.Run("frames 60");
+        Prime31.FacebookAndroid.declinePublishPrompts = 1;
+        TestGame.PressWhenShown("ResultsFacebookShare", 60);
+        Assert.False(TestGame.Shows("FBSubmitTextField"), TestGame.Screen());
+        TestGame.PressWhenShown("ResultsFacebookShare", 0);
+        TestGame.RunUntil(() => TestGame.Shows("FBSubmitTextField"), 60);
+    }
+
     [Fact]
     public void TheOptionsLoginButtonsFollowTheSignInState()
     {

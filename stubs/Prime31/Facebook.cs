@@ -1,6 +1,7 @@
 // Stands in for the Prime31 Facebook plugin for Android (FacebookAndroid, Facebook, FacebookManager,
-// P31Error): a local sign-in that opens a session with the permissions asked for, and wall posts
-// that are accepted while the session holds a publish permission. Replies come on a later frame.
+// P31Error): a local sign-in that opens a session with the permissions asked for (the player may
+// decline a publish prompt: declinePublishPrompts), and wall posts that are accepted while the
+// session holds a publish permission. Replies come on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -48,6 +49,10 @@ namespace Prime31
 		private static bool sessionOpen;
 		private static readonly List<object> permissions = new List<object>();
 
+		// How many of the next publish prompts the player declines; each one declined answers
+		// reauthorizationFailedEvent, as the plugin does.
+		public static int declinePublishPrompts;
+
 		public static void init(bool printDebug)
 		{
 		}
@@ -70,6 +75,12 @@ namespace Prime31
 				if (!sessionOpen)
 				{
 					FacebookManager.ReauthorizationFailed(new P31Error("No open Facebook session to reauthorize"));
+					return;
+				}
+				if (declinePublishPrompts > 0)
+				{
+					declinePublishPrompts--;
+					FacebookManager.ReauthorizationFailed(new P31Error("The player declined the publish permissions"));
 					return;
 				}
 				foreach (string p in perms)
