@@ -84,11 +84,15 @@ public class BJTwitterManager
 		loginSuccessCallback = success;
 		loginFailureCallback = failure;
 
-		// The callbacks are stored even when no dialog is shown. They then fire only if a later
-		// login event arrives. Status changes only through UpdateStatus, so call it before this
-		// check.
+		// No dialog is shown unless the recorded status is logged out; a recorded login answers
+		// the success callback at once. Status changes only through UpdateStatus and a login
+		// success.
 		if (status != TwitterLoginStatus.LoggedOut)
 		{
+			if (status == TwitterLoginStatus.LoggedIn)
+			{
+				loginDidSucceedEvent(string.Empty);
+			}
 			return;
 		}
 		TwitterAndroid.showLoginDialog();
@@ -97,7 +101,8 @@ public class BJTwitterManager
 	///
 	public void Logout()
 	{
-		// Logout is skipped unless UpdateStatus has already recorded a logged-in state.
+		// Logout is skipped unless a logged-in state has been recorded (by UpdateStatus or a login
+		// success).
 		if (status != TwitterLoginStatus.LoggedIn)
 		{
 			return;
@@ -147,6 +152,7 @@ public class BJTwitterManager
 	private void loginDidSucceedEvent(string username)
 	{
 		Debug.Log("loginDidSucceedEvent.  username: " + username);
+		UpdateStatus();
 
 		if (loginSuccessCallback != null)
 		{
