@@ -60,7 +60,7 @@ public class BJAdManager {
 		{"d26", new string[]
 			{"1319c5a170c54629812cc26ede0554db", "c9cf3ac6fb3a43dcbbc3217f93d47784", "8bdceb0748b74b72898f58b1cb6e97f7", "f98ef233aa0e41899cf56d4b5b3be44a", "7194bb0770eb447d99eb40fed7f1f0bd"}},
 		{"d29", new string[]
-			{"3e8c498a1fbf48dda89ea3c9354b21eb", "2fa1c090b9584f1192a986ce72a0b5cd", "48e661ff22cd43788689e21200d758b4", "0eb503008b8f44179cf2b3ea05197553", "c5d39b383c744053ade45d8cfa2843db"}},
+			{"1319c5a170c54629812cc26ede0554db", "c9cf3ac6fb3a43dcbbc3217f93d47784", "8bdceb0748b74b72898f58b1cb6e97f7", "f98ef233aa0e41899cf56d4b5b3be44a", "7194bb0770eb447d99eb40fed7f1f0bd"}},
 		{"c3", new string[]
 			{"3e8c498a1fbf48dda89ea3c9354b21eb", "2fa1c090b9584f1192a986ce72a0b5cd", "48e661ff22cd43788689e21200d758b4", "0eb503008b8f44179cf2b3ea05197553", "c5d39b383c744053ade45d8cfa2843db"}},
 		{"c7", new string[]
@@ -216,8 +216,9 @@ public class BJAdManager {
 		}
 
 		interstitialId = adUnitId;
-		// interstitialAdLoaded detaches itself when it fires. Two requests made before either one
-		// loads will attach it twice, and the ad will then be shown twice.
+		// interstitialAdLoaded detaches itself when it fires. It is detached first here too, so a
+		// failed request or two requests made before either one loads leave it attached once.
+		MoPubAndroidManager.onInterstitialLoadedEvent -= interstitialAdLoaded;
 		MoPubAndroidManager.onInterstitialLoadedEvent += interstitialAdLoaded;
 
 		MoPubAndroid.requestInterstitalAd(adUnitId);
