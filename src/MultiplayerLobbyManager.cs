@@ -274,9 +274,15 @@ public class MultiplayerLobbyManager : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// Drops the match list's pending replies; OnEnable asks for the list again.
+	/// </summary>
 	void OnDisable()
 	{
-
+		MultiplayerIntegration.loadMatchesFinishedEvent -= loadMatchesDidFinishEvent;
+		MultiplayerIntegration.loadMatchesFailedEvent -= loadMatchesDidFailEvent;
+		MultiplayerIntegration.loadPlayersFinishedEvent -= PlayersLoaded;
+		MultiplayerIntegration.loadPlayersFailedEvent -= loadPlayersFailed;
 	}
 	
 	/// <summary>
@@ -893,12 +899,15 @@ public class MultiplayerLobbyManager : MonoBehaviour
 	
 	/// <summary>
 	/// Unlike the create dialog, the state stays FriendSelect during the slide-out, so a friend can
-	/// still be picked until it finishes.
+	/// still be picked until it finishes. A friend list still loading is no longer waited for.
 	/// </summary>
 	public void CloseFriendSelectDialog()
 	{
 		if (state != MenuState.FriendSelect)
 			return;
+		
+		MultiplayerIntegration.loadPlayersFinishedEvent -= FriendsLoaded;
+		MultiplayerIntegration.loadPlayersFailedEvent -= loadFriendsFailed;
 		
 		GoToPopupState(PopupAnchorState.SlidingOut, CloseFriendSelectDialog_2, friendSelectPanel);
 	}

@@ -205,6 +205,23 @@ public class MultiplayerTests
         }
     }
 
+    // A match still waiting for its opponent, picked again after each notice is closed: the notice
+    // comes back each time, and closing it leaves the lobby ready for the next pick.
+    [Fact]
+    public void AWaitingMatchPickedAgainAfterItsNoticeIsClosedShowsTheNoticeEachTime()
+    {
+        StartInLobby();
+        CreateRandomMatch();
+        TestGame.RunUntil(() => TestGame.Shows("MPMessageBoxButton") && TestGame.Shows("oppTurn0"), 900);
+        TestGame.Run("frames 30", "press MPMessageBoxButton", "frames 60");
+        for (int i = 0; i < 3; i++)
+        {
+            TestGame.Press("oppTurn0", 30);
+            Assert.Equal("Waiting on the other player.", TestGame.Text("MPMessageBoxLabel"));
+            TestGame.Press("MPMessageBoxButton", 60);
+        }
+    }
+
     // Once the match is made, the map's store is the plain store again: its exit button, not the
     // match's loadout button.
     [Fact]
