@@ -31,13 +31,14 @@ public class AzureAndroidBinding
         System.IntPtr obj = JNI.NewObject( ptr, id, obj_Activity );
         Debug.Log( "JavaClass object = " + obj );
 
-        // A global reference keeps the Java object alive beyond this JNI frame while the
-        // asynchronous native call runs.
+        // A global reference keeps the Java object alive for the call; it is deleted once the
+        // call returns, as nothing here uses the object again.
         System.IntPtr _obj = JNI.NewGlobalRef( obj );
 
         JavaVM.AttachCurrentThread();
 
         JNI.CallObjectMethod(_obj, JNI.GetMethodID(ptr, "InitializeAzure", "()V"));
+        JNI.DeleteGlobalRef( _obj );
     }
 
     public static bool IsInitialized()
@@ -71,6 +72,7 @@ public class AzureAndroidBinding
         JNI.CallObjectMethod( _obj, JNI.GetMethodID( ptr, "SetSaveData", "(Ljava/lang/String;)V" ), strObj );
 
         JNI.ReleaseStringUTFChars( strObj, strChrs );
+        JNI.DeleteGlobalRef( _obj );
     }
     
     /// <summary>
@@ -94,5 +96,6 @@ public class AzureAndroidBinding
         JavaVM.AttachCurrentThread();
         
         JNI.CallObjectMethod( _obj, JNI.GetMethodID( ptr, "GetSaveData", "()V" ) );
+        JNI.DeleteGlobalRef( _obj );
     }
 }

@@ -17,11 +17,14 @@ public class AzureManager
     
     
     /// <summary>
-    /// Handlers are added per call, so two overlapping calls subscribe twice and the first reply
-    /// fires the outer event twice before clearing both.
+    /// Handlers are added per call after removing any still pending, so overlapping calls stay
+    /// subscribed once and the first reply fires the outer event once.
     /// </summary>
     public static void Initialize( string appURL, string appKey )
     {
+        AzureAndroidManager.initializeSucceededEvent -= initializeSucceeded;
+        AzureAndroidManager.initializeFailedEvent -= initializeFailed;
+        AzureAndroidManager.initializeCancelledEvent -= initializeCancelled;
 
         AzureAndroidManager.initializeSucceededEvent += initializeSucceeded;
         AzureAndroidManager.initializeFailedEvent += initializeFailed;
@@ -33,6 +36,8 @@ public class AzureManager
     public static void SendFileToAzure(string table, string filePath )
     {
         // Subscribed before the native call so a fast reply is not missed.
+        AzureAndroidManager.insertFileSucceededEvent -= insertFileSucceeded;
+        AzureAndroidManager.insertFileFailedEvent -= insertFileFailed;
         AzureAndroidManager.insertFileSucceededEvent += insertFileSucceeded;
         AzureAndroidManager.insertFileFailedEvent += insertFileFailed;
 
@@ -41,6 +46,8 @@ public class AzureManager
 
     public static void GetFileFromAzure( string table, string filePath )
     {
+        AzureAndroidManager.getFileSucceededEvent -= getFileSucceeded;
+        AzureAndroidManager.getFileFailedEvent -= getFileFailed;
         AzureAndroidManager.getFileSucceededEvent += getFileSucceeded;
         AzureAndroidManager.getFileFailedEvent += getFileFailed;
     

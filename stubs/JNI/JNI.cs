@@ -81,6 +81,10 @@ public static class JNI
 		return obj;
 	}
 
+	public static void DeleteGlobalRef(IntPtr obj)
+	{
+	}
+
 	public static IntPtr CallObjectMethod(IntPtr obj, int methodId, params IntPtr[] args)
 	{
 		JavaObject o = Get(obj) as JavaObject;
