@@ -135,6 +135,8 @@ public sealed class AssetManager
                 TextAsset text = o as TextAsset;
                 if ( text != null )
                     restorer.RestoreData( text.text );
+                else
+                    restorer.RestoreData( null );
             }, restorer.identifier );
         }
     }

@@ -121,8 +121,8 @@ public class AssetManagerComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// Callbacks run inside this coroutine; an exception thrown here ends the coroutine without
-    /// calling cb, and the asset stays in loadingAssets.
+    /// Callbacks run inside this coroutine; a failed download passes null to cb before the
+    /// exception ends the coroutine.
     /// </summary>
     public IEnumerator DownloadAssetBundle<T>( AssetBundleAsset aba, AssetManager.AssetDownloadedCallback cb, string identifier )
     {
@@ -142,15 +142,15 @@ public class AssetManagerComponent : MonoBehaviour
         bool found = false;
         foreach ( LoadedAssetBundle lab in loadedAssetBundles )
         {
-            // A bundle is reused only when both path and version match, so a newer version of the
-            // same path is downloaded again.
-            if ( lab.path == path && lab.version == aba.version )
+            // A bundle is reused only when path, version and asset name match and its object is
+            // still there, so a newer version, another asset of the bundle or an object a preload
+            // did not keep is loaded again.
+            if ( lab.path == path && lab.version == aba.version && lab.name == aba.name && lab.obj != null )
             {   
                 loadingAssets.Remove( aba );
                 loadedAssetBundle = lab;
 
-                // On reuse the callback gets the object stored by the earlier load, not a fresh
-                // load of aba.name.
+                // On reuse the callback gets the object stored by the earlier load of aba.name.
                 cb( loadedAssetBundle.obj, identifier );
 
                 found = true;
@@ -172,11 +172,14 @@ public class AssetManagerComponent : MonoBehaviour
                         other.Print();
                     }
                     aba.Print();
+                    loadingAssets.Remove( aba );
+                    cb( null, identifier );
                     throw new Exception( "WWW download: " + www.error );
                 }
 
                 LoadedAssetBundle lab = new LoadedAssetBundle();
                 lab.path = path;
+                lab.name = aba.name;
                 lab.version = aba.version;
                 lab.assetBundle = www.assetBundle;
 
@@ -187,11 +190,12 @@ public class AssetManagerComponent : MonoBehaviour
 
         if ( loadedAssetBundle != null && !found )
         {
-            // An empty name asks for the bundle's main asset; this branch neither stores obj nor
-            // unloads the bundle.
+            // An empty name asks for the bundle's main asset; this branch stores it as obj but does
+            // not unload the bundle.
             if ( aba.name == string.Empty ) {
                 loadingAssets.Remove( aba );
-                cb( loadedAssetBundle.assetBundle.mainAsset, identifier );
+                loadedAssetBundle.obj = loadedAssetBundle.assetBundle.mainAsset;
+                cb( loadedAssetBundle.obj, identifier );
             }
             else
             {
@@ -228,8 +232,8 @@ public class AssetManagerComponent : MonoBehaviour
                     loadedAssetBundle.obj = loadedAssetBundle.assetBundle.Load( aba.name, typeof( T ) );
                 }
                 // After this the bundle's AssetBundle is null, yet the entry stays in
-                // loadedAssetBundles so later requests are served from obj alone; for a preload,
-                // objects loaded from the bundle are also unloaded.
+                // loadedAssetBundles so later requests for aba.name are served from obj alone; for
+                // a preload, objects loaded from the bundle are also unloaded, so they load again.
                 loadedAssetBundle.Unload( identifier == "LoadBundle" );
                 loadingAssets.Remove( aba );
                 cb( loadedAssetBundle.obj, identifier );

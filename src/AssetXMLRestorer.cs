@@ -17,11 +17,12 @@ public class AssetXMLRestorer
 
     public void RestoreData( string data )
     {
-        if ( manager != null )
+        if ( manager != null && data != null )
         {
             manager.RestoreData( data );
         }
-        // Set even when there is no manager, so waiting code does not stall on a missing manager.
+        // Set even when there is no manager or no data (a failed load, which leaves the manager's
+        // data as it was), so waiting code does not stall on either.
         complete = true;
     }
 

@@ -2,12 +2,13 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A downloaded bundle entry, matched by path and version.
+/// A downloaded bundle entry, matched by path, version and the name of the asset loaded from it.
 /// </summary>
 public class LoadedAssetBundle
 {
     public AssetBundle assetBundle;
     public string path;
+    public string name;
     public int version;
     public float lonlinessTimer;
     public UnityEngine.Object obj;

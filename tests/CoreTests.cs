@@ -60,12 +60,13 @@ public class CoreTests
 
     // With bundles on from the start, a data file named in the asset list replaces its manager's
     // data, also for a manager made after the list arrived; a bundle asked for again is served from
-    // the one already loaded. The bundles are in the folder the setting ASSET_BUNDLE_URL names.
+    // the one already loaded; a data file whose bundle can't be had leaves its manager's data. The
+    // bundles are in the folder the setting ASSET_BUNDLE_URL names.
     [Fact]
     public void ADataFileInTheAssetListReplacesTheManagersData()
     {
         string dir = Path.Combine(Path.GetTempPath(), "bj-bundles-" + System.Guid.NewGuid().ToString("N"));
-        MakeBundles(dir, "<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" />",
+        MakeBundles(dir, "<asset name=\"Strings\" bundle=\"strings\" version=\"2\" async=\"false\" /><asset name=\"Spells\" bundle=\"spells\" version=\"2\" async=\"false\" />",
             "strings.unity3d", "Strings=strings.xml", "strings.xml", "<strings><string key=\"HeartRealm\">Realm of Hearts</string></strings>");
         System.Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", new System.Uri(dir).AbsoluteUri);
         try
@@ -76,12 +77,50 @@ public class CoreTests
             TestGame.Run("frames 120", "press MapShopButton", "frames 30", "press CCExitButton", "frames 60");
             Assert.Equal("Realm of Hearts", EngineHost.LastGui.Last(g => g.Name == "RealmBox").Text);
             Assert.Equal("UNLOCK_HEART", StringLibrary.Instance.GetLocalizedString("UNLOCK_HEART"));
+            Assert.NotNull(SpellManager.Instance.GetSpellCopy("HitPlusOne"));
             var got = new List<string>();
             AssetManager.Instance.LoadAsset("XML/Strings", Into(got), "again");
             TestGame.RunUntil(() => got.Count == 1, 5);
             Assert.Contains("Realm of Hearts", got[0]);
         }
         finally { System.Environment.SetEnvironmentVariable("ASSET_BUNDLE_URL", null); }
+    }
+
+    // Each asset of a bundle, its main asset (an empty name) and a preloaded asset are served as
+    // themselves when asked for again; a bundle that fails to download answers null, and is
+    // downloaded when asked for again.
+    [Fact]
+    public void BundleAssetsAskedForAgainAreThemselvesAndAFailedDownloadIsAnswered()
+    {
+        TestGame.Start();
+        string dir = Path.Combine(TestGame.SaveFolder, "asset-bundles-android");
+        MakeBundles(dir, "<asset name=\"A\" bundle=\"pair\" version=\"1\" async=\"false\" /><asset name=\"B\" bundle=\"pair\" version=\"1\" async=\"false\" />" +
+            "<asset bundle=\"main\" version=\"1\" async=\"false\" /><asset name=\"Late\" bundle=\"late\" version=\"1\" async=\"false\" />" +
+            "<asset name=\"MapNodeOffset\" bundle=\"fx\" version=\"1\" async=\"true\" />",
+            "pair.unity3d", "A=a.txt\nB=b.txt", "a.txt", "text a", "b.txt", "text b", "main.unity3d", "main=a.txt", "fx.unity3d", "MapNodeOffset=Particles/UIFX/MapNodeOffset");
+        TuneMenu.Instance.useAssetBundles = true;
+        var got = new List<string>();
+        AssetManager.Instance.LoadAsset("Text/A", Into(got), "a");
+        AssetManager.Instance.LoadAsset("Text/", Into(got), "main");
+        TestGame.RunUntil(() => got.Count == 2, 10);
+        AssetManager.Instance.LoadAsset("Text/B", Into(got), "b");
+        AssetManager.Instance.LoadAsset("Text/", Into(got), "main again");
+        AssetManager.Instance.LoadAsset("Text/Late", Into(got), "late");
+        TestGame.RunUntil(() => got.Count == 5, 10);
+        Assert.Contains("b:b:text b", got);
+        Assert.Contains("a:main again:text a", got);
+        Assert.Contains("null:late:", got);
+        File.WriteAllText(Path.Combine(dir, "late.unity3d"), "Late=b.txt");
+        AssetManager.Instance.LoadAsset("Text/Late", Into(got), "late again");
+        TestGame.RunUntil(() => got.Count == 6, 10);
+        Assert.Equal("b:late again:text b", got[5]);
+
+        AssetManagerComponent amc = GameObject.Find("AssetManager").GetComponent<AssetManagerComponent>();
+        amc.LoadBundle(AssetManager.Instance.assets.Find(a => a.name == "MapNodeOffset"), Into(got));
+        TestGame.RunUntil(() => got.Count == 7, 10);
+        AssetManager.Instance.LoadAsset("Particles/UIFX/MapNodeOffset", Into(got), "fx");
+        TestGame.RunUntil(() => got.Count == 8, 10);
+        Assert.Equal("MapNodeOffset(Clone):fx:", got[7]);
     }
 
     // Without the asset list (no bundle folder) requests are still answered, from Resources.
