@@ -174,6 +174,7 @@ public sealed class SaveSystem
 			catch
 			{
 				Debug.LogWarning("Save file unreadable for some reason, rebuilding...");
+				stream.Close();
 				Create();
 				// This recurses on the rebuilt file. It ends only if the freshly written default
 				// file deserialises without error.
@@ -1396,8 +1397,9 @@ public sealed class SaveSystem
 	}
 	
 	/// <summary>
-	/// This overwrites the save file with the given text and then reads it back through Load.
-	/// Unreadable text takes Load's rebuild path, which replaces the file with defaults.
+	/// This overwrites the save file with the given text and then reads it back through Reload,
+	/// which makes it the singleton. Unreadable text takes Load's rebuild path, which replaces the
+	/// file with defaults.
 	/// </summary>
 	public void RestoreData(string val)
 	{
@@ -1405,7 +1407,7 @@ public sealed class SaveSystem
 		sw.Write(val);
 		sw.Close();
 		
-		Load();
+		Reload();
 	}
 
 	public string GetEquippedHelmetMapBustPrefab()
