@@ -194,9 +194,9 @@ public class CharacterCreateUI : MonoBehaviour
 					helmets.Add(helmet);
 				}
 				
-				if(SaveSystem.Instance.GetEquippedItemNames(CharacterInventory.SLOTS.Helmet).Contains(helmetName)) {
+				if(helmet != null && SaveSystem.Instance.GetEquippedItemNames(CharacterInventory.SLOTS.Helmet).Contains(helmetName)) {
 					// Only an equipped helmet sets the base heart amount and bust texture; a name
-					// with no catalogue entry is not added to the list.
+					// with no catalogue entry is not added to the list and sets neither.
 					heartAmt = helmet.health;
 					headBustTexture = helmet.headBustTexture;
 				}
@@ -214,7 +214,7 @@ public class CharacterCreateUI : MonoBehaviour
 					chests.Add(chest);
 				}
 				
-				if(SaveSystem.Instance.GetEquippedItemNames(CharacterInventory.SLOTS.Chest).Contains(chestName)) {
+				if(chest != null && SaveSystem.Instance.GetEquippedItemNames(CharacterInventory.SLOTS.Chest).Contains(chestName)) {
 					armorAmt = chest.armor;
 				}
 				
@@ -2247,11 +2247,13 @@ public class CharacterCreateUI : MonoBehaviour
 	{
 		float delta = 0f;
 		string iconName = "store_statIcon_Shield";
+		// An equipped name with no catalogue entry counts as an item with no stats.
+		if (curItem == null)
+			curItem = new Item();
 		switch (stat)
 		{
 		case Item.ItemStat.Armor:
-			// The delta is measured against the item equipped in this slot, so curItem must not be
-			// null when the stat is shown.
+			// The delta is measured against the item equipped in this slot.
 			delta = item.armor - curItem.armor;
 			iconName = "store_statIcon_Shield";
 			break;

@@ -185,8 +185,8 @@ public class CharacterCustomizationComponent : MonoBehaviour
 				}
 				
 				sheath = Instantiate(o as GameObject) as GameObject;
-				// Unlike the weapon and shield, the sheath is shown at once, and sheathLoadedCb is
-				// never called from this path.
+				// Unlike the weapon and shield, the sheath has no texture to wait for: it is shown at
+				// once, and sheathLoadedCb is called once it is placed.
 				sheath.renderer.enabled = true;
 				
 				Transform t = GetTransform(sh.attachBone);
@@ -194,6 +194,9 @@ public class CharacterCustomizationComponent : MonoBehaviour
 				// on the body.
 				sheath.transform.position = new Vector3(t.position.x, t.position.y, t.position.z - 0.1f);
 				sheath.transform.parent = t;
+
+				if (sheathLoadedCb != null)
+					sheathLoadedCb();
 			}
 
 		}
@@ -389,13 +392,20 @@ public class CharacterCustomizationComponent : MonoBehaviour
 			case CharacterInventory.SLOTS.Chest:
 			{
 				Chest c = ItemManager.Instance.GetChestByName(eid.itemName);
-				retval += Mathf.Max(0, c.GetStat(stat));
+				// An armour name with no catalogue entry adds nothing, as in UpdateAppearance.
+				if (c != null)
+				{
+					retval += Mathf.Max(0, c.GetStat(stat));
+				}
 				break;
 			}
 			case CharacterInventory.SLOTS.Helmet:
 			{
 				Helmet c = ItemManager.Instance.GetHelmetByName(eid.itemName);
-				retval += Mathf.Max(0, c.GetStat(stat));
+				if (c != null)
+				{
+					retval += Mathf.Max(0, c.GetStat(stat));
+				}
 				break;
 			}
 			case CharacterInventory.SLOTS.Consumable:
@@ -548,7 +558,11 @@ public class CharacterCustomizationComponent : MonoBehaviour
 			case CharacterInventory.SLOTS.Helmet:
 			{
 				Helmet w = ItemManager.Instance.GetHelmetByName(eid.itemName);
-				return w.headBustTexture;
+				if (w != null)
+				{
+					return w.headBustTexture;
+				}
+				break;
 			}
 			default:
 				break;
@@ -578,7 +592,7 @@ public class CharacterCustomizationComponent : MonoBehaviour
 			}
 		}
 		
-		return 0;
+		return retval;
 	}
 
 	public void PlayShieldBreakFX ()

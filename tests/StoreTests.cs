@@ -8,8 +8,9 @@ using Xunit;
 public class StoreTests
 {
     // A player past the tutorial who has cleared the Heart realm's first levels (h0-h4, so the
-    // Axe at 150 coins and the Hit +1 spell at 30 are for sale), with the given coins.
-    static void StartWithCoins(int coins)
+    // Axe at 150 coins and the Hit +1 spell at 30 are for sale), with the given coins (save edited
+    // with the given extra changes).
+    static void StartWithCoins(int coins, params string[] replacements)
     {
         TestGame.Start();
         string path = Path.Combine(TestGame.SaveFolder, "Save.xml");
@@ -18,6 +19,7 @@ public class StoreTests
         save = Regex.Replace(save, "<Money>\\d+</Money>", "<Money>" + coins + "</Money>");
         save = Regex.Replace(save, "mapTutorialStatus=\"\\w+\"", "mapTutorialStatus=\"Complete\"");
         save = Regex.Replace(save, "(<map id=\"Heart\"[^>]*completion=\")\\d+", "${1}31");
+        for (int i = 0; i < replacements.Length; i += 2) save = Regex.Replace(save, replacements[i], replacements[i + 1]);
         File.WriteAllText(path, save);
         TestGame.Restart();
     }
@@ -108,5 +110,28 @@ public class StoreTests
         Assert.Equal("1000", TestGame.Text("CCYourCoins"));
         TestGame.Press("CCPurchaseSuccessOKButton", 30);
         Assert.Equal(1000, SaveSystem.Instance.Money);
+    }
+
+    // Jack's helmet and chest in the save are no longer in the catalogue: the store still dresses
+    // Jack and shows his stats, and the owned Iron Helm and Iron Breastplate can be put on.
+    [Fact]
+    public void EquippedArmourMissingFromTheCatalogueLeavesTheStoreUsable()
+    {
+        StartWithCoins(100, "HelmJ_00_Name", "Helm_Retired_Name", "ChestJ_00_Name", "Chest_Retired_Name");
+        TestGame.Press("MapInventoryButton", 30);
+        TestGame.Press("CCCharacterButton", 30);
+        Assert.Equal("25", TestGame.Text("CCHealthDamageInfo"));
+        TestGame.Press("CCOwnedFilterButton", 30);
+        TestGame.Press("CCHelmetButton", 30);
+        Assert.Equal("Iron Helm", TestGame.Text("ItemName0"));
+        Assert.Equal("+100", TestGame.Text("CreateStatLabel_delta0_0"));
+        TestGame.Press("EquipBtn0", 30);
+        TestGame.Press("CCChestButton", 30);
+        TestGame.Press("EquipBtn0", 30);
+        TestGame.Press("CCCharacterButton", 30);
+        Assert.Equal("100", TestGame.Text("CCHealthInfo"));
+        Assert.Equal("5", TestGame.Text("CCArmorInfo"));
+        TestGame.Press("CCExitButton", 60);
+        Assert.Contains("<item slot=\"Helmet\" name=\"Helm_ArmorDefault_Name\" />", TestGame.SaveText());
     }
 }
