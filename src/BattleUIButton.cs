@@ -55,8 +55,8 @@ public class BattleUIButton
             pressedCallback = callback;
             pressIndex = index;
 
-            // A horizontal flip negates the scale on x. SetTexture later writes a positive scale,
-            // which undoes the flip on the first texture update.
+            // A horizontal flip negates the scale on x. SetTexture keeps the sign of x when it
+            // writes the scale, so the flip stays.
             if (flipped && button != null)
 						{
 							button.transform.localScale = new Vector3(-button.transform.localScale.x, button.transform.localScale.y, button.transform.localScale.z);
@@ -288,7 +288,7 @@ public class BattleUIButton
                 if (down == true)
                 {
                 button.transform.renderer.material.mainTexture = touchedTexture;
-                button.transform.localScale = new Vector3(PressedScale,PressedScale, 1.0f);
+                button.transform.localScale = new Vector3(button.transform.localScale.x < 0.0f ? -PressedScale : PressedScale,PressedScale, 1.0f);
                     // The press offset is added to posZ rather than to the current z. This keeps
                     // repeated calls from piling up the offset. The Z setter must stay the only
                     // way the resting depth changes.
@@ -309,7 +309,7 @@ public class BattleUIButton
                         button.transform.renderer.material.mainTexture = normalTexture;	
                     }
 
-                button.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                button.transform.localScale = new Vector3(button.transform.localScale.x < 0.0f ? -1.0f : 1.0f, 1.0f, 1.0f);
                     button.transform.position = new Vector3(button.transform.position.x, button.transform.position.y, (posZ)+0);
                 }
             }
@@ -518,6 +518,9 @@ public class BattleUIButton
 				digitVisible[3] = false;
 				digitVisible[4] = false;
 			}
+
+			// The new layout shows at once on a visible button, and stays hidden on a hidden one.
+			UpdateDigitVisibility(button.transform.renderer.enabled);
 			}
 
 			private string mTag = string.Empty;
