@@ -401,15 +401,9 @@ public class BlackJackPlayer
         }
         else if (broken[0] == "projectileFx")
         {
+            // Stored as the prefab, which other fighters may share; FireProjectile mirrors each
+            // enemy's instance.
             projectileFxGameObj = o as GameObject;
-
-            // Enemy projectiles are mirrored on x to face the other way, matching the mirrored
-            // head bust.
-            if (!ally)
-            {
-                projectileFxGameObj.transform.localScale = new Vector3(-projectileFxGameObj.transform.localScale.x, projectileFxGameObj.transform.localScale.y, projectileFxGameObj.transform.localScale.z);
-            }
-            
         }
         else if (broken[0] == "deathFx")
         {
@@ -1206,6 +1200,13 @@ public class BlackJackPlayer
                 GameObject.Destroy(projectileSfx);
             }
             projectileSfx = GameObject.Instantiate(projectileFxGameObj) as GameObject;
+
+            // Enemy projectiles are mirrored on x to face the other way, matching the mirrored
+            // head bust.
+            if (!ally)
+            {
+                projectileSfx.transform.localScale = new Vector3(-projectileSfx.transform.localScale.x, projectileSfx.transform.localScale.y, projectileSfx.transform.localScale.z);
+            }
 
             Transform weaponTransform = model.transform.Search("weapon");
             if (weaponTransform != null)
