@@ -19,6 +19,8 @@ public class DamagePlanesComponent : MonoBehaviour
 	private float ySpacing;
 	private float showDamageTimer;
 	private Transform[] numbers;
+	// The slots of the value last set: -1 is a slot not drawn.
+	private int[] digits;
 	MoveState moveState;
 	Vector3 startPos;
 	Vector3 endPos;
@@ -70,7 +72,7 @@ public class DamagePlanesComponent : MonoBehaviour
 		{
 			val = 9999;
 		}
-		int[] digits = new int[5];
+		digits = new int[5];
 		if (val != 0)
 		{
 			digits[0] = 0;
@@ -233,7 +235,8 @@ public class DamagePlanesComponent : MonoBehaviour
 		{
 			int num = int.Parse(parms[1]);
 			numbers[num].renderer.material.mainTexture = o as Texture;
-			numbers[num].renderer.enabled = true;
+			// A load that finishes after a newer value or after the timer shows no stale slot.
+			numbers[num].renderer.enabled = showDamageTimer > 0.0f && digits[num] != -1;
 			numbers[num].renderer.material.color = parms[2] == "+" ? TuneMenu.Instance.healColor : TuneMenu.Instance.damageColor;
 		}
 	}
