@@ -1085,7 +1085,7 @@ public sealed class SaveSystem
 
 	/// <summary>
 	/// Only the first equipped helmet is used. If no helmet is equipped, the result is 0. A helmet
-	/// name that ItemManager cannot resolve would make hlm null.
+	/// name that ItemManager cannot resolve counts as no helmet.
 	/// </summary>
 	public float GetHearts()
 	{
@@ -1095,7 +1095,7 @@ public sealed class SaveSystem
 			{
 				case CharacterInventory.SLOTS.Helmet:
 					Helmet hlm = ItemManager.Instance.GetHelmetByName(eid.itemName);
-					return hlm.health;
+					return hlm != null ? hlm.health : 0;
 				default:
 					break;
 			}
@@ -1116,7 +1116,7 @@ public sealed class SaveSystem
 			{
 				case CharacterInventory.SLOTS.Chest:
 					Chest chst = ItemManager.Instance.GetChestByName(eid.itemName);
-					return chst.armor;
+					return chst != null ? chst.armor : 0;
 				default:
 					break;
 			}

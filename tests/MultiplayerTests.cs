@@ -18,12 +18,14 @@ public class MultiplayerTests
     }
     static string Hand(string team) { return string.Join(",", Front(team).GetActiveHandCards().Select(c => c.tex)); }
 
-    // player1, past the tutorial, in the lobby.
-    static void StartInLobby()
+    // player1, past the tutorial (the save edited with the given extra changes), in the lobby.
+    static void StartInLobby(params string[] replacements)
     {
         TestGame.Start();
         string path = Path.Combine(TestGame.SaveFolder, "Save.xml");
-        File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "mapTutorialStatus=\"\\w+\"", "mapTutorialStatus=\"Complete\""));
+        string save = Regex.Replace(File.ReadAllText(path), "mapTutorialStatus=\"\\w+\"", "mapTutorialStatus=\"Complete\"");
+        for (int i = 0; i < replacements.Length; i += 2) save = Regex.Replace(save, replacements[i], replacements[i + 1]);
+        File.WriteAllText(path, save);
         TestGame.Restart();
         Lobby();
     }
@@ -220,6 +222,16 @@ public class MultiplayerTests
             Assert.Equal("Waiting on the other player.", TestGame.Text("MPMessageBoxLabel"));
             TestGame.Press("MPMessageBoxButton", 60);
         }
+    }
+
+    // Jack's helmet and chest in the save are no longer in the catalogue: the match is still made,
+    // his snapshot counting them as no helmet and no chest.
+    [Fact]
+    public void AMatchIsMadeWhenTheEquippedArmourIsMissingFromTheCatalogue()
+    {
+        StartInLobby("HelmJ_00_Name", "Helm_Retired_Name", "ChestJ_00_Name", "Chest_Retired_Name");
+        CreateRandomMatch();
+        TestGame.RunUntil(() => TestGame.Shows("MPMessageBoxButton") && TestGame.Shows("oppTurn0"), 900);
     }
 
     // Once the match is made, the map's store is the plain store again: its exit button, not the
