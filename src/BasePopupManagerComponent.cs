@@ -45,12 +45,12 @@ public class BasePopupManagerComponent : MonoBehaviour
 	public virtual void Update()
 	{
 		stateTimer = Mathf.Max(0f, stateTimer - Time.deltaTime);
-		float num = stateTimerMax > 0f ? stateTimer / stateTimerMax : 0f;
+		float remaining = stateTimerMax > 0f ? stateTimer / stateTimerMax : 0f;
 		switch (state)
 		{
 		case State.SlideIn:
-			MoveAnchor((offScreenY - onScreenY) * num + onScreenY);
-			if (num == 0f)
+			MoveAnchor((offScreenY - onScreenY) * remaining + onScreenY);
+			if (remaining == 0f)
 				SetState(State.Bouncing, stateTimerBounceMax);
 			break;
 		case State.Bouncing:
@@ -58,8 +58,8 @@ public class BasePopupManagerComponent : MonoBehaviour
 				SetState(State.Displaying, 0f);
 			break;
 		case State.SlideOut:
-			MoveAnchor((offScreenY - onScreenY) * (1f - num) + onScreenY);
-			if (num == 0f)
+			MoveAnchor((offScreenY - onScreenY) * (1f - remaining) + onScreenY);
+			if (remaining == 0f)
 			{
 				SetState(State.Hidden, 0f);
 				RunHideCallback();
@@ -73,8 +73,8 @@ public class BasePopupManagerComponent : MonoBehaviour
 	/// </summary>
 	protected bool Bounce()
 	{
-		float num = stateTimerMax > 0f ? stateTimer / stateTimerMax : 0f;
-		MoveAnchor(onScreenY - (offScreenY - onScreenY) * 0.05f * Mathf.Sin(num * Mathf.PI));
+		float remaining = stateTimerMax > 0f ? stateTimer / stateTimerMax : 0f;
+		MoveAnchor(onScreenY - (offScreenY - onScreenY) * 0.05f * Mathf.Sin(remaining * Mathf.PI));
 		return stateTimer > 0f;
 	}
 	

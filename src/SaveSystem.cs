@@ -1471,18 +1471,18 @@ public sealed class SaveSystem
 	/// </summary>
 	public void CheckForFullMapCompletion()
 	{
-		bool hm = true;
+		bool allComplete = true;
 		foreach(MapSaveData sd in mapProgress)
 		{
 			int curNumLevels = MapManager.Instance.GetNumLevels(sd.id);
 			if(!sd.IsMapComplete(curNumLevels))
 			{
-				hm = false;
+				allComplete = false;
 				break;
 			}
 		}
 		
-		if(hm)
+		if(allComplete)
 		{
 			AchievementManager.Instance.IncrementAchievement("ACH_CLER", 1);
 		}

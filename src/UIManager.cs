@@ -518,16 +518,16 @@ public class UIManager
         }
 
         // Create Anchors
-        foreach (XmlNode node2 in UI.ChildNodes)
+        foreach (XmlNode groupNode in UI.ChildNodes)
         {
             // Early exit if not an anchor node
-            if (XML.InvalidXmlNode(node2, "UIAnchors"))
+            if (XML.InvalidXmlNode(groupNode, "UIAnchors"))
             {
                 continue;
             }
 
             // UIAnchors contains a list of UIAnchor-types
-            foreach (XmlNode anchorType in node2.ChildNodes)
+            foreach (XmlNode anchorType in groupNode.ChildNodes)
             {
                 // Early exit if it's not a UIAnchor
                 if (XML.InvalidXmlNode(anchorType, "UIAnchor"))
@@ -552,16 +552,16 @@ public class UIManager
         }
 
         // Create any elements that may be contained in UIElements
-        foreach (XmlNode node2 in UI.ChildNodes)
+        foreach (XmlNode groupNode in UI.ChildNodes)
         {
             // Early exit if not an elements node
-            if (XML.InvalidXmlNode(node2, "UIElements"))
+            if (XML.InvalidXmlNode(groupNode, "UIElements"))
             {
                 continue;
             }
 
             // UIElements contains a list of UIElement-types
-            foreach (XmlNode element in node2.ChildNodes)
+            foreach (XmlNode element in groupNode.ChildNodes)
             {
                 // Early exit if it's not a UIElement
                 if (XML.InvalidXmlNode(element, "UIElement"))
@@ -608,16 +608,16 @@ public class UIManager
         }
 
         // Create the UIScenes
-        foreach (XmlNode node2 in UI.ChildNodes)
+        foreach (XmlNode groupNode in UI.ChildNodes)
         {
             // Early exit if not a scenes node
-            if (XML.InvalidXmlNode(node2, "UIScenes"))
+            if (XML.InvalidXmlNode(groupNode, "UIScenes"))
             {
                 continue;
             }
 
             // UIScenes contains a list of UIScene-types
-            foreach (XmlNode sceneType in node2.ChildNodes)
+            foreach (XmlNode sceneType in groupNode.ChildNodes)
             {
                 // Early exit if it's not a UIScene
                 if (XML.InvalidXmlNode(sceneType, "UIScene"))
