@@ -95,7 +95,7 @@ namespace Host
             {
                 if (Array.IndexOf(kinds, g.Kind) < 0) continue;
                 Rect r = g.Rect;
-                b.AppendFormat(CultureInfo.InvariantCulture, "{0,-12} {1,-28} ({2:0},{3:0} {4:0}x{5:0}) \"{6}\"{7}\n", g.Kind, g.Name ?? "-", r.x + 0f == 0 ? 0f : r.x, r.y == 0 ? 0f : r.y, r.width, r.height,
+                b.AppendFormat(CultureInfo.InvariantCulture, "{0,-12} {1,-28} ({2:0},{3:0} {4:0}x{5:0}) \"{6}\"{7}\n", g.Kind, g.Name ?? "-", r.x == 0 ? 0f : r.x, r.y == 0 ? 0f : r.y, r.width, r.height,
                     (g.Text ?? "").Replace("\n", "\\n"), g.Kind == "Slider" || g.Kind == "Toggle" ? " = " + g.Value.ToString(CultureInfo.InvariantCulture) : "");
             }
             return b.ToString();

@@ -216,7 +216,7 @@ public class AssetManagerComponent : MonoBehaviour
                         }
                         else
                         {
-                            loadedAssetBundle.obj = (UnityEngine.Object)GameObject.Instantiate( request.asset );
+                            loadedAssetBundle.obj = GameObject.Instantiate( request.asset );
                         }
 
                         if ( loadedAssetBundle.obj.GetType() == typeof( GameObject ) )

@@ -168,8 +168,7 @@ public sealed class SaveSystem
 		{
 			try
 			{
-				SaveSystem temp = serializer.Deserialize(stream) as SaveSystem;
-				return temp;
+				return serializer.Deserialize(stream) as SaveSystem;
 			}
 			catch
 			{
@@ -1754,8 +1753,7 @@ public sealed class SaveSystem
 		{
 			if(sd.id == m)
 			{
-				int latestLevel = sd.GetLatestCompletedLevel();
-				return latestLevel;
+				return sd.GetLatestCompletedLevel();
 			}
 		}
 		
@@ -1814,8 +1812,7 @@ public sealed class SaveSystem
 		{
 			if(sd.id == m)
 			{
-				int avatarInt = sd.avatarNode;
-				return avatarInt;
+				return sd.avatarNode;
 			}
 		}
 		
