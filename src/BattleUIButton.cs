@@ -90,14 +90,14 @@ public class BattleUIButton
 		// request completes last.
 		if (identifier.Length > 1 && identifier[0] == 'd')
 		{
-			int num = int.Parse(identifier.Substring(1));
+			int slot = int.Parse(identifier.Substring(1));
 			
 			// The slot index comes from the "d<n>" identifier that SetCounter passes. An index
 			// outside the five slots is dropped instead of throwing.
-			if (num >= 0 && num < this.counterDigits.Length)
+			if (slot >= 0 && slot < this.counterDigits.Length)
 			{
-				Transform transform = this.counterDigits[num];
-				transform.renderer.material.mainTexture = (Texture)o;
+				Transform digit = this.counterDigits[slot];
+				digit.renderer.material.mainTexture = (Texture)o;
 			}
 		}
 	}

@@ -2262,8 +2262,8 @@ public class BlackJackFSM : MonoBehaviour
             }
             else
             {
-                int a = myTeam[0].GetActiveHandCount();
-                int b = oppoTeam[0].GetActiveHandCount();
+                int myCardCount = myTeam[0].GetActiveHandCount();
+                int oppoCardCount = oppoTeam[0].GetActiveHandCount();
                 
                 // One card is drawn per frame-step, and the next is dealt only after
                 // CardIsInPosition returns to this state via BJS_InitialDealWait.
@@ -2271,10 +2271,10 @@ public class BlackJackFSM : MonoBehaviour
 
                 if (myTeamGoesFirst)
                 {
-                    if (a > b)
+                    if (myCardCount > oppoCardCount)
                     {
                         AddCardToOpponentsHand(c);
-                        if (b != 0)
+                        if (oppoCardCount != 0)
                         {
                             c.Reveal(true);
                         }
@@ -2287,7 +2287,7 @@ public class BlackJackFSM : MonoBehaviour
                 }
                 else
                 {
-                    if (b > a)
+                    if (oppoCardCount > myCardCount)
                     {
                         AddCardToMyHand(c);
                         c.Reveal(true);
@@ -2295,7 +2295,7 @@ public class BlackJackFSM : MonoBehaviour
                     else
                     {
                         AddCardToOpponentsHand(c);
-                        if (b != 0)
+                        if (oppoCardCount != 0)
                         {
                             c.Reveal(true);
                         }
@@ -2762,9 +2762,9 @@ public class BlackJackFSM : MonoBehaviour
                 }
                 else
                 {
-                    MultiplayerTurn b = turnsToPlay[0];
+                    MultiplayerTurn playedTurn = turnsToPlay[0];
                     turnsToPlay.RemoveAt(0);
-                    turnsToSave.Insert(0, b);
+                    turnsToSave.Insert(0, playedTurn);
                     if (myTeamGoesFirst)
                     {
                         if (turnsToPlay.Count > 0)
@@ -3382,7 +3382,7 @@ public class BlackJackFSM : MonoBehaviour
                                                                IsMultiplayer);
                 }
             }
-            myTeam[0].DeterineSplitDoubleWin();
+            myTeam[0].DetermineSplitDoubleWin();
 
             processAttackIdx = 0;
             // A blackjack on our side plays the celebration effect first, then attack processing.

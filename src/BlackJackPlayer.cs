@@ -1259,10 +1259,10 @@ public class BlackJackPlayer
         // At most one hit effect lives at a time; the previous one is destroyed first.
         sfx = GameObject.Instantiate(fxToPlay) as GameObject;
 
-        Transform midsction = model.transform.Search("midsectionNode");
-        if (midsction != null)
+        Transform midsection = model.transform.Search("midsectionNode");
+        if (midsection != null)
         {
-            sfx.transform.position = new Vector3(midsction.position.x, midsction.position.y, midsction.position.z - 5.0f);
+            sfx.transform.position = new Vector3(midsection.position.x, midsection.position.y, midsection.position.z - 5.0f);
         }
         else
         {
@@ -1516,7 +1516,7 @@ public class BlackJackPlayer
         }
     }
 
-    public bool DeterineSplitDoubleWin()
+    public bool DetermineSplitDoubleWin()
     {
         bool doubleWin = false;
 

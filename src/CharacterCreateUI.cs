@@ -267,7 +267,7 @@ public class CharacterCreateUI : MonoBehaviour
 			AssetManager.Instance.LoadAsset("UI/Health Bar/healthBarPrefab", AssetLoadedCb, "healthBar");
 		} else if (identifier == "headBustTexture")
 		{
-			if(headBust!=null) { ((Transform)headBust.transform).renderer.material.mainTexture = o as Texture; }
+			if(headBust!=null) { headBust.transform.renderer.material.mainTexture = o as Texture; }
 		} else if(identifier=="healthBar" && headBust!=null) {
 			if(healthBar!=null) {
 				UnityEngine.Object.Destroy(healthBar);

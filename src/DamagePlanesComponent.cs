@@ -191,27 +191,27 @@ public class DamagePlanesComponent : MonoBehaviour
 		
 		if( this.transform.localScale.y > endScale )
 		{
-			float tempy = this.transform.localScale.y - (TuneMenu.Instance.heartScaleSpeed * Time.deltaTime);
-			if( tempy < endScale )
+			float scaleY = this.transform.localScale.y - (TuneMenu.Instance.heartScaleSpeed * Time.deltaTime);
+			if( scaleY < endScale )
 			{
 				// Only y is animated; x is set to endScale at once.
 				this.transform.localScale = new Vector3( endScale, endScale, 1.0f );
 			}
 			else
 			{
-				this.transform.localScale = new Vector3( endScale, tempy, 1.0f );
+				this.transform.localScale = new Vector3( endScale, scaleY, 1.0f );
 			}
 		}
 		else if( this.transform.localScale.y < endScale )
 		{
-			float tempy = this.transform.localScale.y + (TuneMenu.Instance.heartScaleSpeed * Time.deltaTime);
-			if( tempy > endScale )
+			float scaleY = this.transform.localScale.y + (TuneMenu.Instance.heartScaleSpeed * Time.deltaTime);
+			if( scaleY > endScale )
 			{
 				this.transform.localScale = new Vector3( endScale, endScale, 1.0f );
 			}
 			else
 			{
-				this.transform.localScale = new Vector3( endScale, tempy, 1.0f );
+				this.transform.localScale = new Vector3( endScale, scaleY, 1.0f );
 			}
 		}
 	}
@@ -233,11 +233,11 @@ public class DamagePlanesComponent : MonoBehaviour
 		string[] parms = identifier.Split('|');
 		if( parms[0] == "digit" )
 		{
-			int num = int.Parse(parms[1]);
-			numbers[num].renderer.material.mainTexture = o as Texture;
+			int slot = int.Parse(parms[1]);
+			numbers[slot].renderer.material.mainTexture = o as Texture;
 			// A load that finishes after a newer value or after the timer shows no stale slot.
-			numbers[num].renderer.enabled = showDamageTimer > 0.0f && digits[num] != -1;
-			numbers[num].renderer.material.color = parms[2] == "+" ? TuneMenu.Instance.healColor : TuneMenu.Instance.damageColor;
+			numbers[slot].renderer.enabled = showDamageTimer > 0.0f && digits[slot] != -1;
+			numbers[slot].renderer.material.color = parms[2] == "+" ? TuneMenu.Instance.healColor : TuneMenu.Instance.damageColor;
 		}
 	}
 }

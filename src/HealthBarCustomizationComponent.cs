@@ -327,10 +327,10 @@ public class HealthBarCustomizationComponent : MonoBehaviour {
 		string[] args = identifier.Split('|');
 		if (args[0] == "digit")
 		{
-			int num = int.Parse(args[1]);
-			numbers[num].renderer.material.mainTexture = o as Texture;
-			numbers[num].renderer.enabled = true;
-			numbers[num].renderer.material.color = (args[2] == "+" ? TuneMenu.Instance.healColor : TuneMenu.Instance.damageColor);
+			int slot = int.Parse(args[1]);
+			numbers[slot].renderer.material.mainTexture = o as Texture;
+			numbers[slot].renderer.enabled = true;
+			numbers[slot].renderer.material.color = (args[2] == "+" ? TuneMenu.Instance.healColor : TuneMenu.Instance.damageColor);
 		}
 
 		else if (args[0] == "healthFx")

@@ -17,8 +17,8 @@ public class NotEnoughMoneyAllyPopupManagerComponent : BasePopupManagerComponent
 		// the scene's own contents.
 		if (state == State.OffScreen)
 		{
-			UIScene uIScene = UIManager.Instance.GetUIScene("NotEnoughMoneyAlly");
-			uIScene.RemoveTemporaryElements();
+			UIScene scene = UIManager.Instance.GetUIScene("NotEnoughMoneyAlly");
+			scene.RemoveTemporaryElements();
 			UIManager.Instance.UnloadScene("NotEnoughMoneyAlly");
 		}
 		else if (state == State.SlideIn)

@@ -22,8 +22,8 @@ public class NotEnoughMoneyPopupManagerComponent : BasePopupManagerComponent
 		base.SetState(newState, timer);
 		if (state == State.OffScreen)
 		{
-			UIScene uIScene = UIManager.Instance.GetUIScene("NotEnoughMoney");
-			uIScene.RemoveTemporaryElements();
+			UIScene scene = UIManager.Instance.GetUIScene("NotEnoughMoney");
+			scene.RemoveTemporaryElements();
 			UIManager.Instance.UnloadScene("NotEnoughMoney");
 		}
 		else if (state == State.SlideIn)

@@ -23,8 +23,8 @@ public class StoreTutorialPopupManagerComponent : BasePopupManagerComponent
 		base.SetState(newState, timer);
 		// Temporary elements added to the scene are removed before unloading it.
 		if (state == State.Undisplayed) {
-			UIScene stutorial = UIManager.Instance.GetUIScene("StoreTutorial");
-			stutorial.RemoveTemporaryElements();
+			UIScene tutorialScene = UIManager.Instance.GetUIScene("StoreTutorial");
+			tutorialScene.RemoveTemporaryElements();
 			UIManager.Instance.UnloadScene("StoreTutorial");
 		} else if (state == State.SlideIn) {
 			UIManager.Instance.LoadScene("StoreTutorial");
