@@ -657,10 +657,10 @@ public class BlackJackFSM : MonoBehaviour
 
                 GameObject obj = Instantiate(o as GameObject) as GameObject;
                 
-                CharacterCustomizationComponent stuff = obj.GetComponentInChildren<CharacterCustomizationComponent>();
+                CharacterCustomizationComponent customization = obj.GetComponentInChildren<CharacterCustomizationComponent>();
                 List<EquippedItemData> equippedGear = info.equippedItems;
-                stuff.UpdateAppearance(equippedGear, null, null, null);
-                Weapon weapon = stuff.GetWeapon(equippedGear);
+                customization.UpdateAppearance(equippedGear, null, null, null);
+                Weapon weapon = customization.GetWeapon(equippedGear);
                 if (weapon == null)
                 {
                     Debug.LogError("Jack is missing his weapon");
@@ -693,8 +693,8 @@ public class BlackJackFSM : MonoBehaviour
                                                          weapon.splitAttackTriggerDelay,
                                                          weapon.split2AttackTriggerDelay,
                                                          weapon.doubleDownAttackTriggerDelay,
-                                                         stuff.GetHeadBustTexture(equippedGear),
-                                                         stuff.GetAttackSound(equippedGear),
+                                                         customization.GetHeadBustTexture(equippedGear),
+                                                         customization.GetAttackSound(equippedGear),
                                                          true,
                                                          string.Empty,
                                                          string.Empty,
@@ -718,12 +718,12 @@ public class BlackJackFSM : MonoBehaviour
 
                 GameObject obj = Instantiate(o as GameObject) as GameObject;
                 
-                CharacterCustomizationComponent stuff = obj.GetComponentInChildren<CharacterCustomizationComponent>();
+                CharacterCustomizationComponent customization = obj.GetComponentInChildren<CharacterCustomizationComponent>();
                 List<EquippedItemData> equippedGear = info.equippedItems;
-                stuff.UpdateAppearance(equippedGear, null, null, null);
+                customization.UpdateAppearance(equippedGear, null, null, null);
                 // Opponent models are mirrored on X so they face the player.
                 obj.transform.localScale = new Vector3(-obj.transform.localScale.x, obj.transform.localScale.y, obj.transform.localScale.z);
-                Weapon weapon = stuff.GetWeapon(equippedGear);
+                Weapon weapon = customization.GetWeapon(equippedGear);
                 if (weapon == null)
                 {
                     Debug.LogError("Jack is missing his weapon");
@@ -756,8 +756,8 @@ public class BlackJackFSM : MonoBehaviour
                                                          weapon.splitAttackTriggerDelay,
                                                          weapon.split2AttackTriggerDelay,
                                                          weapon.doubleDownAttackTriggerDelay,
-                                                         stuff.GetHeadBustTexture(equippedGear),
-                                                         stuff.GetAttackSound(equippedGear),
+                                                         customization.GetHeadBustTexture(equippedGear),
+                                                         customization.GetAttackSound(equippedGear),
                                                          false,
                                                          string.Empty,
                                                          string.Empty,
@@ -787,17 +787,17 @@ public class BlackJackFSM : MonoBehaviour
 
                         GameObject obj = Instantiate(o as GameObject) as GameObject;
 
-                        BlackJackPlayer jp2 = new BlackJackPlayer(summonedNPC.conversations, obj, summonedNPC.name, 0, summonedNPC.hearts, summonedNPC.armor, summonedNPC.damage, true, summonedNPC.attackAnim, summonedNPC.spellAnim,
-                                                                  summonedNPC.idleAnim, summonedNPC.defendAnim, summonedNPC.damageAnim, summonedNPC.winAnim, summonedNPC.lossAnim, summonedNPC.attackAnim, summonedNPC.attackAnim,
-                                                                  summonedNPC.attackAnim, summonedNPC.dualBustAnim, summonedNPC.pushAnim, summonedNPC.jumpInAnim, summonedNPC.jumpOutAnim,
-                                                                  summonedNPC.attackFX, summonedNPC.attackTriggerDelay, summonedNPC.splitAttackTriggerDelay, summonedNPC.splitAttackTriggerDelay,
-                                                                  summonedNPC.doubleDownAttackTriggerDelay, summonedNPC.headBustTexture, summonedNPC.attackSound, false, summonedNPC.pushSound, summonedNPC.dualBustSound,
-                                                                  summonedNPC.jumpOutTriggerDelay, string.Empty, string.Empty, summonedNPC.projectileFX, summonedNPC.projectileTriggerDelay, string.Empty, true,
-                                                                  MySummonFullyLoaded);
+                        BlackJackPlayer summon = new BlackJackPlayer(summonedNPC.conversations, obj, summonedNPC.name, 0, summonedNPC.hearts, summonedNPC.armor, summonedNPC.damage, true, summonedNPC.attackAnim, summonedNPC.spellAnim,
+                                                                     summonedNPC.idleAnim, summonedNPC.defendAnim, summonedNPC.damageAnim, summonedNPC.winAnim, summonedNPC.lossAnim, summonedNPC.attackAnim, summonedNPC.attackAnim,
+                                                                     summonedNPC.attackAnim, summonedNPC.dualBustAnim, summonedNPC.pushAnim, summonedNPC.jumpInAnim, summonedNPC.jumpOutAnim,
+                                                                     summonedNPC.attackFX, summonedNPC.attackTriggerDelay, summonedNPC.splitAttackTriggerDelay, summonedNPC.splitAttackTriggerDelay,
+                                                                     summonedNPC.doubleDownAttackTriggerDelay, summonedNPC.headBustTexture, summonedNPC.attackSound, false, summonedNPC.pushSound, summonedNPC.dualBustSound,
+                                                                     summonedNPC.jumpOutTriggerDelay, string.Empty, string.Empty, summonedNPC.projectileFX, summonedNPC.projectileTriggerDelay, string.Empty, true,
+                                                                     MySummonFullyLoaded);
 
-                        jp2.EquipSpells(summonedNPC.equippedSpells);
-                        playerGUI.SetupSpellButtons(jp2);
-                        myTeam.Insert(myTeam.Count, jp2);
+                        summon.EquipSpells(summonedNPC.equippedSpells);
+                        playerGUI.SetupSpellButtons(summon);
+                        myTeam.Insert(myTeam.Count, summon);
                     }
                 }
                 else
@@ -810,17 +810,17 @@ public class BlackJackFSM : MonoBehaviour
 
                         obj.transform.localScale = new Vector3(-obj.transform.localScale.x, obj.transform.localScale.y, obj.transform.localScale.z);
 
-                        BlackJackPlayer jp2 = new BlackJackPlayer(summonedNPC.conversations, obj, summonedNPC.name, 0, summonedNPC.hearts, summonedNPC.armor, summonedNPC.damage, false, summonedNPC.attackAnim, summonedNPC.spellAnim,
-                                                                  summonedNPC.idleAnim, summonedNPC.defendAnim, summonedNPC.damageAnim, summonedNPC.winAnim, summonedNPC.lossAnim, summonedNPC.attackAnim, summonedNPC.attackAnim,
-                                                                  summonedNPC.attackAnim, summonedNPC.dualBustAnim, summonedNPC.pushAnim, summonedNPC.jumpInAnim, summonedNPC.jumpOutAnim,
-                                                                  summonedNPC.attackFX, summonedNPC.attackTriggerDelay, summonedNPC.splitAttackTriggerDelay, summonedNPC.splitAttackTriggerDelay,
-                                                                  summonedNPC.doubleDownAttackTriggerDelay, summonedNPC.headBustTexture, summonedNPC.attackSound, false, summonedNPC.pushSound, summonedNPC.dualBustSound,
-                                                                  summonedNPC.jumpOutTriggerDelay, string.Empty, string.Empty, summonedNPC.projectileFX, summonedNPC.projectileTriggerDelay, string.Empty, true,
-                                                                  OppoSummonFullyLoaded);
+                        BlackJackPlayer summon = new BlackJackPlayer(summonedNPC.conversations, obj, summonedNPC.name, 0, summonedNPC.hearts, summonedNPC.armor, summonedNPC.damage, false, summonedNPC.attackAnim, summonedNPC.spellAnim,
+                                                                     summonedNPC.idleAnim, summonedNPC.defendAnim, summonedNPC.damageAnim, summonedNPC.winAnim, summonedNPC.lossAnim, summonedNPC.attackAnim, summonedNPC.attackAnim,
+                                                                     summonedNPC.attackAnim, summonedNPC.dualBustAnim, summonedNPC.pushAnim, summonedNPC.jumpInAnim, summonedNPC.jumpOutAnim,
+                                                                     summonedNPC.attackFX, summonedNPC.attackTriggerDelay, summonedNPC.splitAttackTriggerDelay, summonedNPC.splitAttackTriggerDelay,
+                                                                     summonedNPC.doubleDownAttackTriggerDelay, summonedNPC.headBustTexture, summonedNPC.attackSound, false, summonedNPC.pushSound, summonedNPC.dualBustSound,
+                                                                     summonedNPC.jumpOutTriggerDelay, string.Empty, string.Empty, summonedNPC.projectileFX, summonedNPC.projectileTriggerDelay, string.Empty, true,
+                                                                     OppoSummonFullyLoaded);
 
-                        jp2.AI = new BlackJackAI();
-                        jp2.EquipSpells(summonedNPC.equippedSpells);
-                        oppoTeam.Insert(oppoTeam.Count, jp2);
+                        summon.AI = new BlackJackAI();
+                        summon.EquipSpells(summonedNPC.equippedSpells);
+                        oppoTeam.Insert(oppoTeam.Count, summon);
                     }
                 }
                 npcToSummon = null;
@@ -833,10 +833,10 @@ public class BlackJackFSM : MonoBehaviour
                 {
                     GameObject obj = Instantiate(o as GameObject) as GameObject;
 
-                    CharacterCustomizationComponent stuff = obj.GetComponentInChildren<CharacterCustomizationComponent>();
+                    CharacterCustomizationComponent customization = obj.GetComponentInChildren<CharacterCustomizationComponent>();
                     List<EquippedItemData> equippedGear = SaveSystem.Instance.GetEquippedItems();
-                    stuff.UpdateAppearance(equippedGear, null, null, null);
-                    Weapon weapon = stuff.GetWeapon(equippedGear);
+                    customization.UpdateAppearance(equippedGear, null, null, null);
+                    Weapon weapon = customization.GetWeapon(equippedGear);
                     if (weapon == null)
                     {
                         Debug.LogError("Jack is missing his weapon");
@@ -877,8 +877,8 @@ public class BlackJackFSM : MonoBehaviour
                                                         weapon.splitAttackTriggerDelay,
                                                         weapon.split2AttackTriggerDelay,
                                                         weapon.doubleDownAttackTriggerDelay,
-                                                        stuff.GetHeadBustTexture(equippedGear),
-                                                        stuff.GetAttackSound(equippedGear),
+                                                        customization.GetHeadBustTexture(equippedGear),
+                                                        customization.GetAttackSound(equippedGear),
                                                         true,
                                                         string.Empty,
                                                         string.Empty,
@@ -914,18 +914,18 @@ public class BlackJackFSM : MonoBehaviour
                     {
                         GameObject obj = Instantiate(o as GameObject) as GameObject;
 
-                        BlackJackPlayer jp4 = new BlackJackPlayer(ally.conversations, obj, ally.name, 0, ally.hearts, ally.armor, ally.damage, true, ally.attackAnim, ally.spellAnim,
-                                                                  ally.idleAnim, ally.defendAnim, ally.damageAnim, ally.winAnim, ally.lossAnim, ally.attackAnim, ally.attackAnim,
-                                                                  ally.attackAnim, ally.dualBustAnim, ally.pushAnim, ally.jumpInAnim, ally.jumpOutAnim,
-                                                                  ally.attackFX, ally.attackTriggerDelay, ally.splitAttackTriggerDelay, ally.splitAttackTriggerDelay,
-                                                                  ally.doubleDownAttackTriggerDelay, ally.headBustTexture, ally.attackSound, false, ally.pushSound, ally.dualBustSound,
-                                                                  ally.jumpOutTriggerDelay, string.Empty, string.Empty, ally.projectileFX, ally.projectileTriggerDelay, string.Empty, true, null);
-                        myAlly = jp4;
-                        jp4.EquipSpells(ally.equippedSpells);
-                        playerGUI.SetupSpellButtons(jp4);
+                        BlackJackPlayer allyPlayer = new BlackJackPlayer(ally.conversations, obj, ally.name, 0, ally.hearts, ally.armor, ally.damage, true, ally.attackAnim, ally.spellAnim,
+                                                                         ally.idleAnim, ally.defendAnim, ally.damageAnim, ally.winAnim, ally.lossAnim, ally.attackAnim, ally.attackAnim,
+                                                                         ally.attackAnim, ally.dualBustAnim, ally.pushAnim, ally.jumpInAnim, ally.jumpOutAnim,
+                                                                         ally.attackFX, ally.attackTriggerDelay, ally.splitAttackTriggerDelay, ally.splitAttackTriggerDelay,
+                                                                         ally.doubleDownAttackTriggerDelay, ally.headBustTexture, ally.attackSound, false, ally.pushSound, ally.dualBustSound,
+                                                                         ally.jumpOutTriggerDelay, string.Empty, string.Empty, ally.projectileFX, ally.projectileTriggerDelay, string.Empty, true, null);
+                        myAlly = allyPlayer;
+                        allyPlayer.EquipSpells(ally.equippedSpells);
+                        playerGUI.SetupSpellButtons(allyPlayer);
                         // The ally goes in at index 0, so it fights the first hand before the
                         // player's character.
-                        myTeam.Insert(0, jp4);                        
+                        myTeam.Insert(0, allyPlayer);                        
                     }
                 }                
             }
@@ -1016,16 +1016,16 @@ public class BlackJackFSM : MonoBehaviour
 
                             obj.transform.localScale = new Vector3(-obj.transform.localScale.x, obj.transform.localScale.y, obj.transform.localScale.z);
 
-                            BlackJackPlayer jp2 = new BlackJackPlayer(npc.conversations, obj, npc.name, 0, npc.hearts, npc.armor, npc.damage, false, npc.attackAnim, npc.spellAnim,
-                                                                      npc.idleAnim, npc.defendAnim, npc.damageAnim, npc.winAnim, npc.lossAnim, npc.attackAnim, npc.attackAnim,
-                                                                      npc.attackAnim, npc.dualBustAnim, npc.pushAnim, npc.jumpInAnim, npc.jumpOutAnim,
-                                                                      npc.attackFX, npc.attackTriggerDelay, npc.splitAttackTriggerDelay, npc.splitAttackTriggerDelay,
-                                                                      npc.doubleDownAttackTriggerDelay, npc.headBustTexture, npc.attackSound, false, npc.pushSound, npc.dualBustSound,
-                                                                      npc.jumpOutTriggerDelay, string.Empty, string.Empty, npc.projectileFX, npc.projectileTriggerDelay, npc.possessionFX, true, null);
+                            BlackJackPlayer enemy = new BlackJackPlayer(npc.conversations, obj, npc.name, 0, npc.hearts, npc.armor, npc.damage, false, npc.attackAnim, npc.spellAnim,
+                                                                        npc.idleAnim, npc.defendAnim, npc.damageAnim, npc.winAnim, npc.lossAnim, npc.attackAnim, npc.attackAnim,
+                                                                        npc.attackAnim, npc.dualBustAnim, npc.pushAnim, npc.jumpInAnim, npc.jumpOutAnim,
+                                                                        npc.attackFX, npc.attackTriggerDelay, npc.splitAttackTriggerDelay, npc.splitAttackTriggerDelay,
+                                                                        npc.doubleDownAttackTriggerDelay, npc.headBustTexture, npc.attackSound, false, npc.pushSound, npc.dualBustSound,
+                                                                        npc.jumpOutTriggerDelay, string.Empty, string.Empty, npc.projectileFX, npc.projectileTriggerDelay, npc.possessionFX, true, null);
 
-                            jp2.AI = new BlackJackAI();
-                            jp2.EquipSpells(npc.equippedSpells);
-                            enemyWaves[waveID].players.Add(jp2);
+                            enemy.AI = new BlackJackAI();
+                            enemy.EquipSpells(npc.equippedSpells);
+                            enemyWaves[waveID].players.Add(enemy);
                             break;
                         }
 

@@ -225,9 +225,9 @@ public class CharacterCreateUI : MonoBehaviour
 			List<string> ownedLegs = SaveSystem.Instance.GetItemsInInventory(CharacterInventory.SLOTS.Leg);
 
 			idx = 0;
-			foreach (string leggyname in ownedLegs)
+			foreach (string legName in ownedLegs)
 			{
-				Leg leg = ItemManager.Instance.GetLegByName(leggyname);
+				Leg leg = ItemManager.Instance.GetLegByName(legName);
 				if (leg != null)
 				{
 					legs.Add(leg);
@@ -275,12 +275,12 @@ public class CharacterCreateUI : MonoBehaviour
 
 			// Shown totals are the base value from the equipped helmet or chest plus modifiers
 			// from all equipped items.
-			float h = heartAmt + ccc.GetHealthModifiers(SaveSystem.Instance.GetEquippedItems());
-			float a = armorAmt + ccc.GetArmorModifiers(SaveSystem.Instance.GetEquippedItems());
+			float totalHealth = heartAmt + ccc.GetHealthModifiers(SaveSystem.Instance.GetEquippedItems());
+			float totalArmor = armorAmt + ccc.GetArmorModifiers(SaveSystem.Instance.GetEquippedItems());
 
 			healthBar = UnityEngine.Object.Instantiate(o) as GameObject;
 			HealthBarCustomizationComponent hbcc = healthBar.GetComponent<HealthBarCustomizationComponent>();
-			hbcc.Setup(h,a, headBust, true);
+			hbcc.Setup(totalHealth,totalArmor, headBust, true);
 			hbcc.Collapse(false);
 		}
 	}

@@ -480,8 +480,7 @@ public class CharacterCustomizationComponent : MonoBehaviour
 			{
 			case CharacterInventory.SLOTS.Weapon:
 			{
-				Weapon w = ItemManager.Instance.GetWeaponByName(eid.itemName);
-				return w;
+				return ItemManager.Instance.GetWeaponByName(eid.itemName);
 			}
 			default:
 				break;
