@@ -513,9 +513,9 @@ public class BattleUI
 		
 		Vector3 origin = TuneMenu.Instance.battleUIOrigin;
 		
-		Vector3 leftEndtarget = origin - new Vector3(totalWidth / 2.0f, 0,0);
+		Vector3 leftEndTarget = origin - new Vector3(totalWidth / 2.0f, 0,0);
 		
-		leftEndpiece.MoveTo(leftEndtarget, ButtonMoveTime);
+		leftEndpiece.MoveTo(leftEndTarget, ButtonMoveTime);
 		
 		Vector3 rightEndTarget = origin + new Vector3(totalWidth / 2.0f, 0, 0);
 		
@@ -532,16 +532,16 @@ public class BattleUI
 				distanceToCenter += buttons[j].Width;
 			}
 			
-			Vector3 targetPos = leftEndtarget + new Vector3(distanceToCenter, 0,0);
+			Vector3 targetPos = leftEndTarget + new Vector3(distanceToCenter, 0,0);
 			if(moveButtons.Contains(buttons[i]))
 			{
 				buttons[i].MoveTo(targetPos, ButtonMoveTime);
 			}
 			else
 			{
-				buttons[i].X = (leftEndtarget.x + distanceToCenter);
-				buttons[i].Y = leftEndtarget.y;
-				buttons[i].Z = leftEndtarget.z;
+				buttons[i].X = (leftEndTarget.x + distanceToCenter);
+				buttons[i].Y = leftEndTarget.y;
+				buttons[i].Z = leftEndTarget.z;
 			}
 		}
 	}
