@@ -173,12 +173,12 @@ public class MapControls : MonoBehaviour
 			
 			// Fraction done from 0 to 1; with 0.45 of 0.75 s left this is 0.4.
 			float percComplete = 1.0f - Mathf.Min(1.0f,Mathf.Max(0.0f,zoomingTime/(ZoomTime)));
-			float znew = percComplete*(targetZoom - initialZoom) + initialZoom;
+			float newZoom = percComplete*(targetZoom - initialZoom) + initialZoom;
 			
-			Vector3 posnew = Vector3.Lerp(initialPos, targetPos, percComplete);
+			Vector3 newPos = Vector3.Lerp(initialPos, targetPos, percComplete);
 			
-			Camera.main.transform.position = posnew;
-			Camera.main.orthographicSize = znew;
+			Camera.main.transform.position = newPos;
+			Camera.main.orthographicSize = newZoom;
 			ClampCameraToBounds();
 			
 			if(percComplete >= 1.0f)
@@ -439,8 +439,8 @@ public class MapControls : MonoBehaviour
 	void OnDisable()
 	{
 		// Calls Cleanup on every MapNode in the scene, not only on the ones under this map.
-		MapNode[] targetListener = FindObjectsOfType(typeof(MapNode)) as MapNode[];
-		foreach(MapNode node in targetListener)
+		MapNode[] nodes = FindObjectsOfType(typeof(MapNode)) as MapNode[];
+		foreach(MapNode node in nodes)
 		{
 			node.Cleanup();
 		}	

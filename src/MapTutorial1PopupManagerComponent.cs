@@ -35,29 +35,29 @@ public class MapTutorial1PopupManagerComponent : BasePopupManagerComponent
 		{
 			dialogIdx++;
 			ShowProperBubbles();
-			UILabel uILabel = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
-			if (uILabel != null)
+			UILabel chatText = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
+			if (chatText != null)
 			{
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIALB_" + dialogIdx);
+				chatText.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIALB_" + dialogIdx);
 			}
 		}
 	}
 
 	private void ShowProperBubbles()
 	{
-		UILabel uILabel = UIManager.Instance.GetUILabel("LeftMapTutorial1ChatBubble");
-		UILabel uILabel2 = UIManager.Instance.GetUILabel("RightMapTutorial1ChatBubble");
-		UILabel uILabel3 = UIManager.Instance.GetUILabel("FairyMapTutorial1ChatBubble");
-		UILabel uILabel4 = UIManager.Instance.GetUILabel("TapToContinueLabel");
-		UIButton uIButton = UIManager.Instance.GetUIButton("AdvanceMapTutorial1DialogButton");
-		UILabel uILabel5 = UIManager.Instance.GetUILabel("MapFairy2");
-		UILabel uILabel6 = UIManager.Instance.GetUILabel("MapFairy1");
+		UILabel leftBubble = UIManager.Instance.GetUILabel("LeftMapTutorial1ChatBubble");
+		UILabel rightBubble = UIManager.Instance.GetUILabel("RightMapTutorial1ChatBubble");
+		UILabel fairyBubble = UIManager.Instance.GetUILabel("FairyMapTutorial1ChatBubble");
+		UILabel tapToContinueLabel = UIManager.Instance.GetUILabel("TapToContinueLabel");
+		UIButton advanceButton = UIManager.Instance.GetUIButton("AdvanceMapTutorial1DialogButton");
+		UILabel fairy2 = UIManager.Instance.GetUILabel("MapFairy2");
+		UILabel fairy1 = UIManager.Instance.GetUILabel("MapFairy1");
 		// The last line, or the resumed line 22, hides the tap-to-continue prompt and button so
 		// the player must act on the map.
 		if (dialogIdx == maxDialogIdx || dialogIdx == 22)
 		{
-			uIButton.hidden = true;
-			uILabel4.hidden = true;
+			advanceButton.hidden = true;
+			tapToContinueLabel.hidden = true;
 		}
 		// Indices 1 to 7 show MapFairy2; any other index, such as 22, shows MapFairy1 instead.
 		switch (dialogIdx)
@@ -69,18 +69,18 @@ public class MapTutorial1PopupManagerComponent : BasePopupManagerComponent
 		case 5:
 		case 6:
 		case 7:
-			uILabel.hidden = true;
-			uILabel2.hidden = true;
-			uILabel3.hidden = false;
-			uILabel6.hidden = true;
-			uILabel5.hidden = false;
+			leftBubble.hidden = true;
+			rightBubble.hidden = true;
+			fairyBubble.hidden = false;
+			fairy1.hidden = true;
+			fairy2.hidden = false;
 			break;
 		default:
-			uILabel.hidden = true;
-			uILabel2.hidden = true;
-			uILabel3.hidden = false;
-			uILabel6.hidden = false;
-			uILabel5.hidden = true;
+			leftBubble.hidden = true;
+			rightBubble.hidden = true;
+			fairyBubble.hidden = false;
+			fairy1.hidden = false;
+			fairy2.hidden = true;
 			break;
 		}
 		// On the final line the store tutorial's magic is reset and the lower HUD is shown, so the
@@ -100,7 +100,7 @@ public class MapTutorial1PopupManagerComponent : BasePopupManagerComponent
 	public override void Show()
 	{
 		UIManager.Instance.LoadScene("MapTutorial1");
-		UILabel uILabel = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
+		UILabel chatText = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
 		// A save already at GoToNode1 resumes on line 22 rather than restarting from line 1.
 		if (SaveSystem.Instance.mapTutorialStatus == SaveSystem.MapTutorialStatus.GoToNode1)
 		{
@@ -110,9 +110,9 @@ public class MapTutorial1PopupManagerComponent : BasePopupManagerComponent
 		{
 			dialogIdx = 1;
 		}
-		if (uILabel != null)
+		if (chatText != null)
 		{
-			uILabel.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIALB_" + dialogIdx);
+			chatText.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIALB_" + dialogIdx);
 		}
 		ShowProperBubbles();
 	}

@@ -33,45 +33,45 @@ public class MapTutorialEquipmentPopupComponenet : BasePopupManagerComponent
 		{
 			dialogIdx++;
 			ShowProperBubbles();
-			UILabel uILabel = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
-			if (uILabel != null)
+			UILabel chatText = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
+			if (chatText != null)
 			{
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIAL_EQUIP_" + dialogIdx);
+				chatText.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIAL_EQUIP_" + dialogIdx);
 			}
 		}
 	}
 
 	private void ShowProperBubbles()
 	{
-		UILabel uILabel = UIManager.Instance.GetUILabel("LeftMapTutorial1ChatBubble");
-		UILabel uILabel2 = UIManager.Instance.GetUILabel("RightMapTutorial1ChatBubble");
-		UILabel uILabel3 = UIManager.Instance.GetUILabel("FairyMapTutorial1ChatBubble");
-		UILabel uILabel4 = UIManager.Instance.GetUILabel("TapToContinueLabel");
-		UIButton uIButton = UIManager.Instance.GetUIButton("AdvanceMapTutorial1DialogButton");
-		UILabel uILabel5 = UIManager.Instance.GetUILabel("MapFairy2");
-		UILabel uILabel6 = UIManager.Instance.GetUILabel("MapFairy1");
+		UILabel leftBubble = UIManager.Instance.GetUILabel("LeftMapTutorial1ChatBubble");
+		UILabel rightBubble = UIManager.Instance.GetUILabel("RightMapTutorial1ChatBubble");
+		UILabel fairyBubble = UIManager.Instance.GetUILabel("FairyMapTutorial1ChatBubble");
+		UILabel tapToContinueLabel = UIManager.Instance.GetUILabel("TapToContinueLabel");
+		UIButton advanceButton = UIManager.Instance.GetUIButton("AdvanceMapTutorial1DialogButton");
+		UILabel fairy2 = UIManager.Instance.GetUILabel("MapFairy2");
+		UILabel fairy1 = UIManager.Instance.GetUILabel("MapFairy1");
 		if (dialogIdx == maxDialogIdx)
 		{
-			uIButton.hidden = true;
-			uILabel4.hidden = true;
+			advanceButton.hidden = true;
+			tapToContinueLabel.hidden = true;
 		}
 		// dialogIdx never goes above maxDialogIdx, so the else branch is not reached by the shown
 		// code.
 		if (dialogIdx <= maxDialogIdx)
 		{
-			uILabel.hidden = true;
-			uILabel2.hidden = true;
-			uILabel3.hidden = false;
-			uILabel6.hidden = true;
-			uILabel5.hidden = false;
+			leftBubble.hidden = true;
+			rightBubble.hidden = true;
+			fairyBubble.hidden = false;
+			fairy1.hidden = true;
+			fairy2.hidden = false;
 		}
 		else
 		{
-			uILabel.hidden = true;
-			uILabel2.hidden = true;
-			uILabel3.hidden = false;
-			uILabel6.hidden = false;
-			uILabel5.hidden = true;
+			leftBubble.hidden = true;
+			rightBubble.hidden = true;
+			fairyBubble.hidden = false;
+			fairy1.hidden = false;
+			fairy2.hidden = true;
 		}
 		// Reaching line 3 shows the lower HUD; unlike the map tutorial, no magic is reset.
 		if (CanEnterShop())
@@ -88,12 +88,12 @@ public class MapTutorialEquipmentPopupComponenet : BasePopupManagerComponent
 	public override void Show()
 	{
 		UIManager.Instance.LoadScene("MapTutorialEquipment");
-		UILabel uILabel = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
+		UILabel chatText = UIManager.Instance.GetUILabel("MapTutorial1ChatText");
 		// Every Show restarts the dialogue at line 1, whatever the earlier progress was.
 		dialogIdx = 1;
-		if (uILabel != null)
+		if (chatText != null)
 		{
-			uILabel.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIAL_EQUIP_" + dialogIdx);
+			chatText.content.text = StringLibrary.Instance.GetLocalizedString("TUTORIAL_EQUIP_" + dialogIdx);
 		}
 		ShowProperBubbles();
 	}

@@ -67,13 +67,12 @@ public sealed class MapUIManager
 	{
 		if (comp != null)
 		{
-			// A spyglass marker is shown only when that realm's spyglass is Unlocked; despite the
-			// parameter names, true means visible.
-			bool hideHeart = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Heart) == SaveSystem.SpyglassLockStatus.Unlocked;
-			bool hideClub = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Club) == SaveSystem.SpyglassLockStatus.Unlocked;
-			bool hideDiamond = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Diamond) == SaveSystem.SpyglassLockStatus.Unlocked;
-			bool hideSpade = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Spade) == SaveSystem.SpyglassLockStatus.Unlocked;
-			comp.RefreshSpyglassUI(hideHeart, hideClub, hideDiamond, hideSpade);
+			// A spyglass marker is shown only when that realm's spyglass is Unlocked.
+			bool showHeart = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Heart) == SaveSystem.SpyglassLockStatus.Unlocked;
+			bool showClub = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Club) == SaveSystem.SpyglassLockStatus.Unlocked;
+			bool showDiamond = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Diamond) == SaveSystem.SpyglassLockStatus.Unlocked;
+			bool showSpade = SaveSystem.Instance.GetRealmSpyglassStatus(MapManager.MAPS.Spade) == SaveSystem.SpyglassLockStatus.Unlocked;
+			comp.RefreshSpyglassUI(showHeart, showClub, showDiamond, showSpade);
 		}
 	}
 }

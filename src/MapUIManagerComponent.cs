@@ -31,31 +31,31 @@ public class MapUIManagerComponent : BasePopupManagerComponent
 	{
 		// The scene is loaded before the labels are looked up, since they live in that scene.
 		UIManager.Instance.LoadScene("Map");
-		UILabel uILabel = UIManager.Instance.GetUILabel("MapCoinLabel");
-		if (uILabel != null)
+		UILabel label = UIManager.Instance.GetUILabel("MapCoinLabel");
+		if (label != null)
 		{
-			uILabel.content.text = SaveSystem.Instance.Money.ToString();
+			label.content.text = SaveSystem.Instance.Money.ToString();
 		}
-		uILabel = UIManager.Instance.GetUILabel("RealmBox");
-		if (uILabel != null)
+		label = UIManager.Instance.GetUILabel("RealmBox");
+		if (label != null)
 		{
 			// Any map value outside these five cases leaves the realm label text unchanged.
 			switch (SaveSystem.Instance.curMap)
 			{
 			case MapManager.MAPS.Heart:
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("HeartRealm");
+				label.content.text = StringLibrary.Instance.GetLocalizedString("HeartRealm");
 				break;
 			case MapManager.MAPS.Spade:
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("SpadeRealm");
+				label.content.text = StringLibrary.Instance.GetLocalizedString("SpadeRealm");
 				break;
 			case MapManager.MAPS.Club:
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("ClubRealm");
+				label.content.text = StringLibrary.Instance.GetLocalizedString("ClubRealm");
 				break;
 			case MapManager.MAPS.Diamond:
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("DiamondRealm");
+				label.content.text = StringLibrary.Instance.GetLocalizedString("DiamondRealm");
 				break;
 			case MapManager.MAPS.Joker:
-				uILabel.content.text = StringLibrary.Instance.GetLocalizedString("JokerRealm");
+				label.content.text = StringLibrary.Instance.GetLocalizedString("JokerRealm");
 				break;
 			}
 		}
@@ -67,25 +67,25 @@ public class MapUIManagerComponent : BasePopupManagerComponent
 	/// </summary>
 	public void RefreshSpyglassUI(bool heart, bool club, bool diamond, bool spade)
 	{
-		UILabel uILabel = UIManager.Instance.GetUILabel("SG_Heart");
-		if (uILabel != null)
+		UILabel label = UIManager.Instance.GetUILabel("SG_Heart");
+		if (label != null)
 		{
-			uILabel.hidden = !heart;
+			label.hidden = !heart;
 		}
-		uILabel = UIManager.Instance.GetUILabel("SG_Club");
-		if (uILabel != null)
+		label = UIManager.Instance.GetUILabel("SG_Club");
+		if (label != null)
 		{
-			uILabel.hidden = !club;
+			label.hidden = !club;
 		}
-		uILabel = UIManager.Instance.GetUILabel("SG_Diamond");
-		if (uILabel != null)
+		label = UIManager.Instance.GetUILabel("SG_Diamond");
+		if (label != null)
 		{
-			uILabel.hidden = !diamond;
+			label.hidden = !diamond;
 		}
-		uILabel = UIManager.Instance.GetUILabel("SG_Spade");
-		if (uILabel != null)
+		label = UIManager.Instance.GetUILabel("SG_Spade");
+		if (label != null)
 		{
-			uILabel.hidden = !spade;
+			label.hidden = !spade;
 		}
 	}
 }

@@ -19,32 +19,32 @@ public class NotificationPopupManagerComponent : BasePopupManagerComponent
 	public override void Update()
 	{
 		stateTimer = Mathf.Max(0f, stateTimer - Time.deltaTime);
-		float num = stateTimer / stateTimerMax;
+		float fraction = stateTimer / stateTimerMax;
 		switch (state)
 		{
 		case State.OffScreen:
 		{
 			// Banners appear only on the character creation scene, or when the map load manager
 			// reports that notifying is okay.
-			bool flag = Application.loadedLevelName == "characterCreateScene";
-			GameObject gameObject = GameObject.FindWithTag("MapLoadManager");
+			bool okayToNotify = Application.loadedLevelName == "characterCreateScene";
+			GameObject managerObject = GameObject.FindWithTag("MapLoadManager");
 			MapLoadManager mapLoadManager = null;
-			if (!flag && gameObject != null)
+			if (!okayToNotify && managerObject != null)
 			{
-				mapLoadManager = gameObject.GetComponent<MapLoadManager>();
-				flag = mapLoadManager != null && mapLoadManager.isOkayToNotify;
+				mapLoadManager = managerObject.GetComponent<MapLoadManager>();
+				okayToNotify = mapLoadManager != null && mapLoadManager.isOkayToNotify;
 			}
-			if (flag && displayQueue.Count > 0)
+			if (okayToNotify && displayQueue.Count > 0)
 			{
 				string notificationKey = displayQueue[0];
 				// Removing from the front keeps first-in, first-out order.
 				displayQueue.RemoveAt(0);
-				UILabel uILabel = UIManager.Instance.GetUILabel("NotificationInfoText");
-				if (uILabel != null)
+				UILabel infoLabel = UIManager.Instance.GetUILabel("NotificationInfoText");
+				if (infoLabel != null)
 				{
 					// The Swrve text wins, with the localized string for the same key as the
 					// fallback.
-					uILabel.content.text = SwrveComponent.Instance.GetStringResource(notificationKey, "Text", StringLibrary.Instance.GetLocalizedString(notificationKey));
+					infoLabel.content.text = SwrveComponent.Instance.GetStringResource(notificationKey, "Text", StringLibrary.Instance.GetLocalizedString(notificationKey));
 				}
 				if (mapLoadManager != null)
 				{
@@ -59,10 +59,10 @@ public class NotificationPopupManagerComponent : BasePopupManagerComponent
 		case State.SlideIn:
 			// The timer fraction runs from 1 to 0, so the anchor moves from offScreenY to
 			// onScreenY; at a fraction of 0.5 it is halfway.
-			anchor.y = (offScreenY - onScreenY) * num + onScreenY;
+			anchor.y = (offScreenY - onScreenY) * fraction + onScreenY;
 			anchor.CalculatePosition();
 			UIManager.Instance.RecalculateUI();
-			if (num == 0f)
+			if (fraction == 0f)
 			{
 				SetState(State.Bouncing, stateTimerBounceMax);
 			}
@@ -74,22 +74,22 @@ public class NotificationPopupManagerComponent : BasePopupManagerComponent
 			}
 			break;
 		case State.Displaying:
-			if (num == 0f)
+			if (fraction == 0f)
 			{
 				SetState(State.SlideOut, stateTimerOutMax);
 			}
 			break;
 		case State.SlideOut:
-			anchor.y = (offScreenY - onScreenY) * (1f - num) + onScreenY;
+			anchor.y = (offScreenY - onScreenY) * (1f - fraction) + onScreenY;
 			anchor.CalculatePosition();
 			UIManager.Instance.RecalculateUI();
-			if (num == 0f)
+			if (fraction == 0f)
 			{
-				GameObject gameObject2 = GameObject.FindWithTag("MapLoadManager");
-				if (gameObject2 != null)
+				GameObject managerObject = GameObject.FindWithTag("MapLoadManager");
+				if (managerObject != null)
 				{
-					MapLoadManager component = gameObject2.GetComponent<MapLoadManager>();
-					component.SetMapControls(true);
+					MapLoadManager mapLoadManager = managerObject.GetComponent<MapLoadManager>();
+					mapLoadManager.SetMapControls(true);
 				}
 				// The next banner waits until the one-second off-screen timer has run out.
 				SetState(State.OffScreen, 1f);

@@ -36,25 +36,25 @@ public class OptionsCreditsPopupManagerComponent : BasePopupManagerComponent
 		// The version can be null; a placeholder message is then shown after the localized
 		// "VERSION" prefix.
 		string buildDateTime = TuneMenu.Instance.version;
-		UILabel uILabel = UIManager.Instance.GetUILabel("CreditsVersionText");
-		if (uILabel != null)
+		UILabel versionLabel = UIManager.Instance.GetUILabel("CreditsVersionText");
+		if (versionLabel != null)
 		{
 			if (buildDateTime == null)
 			{
 				buildDateTime = "enable asset bundles to see proper version";
 			}
-			uILabel.content.text = StringLibrary.Instance.GetLocalizedString("VERSION") + " " + buildDateTime;
+			versionLabel.content.text = StringLibrary.Instance.GetLocalizedString("VERSION") + " " + buildDateTime;
 		}
 		// Link buttons show their URL text, taken from TuneMenu.
-		UIButton uIButton = UIManager.Instance.GetUIButton("SonyGamesLink");
-		if (uIButton != null)
+		UIButton linkButton = UIManager.Instance.GetUIButton("SonyGamesLink");
+		if (linkButton != null)
 		{
-			uIButton.content.text = TuneMenu.Instance.SonyGamesURL;
+			linkButton.content.text = TuneMenu.Instance.SonyGamesURL;
 		}
-		uIButton = UIManager.Instance.GetUIButton("CustomerSupportLink");
-		if (uIButton != null)
+		linkButton = UIManager.Instance.GetUIButton("CustomerSupportLink");
+		if (linkButton != null)
 		{
-			uIButton.content.text = TuneMenu.Instance.SonyCustSupportURLText;
+			linkButton.content.text = TuneMenu.Instance.SonyCustSupportURLText;
 		}
 		// The labels are filled before base.Show starts the slide.
 		base.Show();
