@@ -11,8 +11,8 @@ public class MainMenuStartPopupManagerComponent : BasePopupManagerComponent {
   void Start () {
     anchor = UIManager.Instance.GetUIAnchor("SlidingMainMenuStartAnchor");
     // useX makes this panel slide horizontally, starting two anchor units to the left.
-    offScreenY = (float) -2.0f;
-    onScreenY = (float) 0.0f;
+    offScreenY = -2.0f;
+    onScreenY = 0.0f;
     useX = true;
   }
 

@@ -468,12 +468,12 @@ public class MapLoadManager : MonoBehaviour
         {
             switch (TutorialManager.Instance.TriggerTutorial)
             {
-                case 1:
+                case (uint)TutorialManager.TutorialID.Dismount:
                     TutorialManager.Instance.IsStoreHidden = false;
                     MapTutorial1PopupManager.Instance.Show();
                     TutorialManager.Instance.SetTutorialComplete(TutorialManager.Instance.TriggerTutorial);
                     break;
-                case 4:
+                case (uint)TutorialManager.TutorialID.Disinherit:
                     TutorialManager.Instance.IsStoreHidden = false;
                     MapTutorialEquipmentPopupManager.Instance.Show();
                     TutorialManager.Instance.SetTutorialComplete(TutorialManager.Instance.TriggerTutorial);

@@ -131,7 +131,7 @@ public class MapSaveData
 			unlockedLevel -= 32;
 			this.progress = this.progress >> 32;
 		}
-		this.progress |= (ulong)((ulong)1 << (unlockedLevel & 63));
+		this.progress |= ((ulong)1 << (unlockedLevel & 63));
 		if ( high == true )
 		{
 			this.progress = this.progress << 32;
@@ -151,7 +151,7 @@ public class MapSaveData
 			lockedLevel -= 32;
 			this.progress = this.progress >> 32;
 		}
-		this.progress &= ~(ulong)((ulong)1 << ( lockedLevel & 63 ) );
+		this.progress &= ~((ulong)1 << ( lockedLevel & 63 ) );
 		if ( high == true )
 		{
 			this.progress = this.progress << 32;
@@ -169,7 +169,7 @@ public class MapSaveData
 			completeLevel -= 32;
 			this.completion = this.completion >> 32;
 		}
-		this.completion |= (ulong)((ulong)1 << (completeLevel & 63));
+		this.completion |= ((ulong)1 << (completeLevel & 63));
 		if ( high == true )
 		{
 			this.completion = this.completion << 32;
@@ -189,7 +189,7 @@ public class MapSaveData
 			visibleLevel -= 32;
 			this.visibility = this.visibility >> 32;
 		}
-		this.visibility |= (ulong)((ulong)1 << (visibleLevel & 63));
+		this.visibility |= ((ulong)1 << (visibleLevel & 63));
 		if ( high == true )
 		{
 			this.visibility = this.visibility << 32;
@@ -200,7 +200,7 @@ public class MapSaveData
 	public void UpdateInvisibility( int invisibleLevel )
 	{
 		// Unlike the setters, this clears the bit directly with no split into 32-bit halves.
-		this.visibility &= ~(ulong)((ulong)1 << (invisibleLevel & 63));
+		this.visibility &= ~((ulong)1 << (invisibleLevel & 63));
 	}
 	
 	// Visually unlocked update, when the player taps you, set a bit so you know they already unlocked this level.
@@ -214,7 +214,7 @@ public class MapSaveData
 			visUnLevel -= 32;
 			this.visuallyUnlocked = this.visuallyUnlocked >> 32;
 		}
-		this.visuallyUnlocked |= (ulong)((ulong)1 << (visUnLevel & 63));
+		this.visuallyUnlocked |= ((ulong)1 << (visUnLevel & 63));
 		if ( high == true )
 		{
 			this.visuallyUnlocked = this.visuallyUnlocked << 32;
@@ -324,7 +324,7 @@ public class MapSaveData
 	{
 		for( int i = 63; i >= 0; --i )
 		{
-			if( ( ( (long)1 << i ) & (long)this.progress ) != (long)0 )
+			if( ( ( (long)1 << i ) & (long)this.progress ) != 0 )
 				return i;
 		}
 		return -1;
@@ -334,7 +334,7 @@ public class MapSaveData
 	{
 		for( int i = 63; i >= 0; --i )
 		{
-			if( ( ( (long)1 << i ) & (long)this.completion ) != (long)0 )
+			if( ( ( (long)1 << i ) & (long)this.completion ) != 0 )
 				return i;
 		}
 		return -1;
