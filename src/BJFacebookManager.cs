@@ -299,9 +299,9 @@ public class BJFacebookManager
 		Debug.Log("dialogFailedEvent: " + error);
     }
 
-    private void facebokDialogCompleted()
+    private void facebookDialogCompleted()
     {
-		Debug.Log("facebokDialogCompleted");
+		Debug.Log("facebookDialogCompleted");
     }
 
 
