@@ -224,9 +224,7 @@ public class BJTwitterManager
 
 		// With the 32-character link and no hashtag, 140 - 33 = 107 characters remain for the
 		// message. The floor of zero keeps Substring in PostTweet from getting a negative length.
-		int final = Mathf.Max(BJTwitterManager.TweetCharLimit - overage, 0);
-
-		return final;
+		return Mathf.Max(BJTwitterManager.TweetCharLimit - overage, 0);
 	}
 
 	///

@@ -45,15 +45,15 @@ public sealed class MultiplayerData
 		settings.ProhibitDtd = true;
 		settings.XmlResolver = null;
 		
-		MultiplayerData clone;
+		MultiplayerData loaded;
 		using (TextReader reader = new StringReader(data))
 		using (XmlReader xmlReader = XmlReader.Create(reader, settings))
 		{
 			// Throws InvalidOperationException on malformed XML or a root element other than
 			// MPData.
-			clone = ((MultiplayerData)(serializer.Deserialize(xmlReader)));
+			loaded = (MultiplayerData)serializer.Deserialize(xmlReader);
 		}
-		return clone;
+		return loaded;
 	}
 
 	public string Save()

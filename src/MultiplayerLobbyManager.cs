@@ -787,8 +787,8 @@ public class MultiplayerLobbyManager : MonoBehaviour
 					CloseFriendSelectDialog();
 					break;
 				case "MPFriendSelectClicked":
-					int matchIndex = int.Parse(eventValue);
-					CreateMatchFriendSelect(matchIndex);
+					int friendIndex = int.Parse(eventValue);
+					CreateMatchFriendSelect(friendIndex);
 					break;
 				case "MPMessageClosePressed":
 					CloseButtonPressed();
