@@ -158,6 +158,10 @@ public class MultiplayerTests
         {
             Player2JoinsPlayer1sMatch();
             TestGame.RunUntil(() => In(BlackJackFSM.BJState.BJS_InitialDeal), 900);
+            // A deal that no push can leave undecided: player2 stands on 20, player1 on 17.
+            Deck deck = (Deck)typeof(BlackJackFSM).GetField("mpDeck", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Fsm);
+            foreach (int val in new[] { 7, 10, 10, 10 })
+                deck.ReplaceCardAtTop(new Card { suit = "S", val = val, split = val, tex = "Cards/S_" + val });
             Front("myTeam").Health = Front("oppoTeam").Health = 1;
             PlayUntil(BlackJackFSM.BJState.BJS_MPSubmitPopupWait);
             Send("Last heart");
