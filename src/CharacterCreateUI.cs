@@ -449,8 +449,8 @@ public class CharacterCreateUI : MonoBehaviour
 
 	private void UpdateNewLabels() {
 		UILabel consumableLabel = UIManager.Instance.GetUILabel("newItem");
-		// Tutorial triggers 1 and 4 hide the "new" counters as well.
-		bool noDraft = TutorialManager.Instance.TriggerTutorial == 1 || TutorialManager.Instance.TriggerTutorial == 4;
+		// The Dismount and Disinherit trigger tutorials hide the "new" counters as well.
+		bool noDraft = TutorialManager.Instance.TriggerTutorial == (uint)TutorialManager.TutorialID.Dismount || TutorialManager.Instance.TriggerTutorial == (uint)TutorialManager.TutorialID.Disinherit;
 		bool inTutorial = !(SaveSystem.Instance.mapTutorialStatus == SaveSystem.MapTutorialStatus.Complete);
 		bool hideLabel = inTutorial || noDraft;
 		
@@ -1389,11 +1389,11 @@ public class CharacterCreateUI : MonoBehaviour
 				StoreTutorialPopupManager.Instance.Hide(LoadMap);
 				SaveSystem.Instance.mapTutorialStatus = SaveSystem.MapTutorialStatus.Complete;
 				ResetTutorialState();
-				if(TutorialManager.Instance.TriggerTutorial == 1) {
-					TutorialManager.Instance.SetTutorialComplete(1);
+				if(TutorialManager.Instance.TriggerTutorial == (uint)TutorialManager.TutorialID.Dismount) {
+					TutorialManager.Instance.SetTutorialComplete((uint)TutorialManager.TutorialID.Dismount);
 					TutorialManager.Instance.ResetTriggerTutorial();
-				} else if(TutorialManager.Instance.TriggerTutorial == 4) {
-					TutorialManager.Instance.SetTutorialComplete(4);
+				} else if(TutorialManager.Instance.TriggerTutorial == (uint)TutorialManager.TutorialID.Disinherit) {
+					TutorialManager.Instance.SetTutorialComplete((uint)TutorialManager.TutorialID.Disinherit);
 					TutorialManager.Instance.ResetTriggerTutorial();
 				} else SaveSystem.Instance.Save();
 			} else if(exitingWithoutInventory) {

@@ -29,12 +29,12 @@ public class NotEnoughMoneyPopupManagerComponent : BasePopupManagerComponent
 		else if (state == State.SlideIn)
 		{
 			UIManager.Instance.LoadScene("NotEnoughMoney");
-			UILabel uILabel = UIManager.Instance.GetUILabel("NotEnoughMoneyText");
+			UILabel label = UIManager.Instance.GetUILabel("NotEnoughMoneyText");
 			// Swrve text overrides the scene's label and button; the scene's current text serves
 			// as the fallback, so this must run after LoadScene.
-			uILabel.content.text = SwrveComponent.Instance.GetStringResource("RefillCoinText", "Text", uILabel.content.text);
-			UIButton uIButton = UIManager.Instance.GetUIButton("NotEnoughMoneyButton2");
-			uIButton.content.text = SwrveComponent.Instance.GetStringResource("not_enough_coins_msg_box", "button_text", uIButton.content.text);
+			label.content.text = SwrveComponent.Instance.GetStringResource("RefillCoinText", "Text", label.content.text);
+			UIButton button = UIManager.Instance.GetUIButton("NotEnoughMoneyButton2");
+			button.content.text = SwrveComponent.Instance.GetStringResource("not_enough_coins_msg_box", "button_text", button.content.text);
 		}
 	}
 }
