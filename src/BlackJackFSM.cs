@@ -4361,7 +4361,7 @@ public class BlackJackFSM : MonoBehaviour
             if (Input.GetTouch(0).phase == TouchPhase.Began)
             {
                 moved = false;
-                touchStart = (Vector3)Input.mousePosition;
+                touchStart = Input.mousePosition;
             }
             else if (Input.GetTouch(0).phase == TouchPhase.Moved)
             {
@@ -4371,7 +4371,7 @@ public class BlackJackFSM : MonoBehaviour
             {
                 Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
-                Vector3 deltaPos = (Vector3)Input.mousePosition - touchStart;
+                Vector3 deltaPos = Input.mousePosition - touchStart;
 
                 RaycastHit hit = new RaycastHit();
                 if (Physics.Raycast(ray, out hit) && myTeam != null && hit.transform.gameObject == swipeAndTapHandler)
